@@ -1,0 +1,15 @@
+using System.Xml.Schema;
+
+
+using System.Web;
+
+
+
+namespace CALSANIX.Defs {
+    /// <summary>
+    /// Adds no members; every behaviour comes from EngineMethods43.
+    /// </summary>
+    public class EngineMethods53 : EngineMethods43 {
+        public EngineMethods53() : base() { }
+    }
+}

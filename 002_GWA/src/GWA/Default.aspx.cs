@@ -1,0 +1,20 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+namespace GWA
+{
+	public class Default : Page
+	{
+		protected void Page_Load(object sender, EventArgs e)
+		{
+			
+			Server.Transfer("~/generator.aspx");
+		}
+	}
+    
+}

@@ -1,0 +1,6 @@
+namespace GWA.Engine {
+	public class GWAClientScripts
+	{
+		public static readonly string GenericOnChangeScript = "RegisterToSend(this);";
+	}
+}

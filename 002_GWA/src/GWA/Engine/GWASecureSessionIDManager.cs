@@ -1,0 +1,50 @@
+using System;
+using System.Web;
+using System.Web.SessionState;
+namespace GWA.Engine
+{
+	public class GWASecureSessionIDManager : SessionIDManager
+	{
+        private static readonly string instanceguid = GWAApp.InstanceGuid;
+
+		public string GetClientsFingersprint()
+		{
+			string fingersprint = HttpContext.Current.Request.UserHostAddress + GWAApp.InstanceGuid;
+			return fingersprint;
+		}
+
+		public string ComputeSecurityCode (string id) {
+            string verificationHash = (id + GetClientsFingersprint()).GetHashCode().ToString("X2").Substring(1, 3);
+			return verificationHash;
+		}
+
+		public override string CreateSessionID (HttpContext context) {
+			string baseID = base.CreateSessionID (context);
+			
+			string verificationHash = ComputeSecurityCode (baseID);
+			string result =  baseID + "_" + verificationHash;
+			return result;
+		}
+
+		public override bool Validate(string id) {
+			bool ret = false;
+			bool hashOK = true;
+			try {
+                string suffix = id.Split('_')[0];
+                string baseID = suffix;
+                string clientHash = id.Split('_')[1];
+				string serverHash = ComputeSecurityCode(baseID);
+				ret = base.Validate(baseID);
+				hashOK = serverHash == clientHash;
+				if (hashOK) {
+					if (ret) {
+						return ret;
+					}
+				}
+			} catch {
+
+			}
+			return false;
+		}
+	}
+}
