@@ -139,7 +139,7 @@ public static GeneratorsCollection LoadGenerators()
     string test = "";
     XmlDocument doc = new XmlDocument();
     doc.LoadXml(LoadAllText(ResolvePsychicalPath(GWA.Properties.Settings.Default.GeneratorsConfig + test)));
-    GWADebug.LogFile.Append("Loaded generators");
+    GWA.GWADebug.LogFile.Append("Loaded generators");
     XmlNodeList wnioski = doc.DocumentElement.SelectNodes("Wniosek");
     GeneratorsCollection generators = new GeneratorsCollection();
     foreach (XmlNode wniosek in wnioski)
@@ -151,7 +151,7 @@ public static GeneratorsCollection LoadGenerators()
         Dictionary<string, string> updateFiles = new Dictionary<string, string>();
         string filename;
         string verNo = wniosek.SelectSingleNode("Wersja/@val").Value;
-        GWADebug.LogFile.Append("Loading generator " + verNo);
+        GWA.GWADebug.LogFile.Append("Loading generator " + verNo);
         // The generator is registered before it is filled in. If a later step throws, the
         // collection is never returned, so callers see no partial entry.
         generators.Add(verNo, generator);
@@ -266,7 +266,7 @@ public static GeneratorsCollection LoadGenerators()
 			}
 			catch (Exception e)
 			{
-				GWADebug.LogFile.Append(e.ToString());
+				GWA.GWADebug.LogFile.Append(e.ToString());
 			}
         }
 
@@ -590,7 +590,7 @@ public static bool AppInitialized = false;
 /// </summary>
 public static bool InitializeApp()
 {
-    GWADebug.LogFile.Append("Initialize()");
+    GWA.GWADebug.LogFile.Append("Initialize()");
     NameValueCollection config = System.Configuration.ConfigurationManager.AppSettings;
     string appPsychUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
     string appPsychDir = System.Web.HttpContext.Current.Request.MapPath(appPsychUrl);
@@ -614,9 +614,9 @@ public static bool InitializeApp()
     Instance.versionNo = config["versionNo"];
     Instance.buildNo = config["buildNo"];
     Instance.schemaValidation = config["schemaValidation"] == "1";
-    GWADebug.LogFile.Append("call initgwa");
+    GWA.GWADebug.LogFile.Append("call initgwa");
     InitGWA();
-    GWADebug.LogFile.Append("END Initialize()");
+    GWA.GWADebug.LogFile.Append("END Initialize()");
     return true;
 }
 
@@ -818,7 +818,7 @@ public static string DoTransform(XslCompiledTransform trans, XmlDocument xmlDoc)
         }
         catch (Exception e)
         {
-            GWADebug.LogFile.Append(e.ToString());
+            GWA.GWADebug.LogFile.Append(e.ToString());
         }
     }
     return sb.ToString();
@@ -894,7 +894,7 @@ private static bool TryLoadTransformNormal(XslCompiledTransform t, string filena
 {
     if (!FileExists(filename))
     {
-        GWADebug.LogFile.Append(String.Format("LoadTransform: Mode={0}, File={1}: file NOT exists.", Instance.XslLoadMode, filename));
+        GWA.GWADebug.LogFile.Append(String.Format("LoadTransform: Mode={0}, File={1}: file NOT exists.", Instance.XslLoadMode, filename));
         return false;
     }
 
@@ -902,12 +902,12 @@ private static bool TryLoadTransformNormal(XslCompiledTransform t, string filena
     {
         // XsltSettings(true, true) enables document() and embedded script in the stylesheet.
         t.Load(CreateXmlReader(filename), new XsltSettings(true, true), null);
-        GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}: loaded.", Instance.XslLoadMode, filename));
+        GWA.GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}: loaded.", Instance.XslLoadMode, filename));
         return true;
     }
     catch (Exception e)
     {
-        GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}: failed with exception: {2}", Instance.XslLoadMode, filename, e.ToString()));
+        GWA.GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}: failed with exception: {2}", Instance.XslLoadMode, filename, e.ToString()));
         return false;
     }
 }
@@ -918,19 +918,19 @@ private static bool TryLoadTransformCompiledInner(XslCompiledTransform t, string
 
     if (!File.Exists(dllname))
     {
-        GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: dll NOT exists.", Instance.XslLoadMode, filename, dllname));
+        GWA.GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: dll NOT exists.", Instance.XslLoadMode, filename, dllname));
         return false;
     }
 
     try
     {
         t.Load(Assembly.Load(File.ReadAllBytes(dllname)).GetType("Transform"));
-        GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: loaded.", Instance.XslLoadMode, filename, dllname));
+        GWA.GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: loaded.", Instance.XslLoadMode, filename, dllname));
         return true;
     }
     catch (Exception e)
     {
-        GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: failed with exception: {3}.", Instance.XslLoadMode, filename, dllname, e.ToString()));
+        GWA.GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: failed with exception: {3}.", Instance.XslLoadMode, filename, dllname, e.ToString()));
         return false;
     }
 }
@@ -948,7 +948,7 @@ private static bool TryLoadTransformCompiled(XslCompiledTransform t, string file
     catch (Exception e)
     {
         string dllname = filename + ".compiled.dll";
-        GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: failed INNER with exception: {3}.", Instance.XslLoadMode, filename, dllname, e.ToString()));
+        GWA.GWADebug.LogFile.Append(string.Format("LoadTransform: Mode={0}, File={1}, Dll={2}: failed INNER with exception: {3}.", Instance.XslLoadMode, filename, dllname, e.ToString()));
         return false;
     }
 }
@@ -1016,7 +1016,7 @@ public static bool WriteFileInWorkDir(string name, byte[] data)
     }
     catch (Exception e)
     {
-        GWADebug.LogFile.Append("WriteFileWorkDir: " + e.ToString());
+        GWA.GWADebug.LogFile.Append("WriteFileWorkDir: " + e.ToString());
     }
     return false;
 }
@@ -1031,7 +1031,7 @@ public static bool WriteFileInWorkDir(string name, string data)
     }
     catch (Exception e)
     {
-        GWADebug.LogFile.Append("WriteFileWorkDir: " + e.ToString());
+        GWA.GWADebug.LogFile.Append("WriteFileWorkDir: " + e.ToString());
     }
     return false;
 }

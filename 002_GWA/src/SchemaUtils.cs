@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Xml.Schema;
-using GWA.DataValidation;
 using GWA.Engine;
 public static class SchemaUtils
 {

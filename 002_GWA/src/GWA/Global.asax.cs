@@ -5,8 +5,6 @@ using System.Web.SessionState;
 using GWA.GWADebug;
 using GWA.Debug;
 using GWA.Engine;
-using GWA.Database;
-using GWA.Engine.ProcessHandler;
 using GWA.Utils;
 
 namespace GWA

@@ -1,11 +1,9 @@
 using System;
 using System.Xml;
-using CALSANIX.Engine;
-using CALSANIX.Exceptions;
 using System.Globalization;
-namespace CALSANIX.Defs
+namespace GWA.Defs
 {
-    public partial class EngineMethods32 :CALSANIX.Engine.EngineMethodsBaseClass
+    public partial class EngineMethods32 : GWA.Engine.EngineMethodsBaseClass
     {
 
     /// <summary>
@@ -145,7 +143,7 @@ namespace CALSANIX.Defs
             if (ileMiesiecy > 0 && ileMiesiecy < 13)
             {
                 //odtworzenie harmonogramu podstawowego   
-                XmlDocument xmlDoc_On = new XmlDocClass(CALSANIXSession.CurrentEngine.EmptyXml);
+                XmlDocument xmlDoc_On = new XmlDocClass(GWASession.CurrentEngine.EmptyXml);
 
                 XmlNode HarmonogramRealizacjiProjektuOff = xmlDoc.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("HarmonogramRealizacjiProjektu");
                 xmlDoc.DocumentElement.SelectSingleNode("Wniosek").RemoveChild(HarmonogramRealizacjiProjektuOff);
@@ -171,7 +169,7 @@ namespace CALSANIX.Defs
                         {
                             for (int n = 0; n < ileZadanBudzetu-1 ; n++)
                             {
-                                CALSANIXSession.CurrentEngine.Methods.DodajZadanie("Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu", 1, xmlDoc);
+                                GWASession.CurrentEngine.Methods.DodajZadanie("Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu", 1, xmlDoc);
                             }
                         }
                     }
@@ -186,7 +184,7 @@ namespace CALSANIX.Defs
             {
                 //odtworzenie harmonogramu podstawowego   
                
-                XmlDocument xmlDoc_On = new XmlDocClass(CALSANIXSession.CurrentEngine.EmptyXml);
+                XmlDocument xmlDoc_On = new XmlDocClass(GWASession.CurrentEngine.EmptyXml);
 
                 XmlNode HarmonogramRealizacjiProjektuOff = xmlDoc.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("HarmonogramRealizacjiProjektu");
                 xmlDoc.DocumentElement.SelectSingleNode("Wniosek").RemoveChild(HarmonogramRealizacjiProjektuOff);
@@ -208,7 +206,7 @@ namespace CALSANIX.Defs
                         {
                             for (int n = 0; n < ileZadanBudzetu-1 ; n++)
                             {
-                                CALSANIXSession.CurrentEngine.Methods.DodajZadanie("Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu", 1, xmlDoc);
+                                GWASession.CurrentEngine.Methods.DodajZadanie("Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu", 1, xmlDoc);
                             }
                         }
                     }

@@ -5,7 +5,7 @@ using System.Web;
 
 
 
-namespace CALSANIX.Defs {
+namespace GWA.Defs {
     /// <summary>
     /// Adds no members; every behaviour comes from EngineMethods43.
     /// </summary>

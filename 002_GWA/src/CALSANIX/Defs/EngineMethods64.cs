@@ -1,9 +1,8 @@
 using System;
 using System.Globalization;
 using System.Xml;
-using CALSANIX.Web;
 
-namespace CALSANIX.Defs
+namespace GWA.Defs
 {
     #region Klasa EngineMethods64
 
@@ -119,7 +118,7 @@ namespace CALSANIX.Defs
             // lost at this point.
             if (newMonths > 0 && newMonths < 13)
             {
-                XmlDocClass newXmlDocWniosek = new XmlDocClass(CALSANIXSession.CurrentEngine.EmptyXml);
+                XmlDocClass newXmlDocWniosek = new XmlDocClass(GWASession.CurrentEngine.EmptyXml);
                 XmlNode newHarmonogram = xmlDocWniosek.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("HarmonogramRealizacjiProjektu");
 
                 // The node is removed and a new element appended, rather than only having its
@@ -138,7 +137,7 @@ namespace CALSANIX.Defs
             // the template is simply reloaded twice.
             if (lastMonths > 0 && lastMonths < 13)
             {
-                XmlDocClass lastXmlDocWniosek = new XmlDocClass(CALSANIXSession.CurrentEngine.EmptyXml);
+                XmlDocClass lastXmlDocWniosek = new XmlDocClass(GWASession.CurrentEngine.EmptyXml);
                 XmlNode lastHarmonogram = xmlDocWniosek.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("HarmonogramRealizacjiProjektu");
 
                 xmlDocWniosek.DocumentElement.SelectSingleNode("Wniosek").RemoveChild(lastHarmonogram);

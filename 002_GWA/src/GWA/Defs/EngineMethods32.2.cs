@@ -422,7 +422,7 @@ namespace GWA.Defs
         [GWA.Engine.ClientVisibleMethod]
         public void KSI_ZapiszWszystko(XmlDocClass xmlDoc)
         {
-            Generator g = GWA.Engine.GWASession.GenerPage;
+            Generator g = GWASession.GenerPage;
             g.xmlDoc.onlyKSI = false;
             g.xmlDoc.addKSI = true;
             g.onZapiszXML();
@@ -435,7 +435,7 @@ namespace GWA.Defs
         [GWA.Engine.ClientVisibleMethod]
         public void KSI_ZapiszXML(XmlDocClass xmlDoc)
         {
-            Generator g = GWA.Engine.GWASession.GenerPage;
+            Generator g = GWASession.GenerPage;
             g.xmlDoc.addKSI = true;
             g.xmlDoc.onlyKSI = true;
             g.onZapiszXML();
@@ -447,7 +447,7 @@ namespace GWA.Defs
         [GWA.Engine.ClientVisibleMethod]
         public void KSI_UtworzPDF(XmlDocClass xmlDoc)
         {
-            Generator g = GWA.Engine.GWASession.GenerPage;
+            Generator g = GWASession.GenerPage;
             g.xmlDoc.addKSI = true;
             g.xmlDoc.onlyKSI = true;
             g.onZapiszPDF();
@@ -460,7 +460,7 @@ namespace GWA.Defs
         [GWA.Engine.ClientVisibleMethod]
         public void KSI_Validate(XmlDocClass xmlDoc)
         {
-            Generator g = GWA.Engine.GWASession.GenerPage;
+            Generator g = GWASession.GenerPage;
             g.xmlDoc.onlyKSI = true;
             g.xmlDoc.addKSI = true;
             g.onSprawdz();

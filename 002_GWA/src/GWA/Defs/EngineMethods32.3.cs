@@ -4,10 +4,7 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using GWA.MenuManagement;
 using System.Xml;
-using GWA.Logic;
-using GWA.SqlProvider;
 using System.Xml.XPath;
 
 using GWA.Engine;
@@ -15,7 +12,7 @@ using GWA.Engine;
 
 namespace GWA.Defs
 {
-    public class EngineMethods32 : EngineMethodsBaseClass
+    public partial class EngineMethods32 : EngineMethodsBaseClass
     {
         #region override public methods
 

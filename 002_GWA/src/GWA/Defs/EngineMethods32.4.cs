@@ -11,7 +11,7 @@ using System.Web.UI.HtmlControls;
 
 namespace GWA.Defs
 {
-	public class EngineMethods32 : EngineMethodsBaseClass
+	public partial class EngineMethods32 : EngineMethodsBaseClass
 	{
 		bool PozwalajNaNiezgodnaSume = true;
 

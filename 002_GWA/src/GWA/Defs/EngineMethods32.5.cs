@@ -1,9 +1,4 @@
-using GWA.Debug;
-using GWA.Defs.Buildup;
 using GWA.Engine;
-using GWA.Serializator;
-using GWACalcClasses;
-using GWAEncryptor;
 using ICSharpCode.SharpZipLib.Zip;
 
 using System;
@@ -13,7 +8,7 @@ using System.Web;
 using System.Xml;
 namespace GWA.Defs
 {
-    public class EngineMethods32 : EngineMethodsBaseClass
+    public partial class EngineMethods32 : EngineMethodsBaseClass
     {
         /// <summary>
         /// Copies task names, totals and yearly sums from the detailed budget into the budget

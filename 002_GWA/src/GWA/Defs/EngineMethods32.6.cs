@@ -1,8 +1,5 @@
 using System;
 using System.Xml;
-using GWA.Debug;
-using GWA.Gui;
-using GWA.MiscTypes;
 using GWA.Engine;
 
 namespace GWA.Defs
@@ -11,9 +8,8 @@ namespace GWA.Defs
     /// Form engine for one funding programme: regenerates budget, detailed budget and schedule
     /// years and keeps tasks in step across the three sections.
     /// </summary>
-    public class EngineMethods32 : EngineMethodsBaseClass
+    public partial class EngineMethods32 : EngineMethodsBaseClass
     {
-        private bool PozwalajNaNiezgodnaSume = true;
         private readonly int BUDZET_DOMYSLNA_LICZBA_KATEGORII = 4;
 
         public override void GenerowanieBudzetowIHarmonogramu(XmlDocClass _xmlDoc)

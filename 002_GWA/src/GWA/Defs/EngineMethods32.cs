@@ -2,8 +2,13 @@ using System;
 
 namespace GWA.Defs
 {
-    public class EngineMethods32 : GWA.Engine.EngineMethodsBaseClass
+    public partial class EngineMethods32 : GWA.Engine.EngineMethodsBaseClass
     {
+        public override GWA.Engine.EngineMethodsBaseClass CreateInstance()
+        {
+            return (GWA.Engine.EngineMethodsBaseClass)Activator.CreateInstance(GetType());
+        }
+
         [GWA.Engine.ClientVisibleMethod]
         public override void PrzeliczWniosek(XmlDocClass xmlDoc)
         {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
 using GWA.Engine;
-using GWA.DataConnections;
 using System.Web;
 
 namespace GWA.Defs
@@ -509,9 +508,9 @@ namespace GWA.Defs
                          "<Dokumenty>") +
                         xmlDocTemp.DocumentElement.InnerXml + "</Dokumenty>";
 
-                    System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(GWA.Defs.Serialization.Wniosek87.Dokumenty));
-                    System.IO.StringReader reader = new System.IO.StringReader(xmlString.Replace("<Dokumenty>", "<Dokumenty>"));
-                    GWA.Defs.Serialization.Wniosek87.Dokumenty wniosekk = (GWA.Defs.Serialization.Wniosek87.Dokumenty)serializer.Deserialize(reader);
+                    System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(GWA.Defs.Serialization.Wniosek75.Dokumenty));
+                    System.IO.StringReader reader = new System.IO.StringReader(xmlString.Replace("<Dokumenty>", "<Dokumenty xmlns=\"http://www.generatorwnioskow.efs.gov.pl/gwa43.xsd\">"));
+                    GWA.Defs.Serialization.Wniosek75.Dokumenty wniosekk = (GWA.Defs.Serialization.Wniosek75.Dokumenty)serializer.Deserialize(reader);
 
                     System.Xml.Serialization.XmlSerializer serializer2 = new System.Xml.Serialization.XmlSerializer(wniosekk.GetType());
                     StringBuilder builder = new StringBuilder();

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using Debug;
 
 namespace GWA.Defs
 {
@@ -8,7 +7,7 @@ namespace GWA.Defs
     /// Recalculates the detailed project budget in place; every lookup below assumes the summary
     /// categories exist, so a missing one fails with a null reference instead of being skipped.
     /// </summary>
-    public class EngineMethods64 : EngineMethods53
+    public partial class EngineMethods64 : EngineMethods53
     {
         /// <summary>
         /// Oblicza wartości w kolumnach dla poszczególnych wierszy w Szczegółowym Budzecie Projektu

@@ -11,7 +11,7 @@ namespace GWA.Defs
     /// <summary>
     /// Metody do engine.64.inc
     /// </summary>
-    public class EngineMethods64 : EngineMethods53
+    public partial class EngineMethods64 : EngineMethods53
     {
         #region engine function
 

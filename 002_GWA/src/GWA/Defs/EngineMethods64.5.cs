@@ -10,7 +10,7 @@ using System.Web.UI.HtmlControls;
 
 namespace GWA.Defs
 {
-    public class EngineMethods64 : EngineMethods53
+    public partial class EngineMethods64 : EngineMethods53
     {
         public override bool IloscZnakowCzesc3Check()
         {

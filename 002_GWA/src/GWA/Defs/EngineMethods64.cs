@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Xml;
-using GWA.Debug;
-using GWAEncryptor;
 
 
 namespace GWA.Defs
 {
-    public class EngineMethods64 : EngineMethods53
+    public partial class EngineMethods64 : EngineMethods53
     {
         #region SYNCHRONIZACJA ZAKŁADEK BUDŻETU I HARMONOGRAMU Z CHARAKTERYSTYKĄ PROJEKTU
        

@@ -22,6 +22,7 @@ namespace GWA.Engine
         public enum BeforeValidationReturnCodes
         {
             None,
+            Valid = None,
             ShowPartnerzyPytanie
         } ;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Xsl;
 using System.Xml.Schema;
-using GWADebug;
 using System.Xml.XPath;
 using System.Web;
 

@@ -1,4 +1,3 @@
-using GWA.Debug;
 using System.Xml;
 
 namespace GWA.KSI
