@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using GWA.CassiniHost.Debug;
-using GWA.CassiniHost.Updates;
 using System.Xml.Xsl;
 
 namespace GWA.CassiniHost

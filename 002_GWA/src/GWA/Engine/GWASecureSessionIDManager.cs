@@ -27,6 +27,7 @@ namespace GWA.Engine
 		}
 
 		public override bool Validate(string id) {
+			if (id == null) return true; // Mono validates a missing id too (no cookie yet)
 			bool ret = false;
 			bool hashOK = true;
 			try {
