@@ -1,0 +1,47 @@
+// Wymiana danych z serwerem: pola formularza, wywołania metod silnika i polecenia txtAdd.
+
+// Dopisywane przez stronę do onchange/onkeyup każdego pola wniosku. Pola wniosku leżą w formularzu,
+// więc każde wysłanie formularza zabiera ich bieżące wartości: nie ma czego zbierać.
+function RegisterToSend(el) {
+    return true;
+}
+
+// Pola ukryte dołączane tylko do najbliższego wysłania formularza.
+var gwaPolaJednorazowe = [];
+
+function dodajPoleJednorazowe(name, value) {
+    var f = document.forms[0];
+    var el = document.createElement('input');
+    el.type = 'hidden';
+    el.name = name;
+    el.value = value;
+    f.appendChild(el);
+    gwaPolaJednorazowe.push(el);
+}
+
+// Wywołanie metody silnika oznaczonej [ClientVisibleMethod] (po naniesieniu wartości pól);
+// parametry są rozdzielane znakiem #. Wywołanie jest wysyłane przez doPost().
+function InvokeMethod(name) {
+    var args = Array.prototype.slice.call(arguments, 1);
+    dodajPoleJednorazowe('@' + name, args.length > 0 ? args.join('#') + '#' : '');
+}
+
+// Wysyła formularz (w tle, przez UpdatePanel1); target to kontrolka, która wywołuje zdarzenie.
+function doPost(target) {
+    __doPostBack(target || 'hfActiveDiv', '');
+    while (gwaPolaJednorazowe.length > 0) {
+        var el = gwaPolaJednorazowe.pop();
+        el.parentNode.removeChild(el);
+    }
+}
+
+// Polecenie dla strony (Generator.Page_Load): add = XPath elementu, mod = rodzaj polecenia,
+// col = guid / nazwa atrybutu, rows = liczba wierszy / pozycja; rows = "command" ustawia atrybut col = mod
+// na elementach add.
+function sendCommand(add, mod, col, rows) {
+    $('txtAdd').value = add || '';
+    $('txtAddMod').value = mod || '';
+    $('txtAddCol').value = col || '';
+    $('txtNumRows').value = (rows === undefined || rows === null) ? '' : String(rows);
+    doPost('txtAdd');
+}

@@ -1,0 +1,5 @@
+// Funkcje pomocnicze.
+
+function przytnij(s) {
+    return (s || '').replace(/^\s+|\s+$/g, '');
+}
