@@ -56,7 +56,7 @@ public class GWAUrlHandler : IHttpHandlerFactory
 		}
 
 		if (handler == null) {
-			handler = PageParser.GetCompiledPageInstance(url, context.Server.MapPath("~/Pages/Error/DefaultErrorPage.aspx"), context);
+			handler = PageParser.GetCompiledPageInstance(VirtualPathUtility.ToAbsolute("~/Pages/Error/DefaultErrorPage.aspx"), context.Server.MapPath("~/Pages/Error/DefaultErrorPage.aspx"), context);
 		}
 		return handler;
 	}

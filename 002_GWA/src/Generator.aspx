@@ -96,6 +96,8 @@
                 <asp:Literal ID="pubVersion" runat="server" EnableViewState="false" />
                 <asp:LinkButton ID="NDW_LinkButton" runat="server" Text="Wersja dla niedowidzących" OnClick="NDW_LinkButton_Click" />
                 <asp:LinkButton ID="NDWBack_LinkButton" runat="server" Text="Wersja standardowa" OnClick="NDWBack_LinkButton_Click" />
+                <a href="Pages/PolitykaPrywatnosci.aspx" target="_blank">Polityka prywatności</a>
+                <a href="javascript:__doPostBack('logout', '');">Wyloguj</a>
             </div>
         </ContentTemplate>
     </asp:UpdatePanel>

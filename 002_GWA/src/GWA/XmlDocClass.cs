@@ -65,6 +65,7 @@ namespace GWA
         /// </summary>
         public static XmlDocClass LoadFromSession(bool watcher)
         {
+            GWASession.Assert();
             XmlDocClass doc = GWASession.CurrentXmlDoc.Clone();
             if (watcher)
                 doc.RegisterWatcher();
