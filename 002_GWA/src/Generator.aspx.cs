@@ -190,6 +190,13 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         GWA.GWADebug.LogFile.Append("GWA Page_PreLoad");
         GWASession.GenerPage = this;
 
+        string sequenceValue = Request.Form[hfSequenceID.ID] ?? string.Empty;
+        if (sequenceValue != GWASession.SequenceGUID)
+        {
+            //pokazujemy, że ten request nie będzie brał wartości z przeglądarki
+            InvalidRequest = true;
+        }
+
         if (!this.IsPostBack)
         {
 
@@ -221,13 +228,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             _LoadSessionXml();
 
             UpdateXml();
-        }
-
-        string sequenceValue = Request.Form[hfSequenceID.ID] ?? string.Empty;
-        if (sequenceValue != GWASession.SequenceGUID)
-        {
-            //pokazujemy, że ten request nie będzie brał wartości z przeglądarki
-            InvalidRequest = true;
         }
 
         GWA.GWADebug.LogFile.Append("---END GWA Page_PreLoad");

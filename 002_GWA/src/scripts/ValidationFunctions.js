@@ -7,22 +7,26 @@ function sprawdzLiczbe(el, calkowita) {
     if (!ok) {
         alert(calkowita ? 'Pole musi zawierać liczbę całkowitą.' : 'Pole musi zawierać kwotę (np. 1234.56).');
     }
+    gwaPrzelicz = gwaPrzelicz || ok;
     return ok;
 }
 
-function sprawdzDate(el) {
+// okres: data okresu realizacji projektu, od której zależą lata budżetu i harmonogramu.
+function sprawdzDate(el, okres) {
     var v = przytnij(el.value);
     var ok = v === '' || /^\d\d\.\d\d\.(19|20)\d\d$/.test(v);
     el.className = el.className.replace(/ ?blad/g, '') + (ok ? '' : ' blad');
     if (!ok) {
         alert('Data musi mieć postać dd.mm.rrrr.');
     }
+    gwaDatyZmienione = gwaDatyZmienione || (ok && okres === true);
     return ok;
 }
 
-// Przeliczenie budżetu (WyliczanieBudzetu).
+// Przeliczenie budżetu (WyliczanieBudzetu); serwer rejestruje to wywołanie w odpowiedzi, więc
+// polecenie idzie po jej zakończeniu.
 function calculateBudget(ref) {
-    sendCommand('', 'WyliczanieBudzetu');
+    setTimeout(function () { sendCommand('', 'WyliczanieBudzetu'); }, 0);
 }
 
 function potwierdzeniePrzeliczeniaSzczegolowegoBudzetu() {

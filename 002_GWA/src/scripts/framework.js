@@ -26,8 +26,21 @@ function InvokeMethod(name) {
     dodajPoleJednorazowe('@' + name, args.length > 0 ? args.join('#') + '#' : '');
 }
 
+// Jak InvokeMethod, ale metoda jest wołana od razu, przed poleceniem txtAdd (prefiks @@).
+function InvokeMethodNow(name) {
+    var args = Array.prototype.slice.call(arguments, 1);
+    dodajPoleJednorazowe('@@' + name, args.length > 0 ? args.join('#') + '#' : '');
+}
+
+// Zmieniono kwotę lub liczbę: najbliższe wysłanie przelicza wniosek (po naniesieniu wartości pól).
+var gwaPrzelicz = false;
+
 // Wysyła formularz (w tle, przez UpdatePanel1); target to kontrolka, która wywołuje zdarzenie.
 function doPost(target) {
+    if (gwaPrzelicz) {
+        gwaPrzelicz = false;
+        InvokeMethod('WyliczKosztyOgolem');
+    }
     __doPostBack(target || 'hfActiveDiv', '');
     while (gwaPolaJednorazowe.length > 0) {
         var el = gwaPolaJednorazowe.pop();

@@ -21,10 +21,27 @@ function dodajZadanie() {
     return false;
 }
 
+// Usunięcie zadania lub kosztu zmienia sumy: serwer odpowiada wywołaniem calculateBudget
+// (WalidacjaKosztyOgolem), które przelicza budżet.
 function usunZadanie(guid) {
     if (confirm('Usunąć zadanie wraz z jego kosztami?')) {
+        InvokeMethodNow('WalidacjaKosztyOgolem', guid);
         sendCommand(SZB, 'UsunGuid', '', guid);
     }
+    return false;
+}
+
+function usunKoszt(xpath, pozycja) {
+    if (confirm('Usunąć koszt?')) {
+        InvokeMethodNow('WalidacjaKosztyOgolem', xpath);
+        sendCommand(xpath, 'Usun', '', pozycja);
+    }
+    return false;
+}
+
+// Zwija (v = "0") lub rozwija (v = "1") zadanie: polecenie "command" ustawia atrybut v elementu xpath.
+function zwinZadanie(xpath, v) {
+    sendCommand(xpath, v, 'v', 'command');
     return false;
 }
 
@@ -41,6 +58,7 @@ function przeliczBudzet() {
 
 // Tworzy lata budżetów i harmonogramu z okresu realizacji projektu.
 function utworzTabele() {
+    gwaDatyZmienione = false;
     sendCommand('', 'Date');
     return false;
 }
@@ -50,8 +68,12 @@ function dodajEtap(guidZadania) {
     return false;
 }
 
-// Zmiana pola, od którego zależą inne pola (np. priorytet -> lista działań).
-function odswiez(el) {
+// Zmiana pola, od którego zależą inne pola (np. priorytet -> lista działań); metoda silnika
+// porządkuje wniosek po zmianie (np. UsunRegiony, UsunPartnerow).
+function odswiez(el, metoda) {
+    if (metoda) {
+        InvokeMethod(metoda);
+    }
     doPost();
     return true;
 }

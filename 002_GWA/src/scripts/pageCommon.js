@@ -42,8 +42,10 @@ function poZapytaniu(sender, args) {
     if (args.get_error()) {
         pokazKomunikat('Wystąpił błąd podczas przetwarzania wniosku: ' + args.get_error().message);
         args.set_errorHandled(true);
+        gwaNastepnyPrzycisk = null;
     }
     poWyswietleniu();
+    wyslijNastepnyPrzycisk();
 }
 
 window.addEventListener('load', function () {

@@ -1557,6 +1557,7 @@ namespace GWA.Defs
                     }
 
                 }
+                uzupelnijNaglowikiLat_Budzet(_xmlDoc);
                 return;
             }
             foreach (XmlNode list in kategoriaWydatku)

@@ -19,6 +19,7 @@
 
   <xsl:template match="/">
     <root>
+      <link rel="stylesheet" type="text/css" href="{$CommonResourcePath}/styles.css" />
       <div class="zakladki">
         <xsl:call-template name="zakladka"><xsl:with-param name="id" select="'divTableTitle'" /><xsl:with-param name="nazwa" select="'Strona tytułowa'" /></xsl:call-template>
         <xsl:call-template name="zakladka"><xsl:with-param name="id" select="'divTableInformacjeOProjekcie'" /><xsl:with-param name="nazwa" select="'I. Informacje o projekcie'" /></xsl:call-template>
@@ -76,7 +77,7 @@
     <xsl:param name="n" />
     <xsl:param name="etykieta" />
     <xsl:param name="typ" select="'tekst'" />
-    <xsl:param name="pomoc" select="''" />
+    <xsl:param name="pomoc" select="local-name($n)" />
     <tr>
       <th>
         <xsl:value-of select="$etykieta" />
@@ -102,7 +103,13 @@
         </select>
       </xsl:when>
       <xsl:when test="$typ = 'tnOdswiez'">
-        <select name="{@id}" id="{@id}" onchange="odswiez(this);">
+        <xsl:variable name="metoda">
+          <xsl:choose>
+            <xsl:when test="local-name() = 'CalyKraj'">UsunRegiony</xsl:when>
+            <xsl:when test="local-name() = 'CzyPartnerzy'">UsunPartnerow</xsl:when>
+          </xsl:choose>
+        </xsl:variable>
+        <select name="{@id}" id="{@id}" onchange="odswiez(this, '{$metoda}');">
           <option value="T"><xsl:if test="@val = 'T'"><xsl:attribute name="selected">selected</xsl:attribute></xsl:if>TAK</option>
           <option value="N"><xsl:if test="@val != 'T'"><xsl:attribute name="selected">selected</xsl:attribute></xsl:if>NIE</option>
         </select>
@@ -110,8 +117,8 @@
       <xsl:when test="$typ = 'opis'">
         <textarea name="{@id}" id="{@id}" rows="6" cols="90"><xsl:text>&#10;</xsl:text><xsl:value-of select="@val" /></textarea>
       </xsl:when>
-      <xsl:when test="$typ = 'data'">
-        <input type="text" name="{@id}" id="{@id}" value="{@val}" size="10" onchange="sprawdzDate(this);" />
+      <xsl:when test="$typ = 'data' or $typ = 'okres'">
+        <input type="text" name="{@id}" id="{@id}" value="{@val}" size="10" onchange="sprawdzDate(this, {$typ = 'okres'});" />
         <input type="button" class="kalendarz" value="..." title="Wybierz datę" onclick="Calendar.setup({{inputField: '{@id}', ifFormat: '%d.%m.%Y', button: this}}); return false;" />
       </xsl:when>
       <xsl:when test="$typ = 'liczba'">
@@ -154,12 +161,22 @@
     <xsl:param name="n" />
     <xsl:param name="etykieta" />
     <xsl:param name="opcje" />
-    <xsl:param name="pomoc" select="''" />
+    <xsl:param name="pomoc" select="local-name($n)" />
     <xsl:param name="odswiez" select="false()" />
     <tr>
       <th><xsl:value-of select="$etykieta" /><xsl:if test="$pomoc != ''"><xsl:text> </xsl:text><a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('{$pomoc}');">?</a></xsl:if></th>
       <td><xsl:call-template name="wybor"><xsl:with-param name="n" select="$n" /><xsl:with-param name="opcje" select="$opcje" /><xsl:with-param name="odswiez" select="$odswiez" /></xsl:call-template></td>
     </tr>
+  </xsl:template>
+
+  <!-- Zwija (v="0") albo rozwija element xpath: polecenie "command" ustawia atrybut v. -->
+  <xsl:template name="zwijanie">
+    <xsl:param name="xpath" />
+    <xsl:param name="v" select="@v" />
+    <xsl:choose>
+      <xsl:when test="$v = '0'"><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Rozwiń'" /><xsl:with-param name="akcja" select="concat('return zwinZadanie(&quot;', $xpath, '&quot;, &quot;1&quot;);')" /></xsl:call-template></xsl:when>
+      <xsl:otherwise><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Zwiń'" /><xsl:with-param name="akcja" select="concat('return zwinZadanie(&quot;', $xpath, '&quot;, &quot;0&quot;);')" /></xsl:call-template></xsl:otherwise>
+    </xsl:choose>
   </xsl:template>
 
   <xsl:template name="przycisk">
@@ -212,8 +229,8 @@
       <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Dodaj obszar'" /><xsl:with-param name="akcja" select="'return dodajWiersz(&quot;Wniosek/DaneProjektu/Miejsce&quot;);'" /></xsl:call-template>
     </xsl:if>
     <table class="pola">
-      <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/OkresRealizacjiProjektu/DataOd" /><xsl:with-param name="etykieta" select="'1.6 Okres realizacji projektu: od'" /><xsl:with-param name="typ" select="'data'" /><xsl:with-param name="pomoc" select="'OkresRealizacjiProjektu'" /></xsl:call-template>
-      <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/OkresRealizacjiProjektu/DataDo" /><xsl:with-param name="etykieta" select="'do'" /><xsl:with-param name="typ" select="'data'" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/OkresRealizacjiProjektu/DataOd" /><xsl:with-param name="etykieta" select="'1.6 Okres realizacji projektu: od'" /><xsl:with-param name="typ" select="'okres'" /><xsl:with-param name="pomoc" select="'OkresRealizacjiProjektu'" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/OkresRealizacjiProjektu/DataDo" /><xsl:with-param name="etykieta" select="'do'" /><xsl:with-param name="typ" select="'okres'" /><xsl:with-param name="pomoc" select="'OkresRealizacjiProjektu'" /></xsl:call-template>
       <tr><th>&#160;</th><td><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Utwórz tabele budżetu i harmonogramu'" /><xsl:with-param name="akcja" select="'return utworzTabele();'" /></xsl:call-template></td></tr>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/ProjektPonadnarodowy" /><xsl:with-param name="etykieta" select="'1.7 Projekt ponadnarodowy'" /><xsl:with-param name="typ" select="'tn'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/ProjektZKomponentemPonadnarodowym" /><xsl:with-param name="etykieta" select="'1.8 Projekt z komponentem ponadnarodowym'" /><xsl:with-param name="typ" select="'tn'" /></xsl:call-template>
@@ -330,12 +347,14 @@
               <xsl:for-each select="Rok"><td colspan="3"><xsl:apply-templates select="Suma" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td></xsl:for-each>
               <td><xsl:apply-templates select="Razem" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td>
               <td>
+                <xsl:call-template name="zwijanie"><xsl:with-param name="xpath" select="concat($SZB, &quot;[@guid='&quot;, @guid, &quot;' and Kategoria/@desc='Zadanie']&quot;)" /></xsl:call-template>
                 <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Dodaj koszt'" /><xsl:with-param name="akcja" select="concat('return dodajKoszt(&quot;', @guid, '&quot;);')" /></xsl:call-template>
                 <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Usuń zadanie'" /><xsl:with-param name="akcja" select="concat('return usunZadanie(&quot;', @guid, '&quot;);')" /></xsl:call-template>
               </td>
             </tr>
           </xsl:when>
           <xsl:when test="@csvType = '2'">
+            <xsl:if test="not(../Kategoria[@guid = current()/@guid and Kategoria/@desc = 'Zadanie']/@v = '0')">
             <tr class="koszt">
               <td><xsl:value-of select="@num" />&#160;</td>
               <td><xsl:apply-templates select="Kategoria" mode="pole"><xsl:with-param name="typ" select="'krotkie'" /></xsl:apply-templates></td>
@@ -348,8 +367,9 @@
                 <td><xsl:apply-templates select="Lacznie" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td>
               </xsl:for-each>
               <td><xsl:apply-templates select="Razem" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td>
-              <td><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Usuń koszt'" /><xsl:with-param name="akcja" select="concat('return usunWiersz(&quot;', $SZB, '&quot;, ', $poz, ');')" /></xsl:call-template></td>
+              <td><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Usuń koszt'" /><xsl:with-param name="akcja" select="concat('return usunKoszt(&quot;', $SZB, '&quot;, ', $poz, ');')" /></xsl:call-template></td>
             </tr>
+            </xsl:if>
           </xsl:when>
           <xsl:otherwise>
             <tr class="suma">
@@ -437,14 +457,17 @@
       <xsl:for-each select="$h/EtapHarmonogramu[position() &gt; 2]">
         <xsl:variable name="eh" select="count(preceding-sibling::EtapHarmonogramu) + 1" />
         <xsl:variable name="guidZadania" select="@guidZadanie" />
-        <xsl:for-each select="Etap">
+        <xsl:for-each select="Etap[position() = 1 or not(../@v = '0')]">
           <tr>
             <xsl:choose>
               <xsl:when test="position() = 1">
                 <xsl:attribute name="class">zadanie</xsl:attribute>
                 <td>Zadanie <xsl:value-of select="@num" />: <xsl:value-of select="Opis/@val" />&#160;</td>
                 <xsl:for-each select="Rok[position() &gt; 1]/Okres"><td>&#160;</td></xsl:for-each>
-                <td><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Dodaj etap'" /><xsl:with-param name="akcja" select="concat('return dodajEtap(&quot;', $guidZadania, '&quot;);')" /></xsl:call-template></td>
+                <td>
+                  <xsl:call-template name="zwijanie"><xsl:with-param name="xpath" select="concat('Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[', $eh, ']')" /><xsl:with-param name="v" select="../@v" /></xsl:call-template>
+                  <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Dodaj etap'" /><xsl:with-param name="akcja" select="concat('return dodajEtap(&quot;', $guidZadania, '&quot;);')" /></xsl:call-template>
+                </td>
               </xsl:when>
               <xsl:otherwise>
                 <td><xsl:apply-templates select="Opis" mode="pole"><xsl:with-param name="typ" select="'krotkie'" /></xsl:apply-templates></td>
