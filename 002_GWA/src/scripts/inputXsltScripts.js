@@ -69,9 +69,10 @@ function dodajEtap(guidZadania) {
 }
 
 // Zmiana pola, od którego zależą inne pola (np. priorytet -> lista działań); metoda silnika
-// porządkuje wniosek po zmianie (np. UsunRegiony, UsunPartnerow).
-function odswiez(el, metoda) {
-    if (metoda) {
+// porządkuje wniosek po zmianie (np. UsunRegiony, UsunPartnerow), a gdy podano wartosc, tylko po
+// wybraniu tej wartości (DodajZadanieWspolpracyPonadnarodowej dla T).
+function odswiez(el, metoda, wartosc) {
+    if (metoda && (!wartosc || el.value === wartosc)) {
         InvokeMethod(metoda);
     }
     doPost();

@@ -107,9 +107,11 @@
           <xsl:choose>
             <xsl:when test="local-name() = 'CalyKraj'">UsunRegiony</xsl:when>
             <xsl:when test="local-name() = 'CzyPartnerzy'">UsunPartnerow</xsl:when>
+            <xsl:when test="local-name() = 'ProjektZKomponentemPonadnarodowym'">DodajZadanieWspolpracyPonadnarodowej</xsl:when>
           </xsl:choose>
         </xsl:variable>
-        <select name="{@id}" id="{@id}" onchange="odswiez(this, '{$metoda}');">
+        <xsl:variable name="wartosc"><xsl:if test="local-name() = 'ProjektZKomponentemPonadnarodowym'">T</xsl:if></xsl:variable>
+        <select name="{@id}" id="{@id}" onchange="odswiez(this, '{$metoda}', '{$wartosc}');">
           <option value="T"><xsl:if test="@val = 'T'"><xsl:attribute name="selected">selected</xsl:attribute></xsl:if>TAK</option>
           <option value="N"><xsl:if test="@val != 'T'"><xsl:attribute name="selected">selected</xsl:attribute></xsl:if>NIE</option>
         </select>
@@ -233,7 +235,7 @@
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/OkresRealizacjiProjektu/DataDo" /><xsl:with-param name="etykieta" select="'do'" /><xsl:with-param name="typ" select="'okres'" /><xsl:with-param name="pomoc" select="'OkresRealizacjiProjektu'" /></xsl:call-template>
       <tr><th>&#160;</th><td><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Utwórz tabele budżetu i harmonogramu'" /><xsl:with-param name="akcja" select="'return utworzTabele();'" /></xsl:call-template></td></tr>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/ProjektPonadnarodowy" /><xsl:with-param name="etykieta" select="'1.7 Projekt ponadnarodowy'" /><xsl:with-param name="typ" select="'tn'" /></xsl:call-template>
-      <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/ProjektZKomponentemPonadnarodowym" /><xsl:with-param name="etykieta" select="'1.8 Projekt z komponentem ponadnarodowym'" /><xsl:with-param name="typ" select="'tn'" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/ProjektZKomponentemPonadnarodowym" /><xsl:with-param name="etykieta" select="'1.8 Projekt z komponentem ponadnarodowym'" /><xsl:with-param name="typ" select="'tnOdswiez'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$d/ProjektInnowacyjny" /><xsl:with-param name="etykieta" select="'1.9 Projekt innowacyjny'" /><xsl:with-param name="typ" select="'tn'" /></xsl:call-template>
     </table>
   </xsl:template>
