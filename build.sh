@@ -6,6 +6,12 @@ dotnet build 002_GWA/GWA.csproj -nologo -v q
 # 001_part: the compiled 3.2 -> 4.3 upgrade stylesheet, built against Mono's System.Xml
 mkdir -p 002_GWA/src/Wnioski/3.2
 mcs -target:library -nowarn:219,414 -r:System.Xml.dll -out:002_GWA/src/Wnioski/3.2/Upgrade43.xsl.compiled.dll 001_part/src/Transform.cs
+# HTMLDOC for the PDF (Debian's htmldoc): the HtmlDocDir folder holds htmldoc.exe and the program's data
+htmldoc=$(command -v htmldoc) || { echo "the PDF needs Debian's htmldoc (apt-get install htmldoc)" >&2; exit 1; }
+mkdir -p 002_GWA/src/htmldoc
+ln -sfn "$htmldoc" 002_GWA/src/htmldoc/htmldoc.exe
+ln -sfn "${htmldoc%/bin/htmldoc}/share/htmldoc/data" 002_GWA/src/htmldoc/data
+ln -sfn "${htmldoc%/bin/htmldoc}/share/htmldoc/fonts" 002_GWA/src/htmldoc/fonts
 if [ -f 003_GWACassiniHost/GWACassiniHost.csproj ]; then
     dotnet build 003_GWACassiniHost/GWACassiniHost.csproj -nologo -v q
 fi

@@ -45,7 +45,7 @@ public class GWAUrlHandler : IHttpHandlerFactory
 		IHttpHandler handler = null;
 		string status = context.Server.MapPath("~/Pages/" + filename);
 		if (File.Exists(status)) {
-			handler = PageParser.GetCompiledPageInstance(url, context.Server.MapPath("~/Pages/" + filename), context);
+			handler = PageParser.GetCompiledPageInstance(VirtualPathUtility.ToAbsolute("~/Pages/" + filename), context.Server.MapPath("~/Pages/" + filename), context);
 		} else if (File.Exists(pathTranslated)) {
 			LogFile.Append("HANDLER: try ADMIN starting: "  + debugm);
 			handler = PageParser.GetCompiledPageInstance(url, pathTranslated, context);

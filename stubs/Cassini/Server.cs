@@ -371,6 +371,9 @@ namespace Cassini
 
         public override string GetHttpVerbName() { return req.Verb; }
         public override string GetHttpVersion() { return req.HttpVersion; }
+        // The response goes out whole with its length (WriteResponse), so ASP.NET must not frame it in chunks:
+        // Mono's HttpResponse chunks an HTTP/1.1 response flushed before its length is known unless the gateway is CGI.
+        public override string GetServerVariable(string name) { return name == "GATEWAY_INTERFACE" ? "CGI/1.1" : base.GetServerVariable(name); }
         public override string GetRawUrl() { return req.RawUrl; }
         public override string GetUriPath() { return req.Path; }
         public override string GetFilePath() { return req.Path; }
