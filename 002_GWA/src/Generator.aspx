@@ -22,6 +22,7 @@
         <input type="button" value="Eksport budżetu (CSV)" onclick="wyslijPrzycisk('btnCsv');" />
         <input type="button" value="Import budżetu (CSV)" onclick="pokazZakladke('csvImportPanel');" />
         <a href="<%= GWASession.CurrentEngine.HelpUrl.Replace('\\', '/') %>" target="_blank">Pomoc</a>
+        <% if (GWASession.ShowKSI) { %><input type="button" value="Część KSI" onclick="$('hfActiveDiv').value = 'divTableKSIFormat'; sendCommand('', '');" /><% } %>
     </div>
     <div id="gwaKomunikat" class="komunikat" style="display: none;"></div>
 

@@ -13,7 +13,8 @@ public class KSIGenerator : System.Web.UI.Page
 
 	protected void Page_Load(object sender, System.EventArgs e)
 	{
-		if ((GWASession.CurrentEngine.ksiConverter != null)) {
+		// A new session has no engine yet; the generator it is transferred to starts with the default one.
+		if (((GWASession.CurrentEngine ?? GWAApp.Instance.DefaultGenerator).ksiConverter != null)) {
 		    GWASession.ShowKSI = true;
 		}
 		Server.Transfer("~/generator.aspx");

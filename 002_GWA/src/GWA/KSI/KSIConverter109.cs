@@ -44,10 +44,12 @@ namespace GWA.KSI
 
         /// <summary>
         /// Appends every ROOT/SnTValidation from the KSI validation set to the generator's
-        /// validation document. Each call adds them again, so it must run only once per document.
+        /// validation document. That document is shared by every form of the generator, so the
+        /// rules are appended only once.
         /// </summary>
         private void addValidation(XmlDocClass source)
         {
+            if (source.CurrGen.Walidacje.SelectSingleNode("ROOT/SnTValidation[@ksi='true']") != null) return;
             XmlNodeList validations = source.CurrGen.KSIWalidacje.SelectNodes("ROOT/SnTValidation");
             XmlDocumentFragment df;
             foreach (XmlNode node in validations)
@@ -182,10 +184,10 @@ namespace GWA.KSI
         }
 
         /// <summary>
-        /// Runs the removal transform, then replaces the output's root start tag with a Dokumenty
+        /// Runs the removal transform, then replaces the output's XML declaration with a Dokumenty
         /// root that carries a creation timestamp. The text is split at the first '&gt;' only. The
-        /// transform output must therefore begin with the root start tag, with no XML declaration
-        /// before it.
+        /// transform output must therefore begin with its XML declaration, which this split drops,
+        /// followed by the Wniosek element.
         /// </summary>
         private void removeValAttributes(XmlDocument ksiDoc)
         {
@@ -205,8 +207,7 @@ namespace GWA.KSI
                 sw.Close();
             }
             parts = sb.ToString().Split(new char[] { '>' }, 2);
-            // parts[1] still ends with the transform's own closing root tag. Together with the new
-            // closing tag, the new root therefore wraps the original root's content.
+            // parts[1] is the whole Wniosek element, so the new root wraps it.
             string str = (openTag + parts[1] + closeTag);
             ksiDoc.LoadXml(str);
 
@@ -463,7 +464,8 @@ namespace GWA.KSI
             XmlNode miastoNode = source.SelectSingleNode("Beneficjent/Adres/Miejscowosc");
             ((XmlElement)Beneficjent.SelectSingleNode("Adres/Miejscowosc")).SetAttribute("val",
                 miastoNode != null ? ((XmlElement)miastoNode).GetAttribute("val") : "");
-            XmlNode kodNode = source.SelectSingleNode("Beneficjent/Adres/KodPocztowy");
+            // Form 4.3 keeps KodPocztowy directly under Beneficjent (the 3.2 -> 4.3 upgrade puts it there).
+            XmlNode kodNode = source.SelectSingleNode("Beneficjent/Adres/KodPocztowy | Beneficjent/KodPocztowy");
             ((XmlElement)Beneficjent.SelectSingleNode("Adres/KodPocztowy")).SetAttribute("val",
                 kodNode != null ? ((XmlElement)kodNode).GetAttribute("val") : "");
             XmlNode telNode = source.SelectSingleNode("Beneficjent/Adres/Telefon");

@@ -41,7 +41,7 @@
           <xsl:when test="$mode = 'divTableBudzetProjektu'"><xsl:call-template name="budzet" /></xsl:when>
           <xsl:when test="$mode = 'divTableHarmonogramRealizacjiProjektu'"><xsl:call-template name="harmonogram" /></xsl:when>
           <xsl:when test="$mode = 'divTableOswiadczenia'"><xsl:call-template name="oswiadczenia" /></xsl:when>
-          <xsl:when test="$mode = 'divTableKSIFormat'"><p>Część KSI nie jest dostępna dla wniosku w wersji <xsl:value-of select="$W/NumerWersji/@val" />.</p></xsl:when>
+          <xsl:when test="$mode = 'divTableKSIFormat'"><xsl:call-template name="ksi" /></xsl:when>
           <xsl:otherwise><xsl:text> </xsl:text></xsl:otherwise>
         </xsl:choose>
       </div>
@@ -67,6 +67,89 @@
         </xsl:for-each>
       </ul>
     </div>
+  </xsl:template>
+
+  <!-- ===== część KSI (tryb KSI: KSIGenerator.aspx, przycisk „Część KSI”) ===== -->
+
+  <!-- Dane wniosku przeliczone do części KSI (Wniosek/KSIInfo/Wniosek) przy każdym poleceniu wysłanym z tej zakładki;
+       numer wniosku, data przyjęcia i kod kraju (NIP spoza Polski) są wpisywane tutaj. -->
+  <xsl:template name="ksi">
+    <xsl:variable name="k" select="$W/KSIInfo/Wniosek" />
+    <h3>Część KSI wniosku</h3>
+    <xsl:choose>
+      <xsl:when test="not($k)"><p>Część KSI zostanie przygotowana po wybraniu przycisku „Część KSI”.</p></xsl:when>
+      <xsl:otherwise>
+        <p>Dane wniosku przygotowane do przekazania do KSI. Numer wniosku i datę przyjęcia wpisuje instytucja. <a href="Pages/KSIPomoc.aspx" target="_blank">Pomoc KSI (PDF)</a></p>
+        <h4>Nagłówek</h4>
+        <table class="pola">
+          <xsl:call-template name="wierszWyboru"><xsl:with-param name="n" select="$k/Naglowek/NumerWniosku/Region" /><xsl:with-param name="etykieta" select="'Numer wniosku: województwo'" /><xsl:with-param name="opcje" select="$S/Wojewodztwa/Wojewodztwo" /></xsl:call-template>
+          <xsl:call-template name="pole"><xsl:with-param name="n" select="$k/Naglowek/NumerWniosku/Kod" /><xsl:with-param name="etykieta" select="'Numer wniosku: kod'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
+          <xsl:call-template name="pole"><xsl:with-param name="n" select="$k/Naglowek/NumerWniosku/Rok" /><xsl:with-param name="etykieta" select="'Numer wniosku: rok (rr)'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
+          <xsl:call-template name="ksiPole"><xsl:with-param name="n" select="$k/Naglowek/NumerWniosku/Priorytet" /><xsl:with-param name="etykieta" select="'Numer wniosku: priorytet'" /></xsl:call-template>
+          <xsl:call-template name="ksiPole"><xsl:with-param name="n" select="$k/Naglowek/LokalnyIdWniosku" /><xsl:with-param name="etykieta" select="'Lokalny identyfikator wniosku'" /></xsl:call-template>
+          <xsl:call-template name="ksiPole">
+            <xsl:with-param name="n" select="$k/Naglowek/IdInstytucji" /><xsl:with-param name="etykieta" select="'Instytucja'" />
+            <xsl:with-param name="opis">
+              <xsl:choose>
+                <xsl:when test="$k/Naglowek/IdInstytucji/@val != ''"><xsl:value-of select="$S/KSIInstytucje/Instytucja[@id = $k/Naglowek/IdInstytucji/@val]/@val" /></xsl:when>
+                <xsl:otherwise>brak instytucji „<xsl:value-of select="$W/DaneProjektu/Instytucja/@val" />” w słowniku KSI</xsl:otherwise>
+              </xsl:choose>
+            </xsl:with-param>
+          </xsl:call-template>
+          <xsl:call-template name="pole"><xsl:with-param name="n" select="$k/Naglowek/DataPrzyjecia" /><xsl:with-param name="etykieta" select="'Data przyjęcia wniosku'" /><xsl:with-param name="typ" select="'data'" /></xsl:call-template>
+        </table>
+        <h4>Dane projektu</h4>
+        <table class="pola">
+          <xsl:for-each select="$k/DaneProjektu/*[name() != 'TypProjektu']">
+            <xsl:call-template name="ksiPole"><xsl:with-param name="n" select="." /><xsl:with-param name="etykieta" select="name()" /></xsl:call-template>
+          </xsl:for-each>
+          <xsl:call-template name="ksiPole"><xsl:with-param name="n" select="$k/MiejscaRealProjektu/CalyKraj" /><xsl:with-param name="etykieta" select="'CalyKraj'" /></xsl:call-template>
+          <xsl:for-each select="$k/KlasyfikacjaProjektu/*">
+            <xsl:call-template name="ksiPole"><xsl:with-param name="n" select="." /><xsl:with-param name="etykieta" select="name()" /></xsl:call-template>
+          </xsl:for-each>
+        </table>
+        <xsl:if test="$k/MiejscaRealProjektu/Miejsce">
+          <h4>Miejsca realizacji projektu</h4>
+          <table class="lista">
+            <tr><th>Województwo</th><th>Powiat</th><th>Gmina</th></tr>
+            <xsl:for-each select="$k/MiejscaRealProjektu/Miejsce">
+              <tr>
+                <td><input type="text" readonly="readonly" class="odczyt" id="{Wojewodztwo/@id}" value="{Wojewodztwo/@val}" size="4" /><xsl:text> </xsl:text><xsl:value-of select="$S/Wojewodztwa/Wojewodztwo[@id = current()/Wojewodztwo/@val]/@val" /></td>
+                <td><input type="text" readonly="readonly" class="odczyt" id="{Powiat/@id}" value="{Powiat/@val}" size="20" /></td>
+                <td><input type="text" readonly="readonly" class="odczyt" id="{Gmina/@id}" value="{Gmina/@val}" size="20" /></td>
+              </tr>
+            </xsl:for-each>
+          </table>
+        </xsl:if>
+        <h4>Beneficjent</h4>
+        <table class="pola">
+          <xsl:call-template name="ksiPole"><xsl:with-param name="n" select="$k/Beneficjent/NIP" /><xsl:with-param name="etykieta" select="'NIP'" /></xsl:call-template>
+          <xsl:choose>
+            <xsl:when test="$W/Beneficjent/PolskiNip/@val = 'T'"><xsl:call-template name="ksiPole"><xsl:with-param name="n" select="$k/Beneficjent/KodKraju" /><xsl:with-param name="etykieta" select="'KodKraju'" /></xsl:call-template></xsl:when>
+            <xsl:otherwise><xsl:call-template name="pole"><xsl:with-param name="n" select="$k/Beneficjent/KodKraju" /><xsl:with-param name="etykieta" select="'KodKraju (kraj nadania NIP)'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template></xsl:otherwise>
+          </xsl:choose>
+          <xsl:for-each select="$k/Beneficjent/Nazwa | $k/Beneficjent/FormaPrawna | $k/Beneficjent/Adres/*">
+            <xsl:call-template name="ksiPole"><xsl:with-param name="n" select="." /><xsl:with-param name="etykieta" select="name()" /></xsl:call-template>
+          </xsl:for-each>
+        </table>
+        <p>
+          <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Sprawdź część KSI'" /><xsl:with-param name="akcja" select="'InvokeMethod(&quot;KSI_Validate&quot;); sendCommand(&quot;&quot;, &quot;&quot;); return false;'" /></xsl:call-template>
+          <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Zapisz część KSI (XML)'" /><xsl:with-param name="akcja" select="'InvokeMethod(&quot;KSI_ZapiszXML&quot;); sendCommand(&quot;&quot;, &quot;&quot;); return false;'" /></xsl:call-template>
+          <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Zapisz wniosek z częścią KSI'" /><xsl:with-param name="akcja" select="'InvokeMethod(&quot;KSI_ZapiszWszystko&quot;); sendCommand(&quot;&quot;, &quot;&quot;); return false;'" /></xsl:call-template>
+        </p>
+      </xsl:otherwise>
+    </xsl:choose>
+  </xsl:template>
+
+  <!-- Wiersz pola części KSI tylko do odczytu (wartość wyliczona z wniosku); opis obok pola. -->
+  <xsl:template name="ksiPole">
+    <xsl:param name="n" />
+    <xsl:param name="etykieta" />
+    <xsl:param name="opis" select="''" />
+    <tr>
+      <th><xsl:value-of select="$etykieta" /></th>
+      <td><input type="text" readonly="readonly" class="odczyt" id="{$n/@id}" value="{$n/@val}" size="60" /><xsl:if test="string($opis) != ''"><xsl:text> </xsl:text><xsl:value-of select="$opis" /></xsl:if></td>
+    </tr>
   </xsl:template>
 
   <!-- ===== pola ===== -->
