@@ -62,7 +62,7 @@ namespace GWA.Tests
             Assert.Contains("Wybierz województwo numeru wniosku", page);
             Assert.DoesNotContain("Instytucji podanej na stronie tytułowej nie ma w słowniku", page);
             Assert.Equal(Ksi, b.Hidden("hfActiveDiv"));
-            Assert.Matches("Numer wniosku: województwo</th><td><select name=\"" + Regex.Escape(b.Hidden("hfBladObjekt")) + "\"", page);
+            Assert.Matches("Numer wniosku: województwo" + HelpLink + "</th><td><select name=\"" + Regex.Escape(b.Hidden("hfBladObjekt")) + "\"", page);
 
             page = b.Event("btnSprawdz");
             Assert.DoesNotContain("KSI:", page);
@@ -132,8 +132,11 @@ namespace GWA.Tests
             return b;
         }
 
+        // the field's label may carry the context help link
+        private const string HelpLink = "(?: <a class=\"pomoc\"[^>]*>\\?</a>)?";
+
         private static string Field(string page, string label) =>
-            Regex.Match(page, Regex.Escape(label) + "</th><td><(?:input type=\"text\"|select) name=\"(\\$\\d+)\"").Groups[1].Value;
+            Regex.Match(page, Regex.Escape(label) + HelpLink + "</th><td><(?:input type=\"text\"|select) name=\"(\\$\\d+)\"").Groups[1].Value;
 
         private static string Link(string page) => Regex.Match(page, "class='linkDownload' href='([^']+)'").Groups[1].Value;
 
