@@ -17,6 +17,7 @@ public class PobierzCSV : System.Web.UI.Page
 
 	protected void Page_Load(object sender, EventArgs e)
 	{
+		GWASession.Assert();
 		double version = double.Parse(GWASession.CurrentXmlDoc.WersjaWnioskuVal.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
 		// zgodnosc z poprzednimi silnikami
 		if (version >= 6.4) {

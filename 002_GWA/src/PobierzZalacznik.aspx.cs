@@ -20,7 +20,7 @@ public class DownloadManager : System.Web.UI.Page
 		Response.Clear();
 		Response.AddHeader("Content-Type", "binary/octet-stream");
 		Response.AddHeader("Content-Length", file.FileSize.ToString());
-		Response.AddHeader("Content-Disposition", string.Format("attachment; filename={0}; size={1}", Server.UrlPathEncode(fname), fname.Length));
+		Response.AddHeader("Content-Disposition", string.Format("attachment; filename={0}; size={1}", Server.UrlPathEncode(fname), file.FileSize));
 		Response.Flush();
 		Response.BinaryWrite(file.GetContent());
 		Response.Flush();

@@ -55,7 +55,7 @@ namespace GWA.Tests
             Browser b = FilledForm();
             string link = Link(b.Post("btnWygeneruj"), "DownloadManager\\.aspx\\?[^']*\\.pdf");
             Reply stored = b.Get(link);
-            Assert.StartsWith("attachment; filename=" + link.Substring(link.IndexOf('?') + 1), stored.Headers["Content-Disposition"]);
+            Assert.Equal("attachment; filename=" + link.Substring(link.IndexOf('?') + 1) + "; size=" + stored.Body.Length, stored.Headers["Content-Disposition"]);
             Assert.Contains(Title, PdfText(stored.Body));
         }
 
@@ -87,7 +87,7 @@ namespace GWA.Tests
         public void DownloadsWithoutASessionGoToTheSessionEndPage()
         {
             Browser b = new Browser(host.Url);
-            foreach (string page in new[] { "Podglad.aspx", "wniosek.pdf", "DownloadManager.aspx?wniosek.pdf" })
+            foreach (string page in new[] { "Podglad.aspx", "wniosek.pdf", "wniosek.csv", "DownloadManager.aspx?wniosek.pdf" })
             {
                 Reply r = b.Get(page);
                 Assert.Equal(302, r.Status);
