@@ -1,25 +1,20 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Web;
-using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
-using Dict = System.Collections.Generic.Dictionary<string, string>;
+using static GWA.Tests.Browser;
 
 namespace GWA.Tests
 {
     // KSI mode (KSIGenerator.aspx) through the pages served by the host's server; a Browser is one cookie jar.
-    public class KsiTests : IClassFixture<KsiTests.Site>
+    public class KsiTests : IClassFixture<WebSite>
     {
         private const string W = "#Wniosek/", D = W + "DaneProjektu/", B = W + "Beneficjent/", K = W + "KSIInfo/Wniosek/";
         private const string Ksi = "divTableKSIFormat";
-        private readonly Site site;
+        private readonly WebSite site;
 
-        public KsiTests(Site site) => this.site = site;
+        public KsiTests(WebSite site) => this.site = site;
 
         [Fact]
         public void KsiGeneratorOpensTheEditorWithTheKsiTabAndItsHelpPdf()
@@ -27,20 +22,20 @@ namespace GWA.Tests
             Browser b = new Browser(site, "KSIGenerator.aspx");
             Assert.Contains("value=\"Część KSI\"", b.Page);
             Assert.Contains("class=\"wersja\">4.3<", b.Page);
-            Assert.Contains("<h3>Część KSI wniosku</h3>", b.KsiCommand(""));
+            Assert.Contains("<h3>Część KSI wniosku</h3>", KsiCommand(b, ""));
 
-            byte[] pdf = b.Get("Pages/KSIPomoc.aspx");
+            byte[] pdf = b.Get("Pages/KSIPomoc.aspx").Body;
             Assert.Equal(File.ReadAllBytes(Path.Combine(site.App, "Wnioski", "4.3", "KSIPomoc.pdf")), pdf);
             Assert.StartsWith("%PDF-", Encoding.ASCII.GetString(pdf, 0, 5));
-            Assert.Equal("application/pdf", b.LastType);
+            Assert.Equal("application/pdf", b.Last.Headers["Content-Type"]);
 
-            Assert.DoesNotContain("Część KSI", new Browser(site, "Generator.aspx").Page);
+            Assert.DoesNotContain("Część KSI", new Browser(site).Page);
         }
 
         [Fact]
         public void KsiTabShowsTheFormConvertedWithTheDictionaries()
         {
-            string page = Filled().KsiCommand("");
+            string page = KsiCommand(Filled(), "");
             string[] v = { "Numer wniosku: priorytet", "POKL.06.01.01", "Lokalny identyfikator wniosku", "POKL.06.01.01--/",
                 "OsPriorytetowa", "POKL.06.00.00", "Dzialanie", "POKL.06.01.00", "TytulProjektu", "Aktywni w Łodzi",
                 "DataRozpRealizacji", "01.02.2027", "WartoscOgolem", "1500.00", "ProcentDofinansowania", "100.00", "NIP", "725-18-01-126",
@@ -54,17 +49,17 @@ namespace GWA.Tests
         [Fact]
         public void KsiCheckListsTheMissingKsiFieldsOnceAndTheMainCheckDoesNot()
         {
-            Filled().KsiCommand("");
+            KsiCommand(Filled(), "");
             Browser b = Filled();
-            b.KsiCommand("");
-            string page = b.KsiCommand("", "@KSI_Validate", "");
+            KsiCommand(b, "");
+            string page = KsiCommand(b, "", "@KSI_Validate", "");
             Assert.Equal(1, Regex.Matches(page, "Data przyjęcia wniosku musi mieć postać dd.mm.rrrr").Count);
             Assert.Contains("Wybierz województwo numeru wniosku", page);
             Assert.DoesNotContain("Instytucji podanej na stronie tytułowej nie ma w słowniku", page);
             Assert.Equal(Ksi, b.Hidden("hfActiveDiv"));
             Assert.Matches("Numer wniosku: województwo" + HelpLink + "</th><td><select name=\"" + Regex.Escape(b.Hidden("hfBladObjekt")) + "\"", page);
 
-            page = b.Event("btnSprawdz");
+            page = b.Post("btnSprawdz");
             Assert.DoesNotContain("KSI:", page);
             Assert.Equal("OK", b.Hidden("hfBladObjekt"));
         }
@@ -73,13 +68,13 @@ namespace GWA.Tests
         public void KsiXmlDownloadsWithTheLocalSystemIdAndTheConvertedData()
         {
             Browser b = Filled();
-            b.KsiCommand("");
-            string page = b.KsiCommand("", "@KSI_ZapiszXML", "", Field(b.Page, "Numer wniosku: województwo"), "10",
-                Field(b.Page, "Data przyjęcia wniosku"), "15.01.2027", K + "Naglowek/NumerWniosku/Kod", "001", K + "Naglowek/NumerWniosku/Rok", "27");
+            KsiCommand(b, "");
+            string page = KsiCommand(b, "", "@KSI_ZapiszXML", "", b.Field("Numer wniosku: województwo"), "10",
+                b.Field("Data przyjęcia wniosku"), "15.01.2027", K + "Naglowek/NumerWniosku/Kod", "001", K + "Naglowek/NumerWniosku/Rok", "27");
             Assert.DoesNotContain("class=\"bledy\"", page);
-            string link = Link(page);
+            string link = DownloadLink(page);
             Assert.Matches(@"^Aktywni_w_Lodzi_[\d_]+_ksi\.xml$", link);
-            string xml = Encoding.UTF8.GetString(b.Get(link));
+            string xml = b.Get(link).Text;
             Assert.Matches("^<\\?xml version=\"1.0\" encoding=\"utf-8\" \\?><Dokumenty xmlns:xsi=\"[^\"]+\" idSystemuLokalnego=\"GWA\" dataUtworzenia=\"\\d{4}-\\d\\d-\\d\\dT00:00:00\"><Wniosek><Naglowek>", xml);
             foreach (string e in new[] { "<Region>10</Region><Kod>001</Kod><Rok>27</Rok><Priorytet>POKL.06.01.01</Priorytet>",
                 "<LokalnyIdWniosku>POKL.06.01.01-10-001/27</LokalnyIdWniosku><IdInstytucji>10.01</IdInstytucji><DataPrzyjecia>2027-01-15</DataPrzyjecia>",
@@ -90,8 +85,8 @@ namespace GWA.Tests
             Assert.DoesNotContain("TypProjektu", xml);
 
             // the whole form with the KSI part keeps KSIInfo; the ordinary save leaves it out
-            Assert.Contains("<KSIInfo visible=\"N\" only=\"N\">", Unzip(b.Get(Link(b.KsiCommand("", "@KSI_ZapiszWszystko", "")))));
-            Assert.DoesNotContain("<KSIInfo", Unzip(b.Get(Link(b.Event("btnZapiszXml")))));
+            Assert.Contains("<KSIInfo visible=\"N\" only=\"N\">", Unzip(b.Get(DownloadLink(KsiCommand(b, "", "@KSI_ZapiszWszystko", ""))).Body));
+            Assert.DoesNotContain("<KSIInfo", Unzip(b.Get(DownloadLink(b.Post("btnZapiszXml"))).Body));
         }
 
         [Fact]
@@ -99,14 +94,14 @@ namespace GWA.Tests
         {
             // whole country, no sub-action, NIP given abroad, an institution missing from the KSI dictionary
             Browser b = Filled(D + "CalyKraj", "T", D + "Poddzialanie", "", B + "PolskiNip", "N", D + "Instytucja", "Urząd Gminy");
-            string page = b.KsiCommand("");
+            string page = KsiCommand(b, "");
             Assert.Contains("brak instytucji „Urząd Gminy” w słowniku KSI", page);
             Assert.DoesNotContain("<h4>Miejsca realizacji projektu</h4>", page);
-            page = b.KsiCommand("", "@KSI_Validate", "", Field(page, "KodKraju (kraj nadania NIP)"), "DE");
+            page = KsiCommand(b, "", "@KSI_Validate", "", b.Field("KodKraju (kraj nadania NIP)"), "DE");
             Assert.Contains("Instytucji podanej na stronie tytułowej nie ma w słowniku instytucji KSI", page);
             Assert.DoesNotContain("Wpisz kod kraju", page);
 
-            string xml = Encoding.UTF8.GetString(b.Get(Link(b.KsiCommand("", "@KSI_ZapiszXML", ""))));
+            string xml = b.Get(DownloadLink(KsiCommand(b, "", "@KSI_ZapiszXML", ""))).Text;
             Assert.Contains("<Dzialanie>POKL.06.01.00</Dzialanie><TytulProjektu>", xml);
             Assert.Contains("<MiejscaRealProjektu><CalyKraj>T</CalyKraj></MiejscaRealProjektu>", xml);
             Assert.Contains("<KodKraju>DE</KodKraju>", xml);
@@ -132,94 +127,10 @@ namespace GWA.Tests
             return b;
         }
 
+        // What the "Część KSI" button and the KSI tab's buttons send: a command with the KSI tab active.
+        private static string KsiCommand(Browser b, string mod, params string[] fields) => b.Command(mod, new[] { "hfActiveDiv", Ksi }.Concat(fields).ToArray());
+
         // the field's label may carry the context help link
         private const string HelpLink = "(?: <a class=\"pomoc\"[^>]*>\\?</a>)?";
-
-        private static string Field(string page, string label) =>
-            Regex.Match(page, Regex.Escape(label) + HelpLink + "</th><td><(?:input type=\"text\"|select) name=\"(\\$\\d+)\"").Groups[1].Value;
-
-        private static string Link(string page) => Regex.Match(page, "class='linkDownload' href='([^']+)'").Groups[1].Value;
-
-        private static string Unzip(byte[] zip)
-        {
-            using (ZipInputStream z = new ZipInputStream(new MemoryStream(zip)))
-            {
-                z.GetNextEntry();
-                return new StreamReader(z, Encoding.UTF8).ReadToEnd();
-            }
-        }
-
-        public class Site : IDisposable
-        {
-            public readonly string App, Url;
-            private readonly Cassini.Server server;
-
-            public Site()
-            {
-                App = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Site).Assembly.Location), "../../../003_GWACassiniHost/bin/app"));
-                TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-                l.Start();
-                int port = ((IPEndPoint)l.LocalEndpoint).Port;
-                l.Stop();
-                (server = new Cassini.Server(port, "/", App)).Start();
-                Url = "http://127.0.0.1:" + port + "/";
-            }
-
-            public void Dispose() => server.Stop();
-        }
-
-        private class Browser
-        {
-            private readonly string url;
-            private readonly CookieContainer cookies = new CookieContainer();
-            public string Page, LastType;
-
-            public Browser(Site site, string start)
-            {
-                url = site.Url;
-                Page = Encoding.UTF8.GetString(Get(start));
-            }
-
-            // The page's hidden fields and the given name/value pairs, posted back to the generator.
-            public string Event(string target, params string[] fields)
-            {
-                Dict form = Regex.Matches(Page, "<input type=\"hidden\"[^>]*? name=\"([^\"]*)\"(?:[^>]*? value=\"([^\"]*)\")?").Cast<Match>()
-                    .ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
-                form["__EVENTTARGET"] = target;
-                for (int i = 0; i < fields.Length; i += 2)
-                    form[fields[i]] = fields[i + 1];
-                string body = string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)));
-                return Page = Encoding.UTF8.GetString(Get("Generator.aspx", Encoding.UTF8.GetBytes(body)));
-            }
-
-            public string Command(string mod, params string[] fields) =>
-                Event("txtAdd", fields.Concat(new[] { "txtAdd", "", "txtAddMod", mod, "txtAddCol", "", "txtNumRows", "" }).ToArray());
-
-            // What the "Część KSI" button and the KSI tab's buttons send: a command with the KSI tab active.
-            public string KsiCommand(string mod, params string[] fields) => Command(mod, new[] { "hfActiveDiv", Ksi }.Concat(fields).ToArray());
-
-            public string Hidden(string name) => Regex.Match(Page, "<input type=\"hidden\"[^>]*? name=\"" + name + "\"[^>]*? value=\"([^\"]*)\"").Groups[1].Value;
-
-            public byte[] Get(string path, byte[] body = null)
-            {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url + path);
-                request.CookieContainer = cookies;
-                request.Proxy = null;
-                if (body != null)
-                {
-                    request.Method = "POST";
-                    request.ContentType = "application/x-www-form-urlencoded";
-                    using (Stream s = request.GetRequestStream())
-                        s.Write(body, 0, body.Length);
-                }
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (MemoryStream m = new MemoryStream())
-                {
-                    LastType = response.ContentType;
-                    response.GetResponseStream().CopyTo(m);
-                    return m.ToArray();
-                }
-            }
-        }
     }
 }
