@@ -155,6 +155,12 @@
 
   <!-- ===== pola ===== -->
 
+  <!-- Znak pomocy kontekstowej pola lub części wniosku o identyfikatorze pomoc. -->
+  <xsl:template name="znakPomocy">
+    <xsl:param name="pomoc" />
+    <a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('{$pomoc}');">?</a>
+  </xsl:template>
+
   <!-- Wiersz tabeli pól: etykieta, znak pomocy i pole elementu n. -->
   <xsl:template name="pole">
     <xsl:param name="n" />
@@ -164,7 +170,7 @@
     <tr>
       <th>
         <xsl:value-of select="$etykieta" />
-        <xsl:if test="$pomoc != ''"><xsl:text> </xsl:text><a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('{$pomoc}');">?</a></xsl:if>
+        <xsl:if test="$pomoc != ''"><xsl:text> </xsl:text><xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="$pomoc" /></xsl:call-template></xsl:if>
       </th>
       <td>
         <xsl:apply-templates select="$n" mode="pole"><xsl:with-param name="typ" select="$typ" /></xsl:apply-templates>
@@ -249,7 +255,7 @@
     <xsl:param name="pomoc" select="local-name($n)" />
     <xsl:param name="odswiez" select="false()" />
     <tr>
-      <th><xsl:value-of select="$etykieta" /><xsl:if test="$pomoc != ''"><xsl:text> </xsl:text><a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('{$pomoc}');">?</a></xsl:if></th>
+      <th><xsl:value-of select="$etykieta" /><xsl:if test="$pomoc != ''"><xsl:text> </xsl:text><xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="$pomoc" /></xsl:call-template></xsl:if></th>
       <td><xsl:call-template name="wybor"><xsl:with-param name="n" select="$n" /><xsl:with-param name="opcje" select="$opcje" /><xsl:with-param name="odswiez" select="$odswiez" /></xsl:call-template></td>
     </tr>
   </xsl:template>
@@ -380,7 +386,7 @@
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$k/Rezultaty" /><xsl:with-param name="etykieta" select="'3.4 Rezultaty i produkty'" /><xsl:with-param name="typ" select="'opis'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$k/PotencjalProjektodawcy" /><xsl:with-param name="etykieta" select="'3.5 Potencjał projektodawcy'" /><xsl:with-param name="typ" select="'opis'" /></xsl:call-template>
     </table>
-    <h4>3.6 Liczba uczestników projektu <a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('Uczestnicy');">?</a></h4>
+    <h4>3.6 Liczba uczestników projektu <xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="'Uczestnicy'" /></xsl:call-template></h4>
     <table class="pola">
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$k/Bezrobotni" /><xsl:with-param name="etykieta" select="'Osoby bezrobotne'" /><xsl:with-param name="typ" select="'liczba'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$k/WTymOsobyDlugotrwaleBezrobotne" /><xsl:with-param name="etykieta" select="'w tym osoby długotrwale bezrobotne'" /><xsl:with-param name="typ" select="'liczba'" /></xsl:call-template>
@@ -409,7 +415,7 @@
   <xsl:template name="szczegolowyBudzet">
     <xsl:variable name="b" select="$W/SzczegolowyBudzetProjektu" />
     <xsl:variable name="lata" select="$b/Kategoria[3]/Rok" />
-    <h3>IV. Szczegółowy budżet projektu <a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('SzczegolowyBudzetProjektu');">?</a></h3>
+    <h3>IV. Szczegółowy budżet projektu <xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="'SzczegolowyBudzetProjektu'" /></xsl:call-template></h3>
     <p>
       <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Dodaj zadanie'" /><xsl:with-param name="akcja" select="'return dodajZadanie();'" /></xsl:call-template>
       <xsl:text> </xsl:text>
@@ -483,7 +489,7 @@
 
   <xsl:template name="budzet">
     <xsl:variable name="k" select="$W/BudzetProjektu/KategoriaWydatku" />
-    <h3>IV. Budżet projektu <a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('BudzetProjektu');">?</a></h3>
+    <h3>IV. Budżet projektu <xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="'BudzetProjektu'" /></xsl:call-template></h3>
     <p><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Przelicz budżet'" /><xsl:with-param name="akcja" select="'return przeliczBudzet();'" /></xsl:call-template></p>
     <table class="budzet">
       <tr>
@@ -513,7 +519,7 @@
   <xsl:template name="harmonogram">
     <xsl:variable name="h" select="$W/HarmonogramRealizacjiProjektu/Harmonogram" />
     <xsl:variable name="n" select="$h/EtapHarmonogramu[2]" />
-    <h3>V. Harmonogram realizacji projektu <a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('Harmonogram');">?</a></h3>
+    <h3>V. Harmonogram realizacji projektu <xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="'Harmonogram'" /></xsl:call-template></h3>
     <xsl:if test="not($h/EtapHarmonogramu[position() &gt; 2])"><p>Zadania harmonogramu powstają po dodaniu zadań w szczegółowym budżecie projektu.</p></xsl:if>
     <table class="budzet harmonogram">
       <tr>
@@ -577,7 +583,7 @@
 
   <xsl:template name="oswiadczenia">
     <xsl:variable name="o" select="$W/Oswiadczenie" />
-    <h3>VI. Oświadczenia <a class="pomoc" href="javascript:void(0);" onclick="return pokazPomoc('Oswiadczenie');">?</a></h3>
+    <h3>VI. Oświadczenia <xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="'Oswiadczenie'" /></xsl:call-template></h3>
     <p>Oświadczam, że informacje zawarte w niniejszym wniosku są zgodne z prawdą, a projekt będzie realizowany zgodnie z przepisami prawa i warunkami umowy o dofinansowanie.</p>
     <table class="pola">
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$o/Miejscowosc" /><xsl:with-param name="etykieta" select="'Miejscowość'" /></xsl:call-template>
