@@ -22,14 +22,18 @@ function dodajPoleJednorazowe(name, value) {
 // Wywołanie metody silnika oznaczonej [ClientVisibleMethod] (po naniesieniu wartości pól);
 // parametry są rozdzielane znakiem #. Wywołanie jest wysyłane przez doPost().
 function InvokeMethod(name) {
-    var args = Array.prototype.slice.call(arguments, 1);
-    dodajPoleJednorazowe('@' + name, args.length > 0 ? args.join('#') + '#' : '');
+    dodajWywolanie('@', arguments);
 }
 
 // Jak InvokeMethod, ale metoda jest wołana od razu, przed poleceniem txtAdd (prefiks @@).
 function InvokeMethodNow(name) {
-    var args = Array.prototype.slice.call(arguments, 1);
-    dodajPoleJednorazowe('@@' + name, args.length > 0 ? args.join('#') + '#' : '');
+    dodajWywolanie('@@', arguments);
+}
+
+// args: nazwa metody, potem jej parametry.
+function dodajWywolanie(prefiks, args) {
+    var parametry = Array.prototype.slice.call(args, 1);
+    dodajPoleJednorazowe(prefiks + args[0], parametry.length > 0 ? parametry.join('#') + '#' : '');
 }
 
 // Zmieniono kwotę lub liczbę: najbliższe wysłanie przelicza wniosek (po naniesieniu wartości pól).
