@@ -76,7 +76,7 @@
                 <h3>Wczytaj wniosek z pliku</h3>
                 <asp:Label ID="descLabel" runat="server" Text="Plik wniosku (.xml, .zip, .xml.zip lub .zip_pokl, do 500 KB):" />
                 <asp:FileUpload ID="fuPlikXml" runat="server" />
-                <asp:Button ID="btnWyslij" runat="server" Text="Wczytaj" OnClick="btnWyslij_Click" />
+                <asp:Button ID="btnWyslij" runat="server" formenctype="multipart/form-data" Text="Wczytaj" OnClick="btnWyslij_Click" />
                 <br /><asp:Label ID="errorLabel" runat="server" CssClass="error" />
             </asp:Panel>
 
@@ -84,7 +84,7 @@
                 <h3>Import szczegółowego budżetu</h3>
                 <asp:Label ID="csvDescLabel" runat="server" Text="Plik budżetu (.csv lub .zip, do 500 KB):" />
                 <asp:FileUpload ID="csvFileUpload" runat="server" />
-                <asp:Button ID="btnCsvImport" runat="server" Text="Importuj" OnClick="btnImportuj_Click" />
+                <asp:Button ID="btnCsvImport" runat="server" formenctype="multipart/form-data" Text="Importuj" OnClick="btnImportuj_Click" />
                 <br /><asp:Label ID="csvErrorLabel" runat="server" CssClass="error" />
             </asp:Panel>
 

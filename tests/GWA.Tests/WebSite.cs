@@ -53,14 +53,16 @@ namespace GWA.Tests
         public Reply Last;
         private readonly string url;
         // followRedirects: as a browser does, else a 302 comes back as it is; sendsCommandBoxes: every post also sends
-        // the page's hidden text boxes txtAdd, txtAddMod, txtAddCol and txtNumRows, empty unless given
-        private readonly bool followRedirects, sendsCommandBoxes;
+        // the page's hidden text boxes txtAdd, txtAddMod, txtAddCol and txtNumRows, empty unless given; scripted: tabs
+        // change as the page's scripts change them, by a partial update of UpdatePanel1 that keeps the <form> tag
+        private readonly bool followRedirects, sendsCommandBoxes, scripted;
 
-        public Browser(WebSite site, string start = "Generator.aspx", bool followRedirects = true, bool sendsCommandBoxes = false)
+        public Browser(WebSite site, string start = "Generator.aspx", bool followRedirects = true, bool sendsCommandBoxes = false, bool scripted = false)
         {
             url = site.Url;
             this.followRedirects = followRedirects;
             this.sendsCommandBoxes = sendsCommandBoxes;
+            this.scripted = scripted;
             if (start != null)
                 Open(start);
         }
@@ -74,7 +76,27 @@ namespace GWA.Tests
         // Posts the page's form with __EVENTTARGET = target and the given name/value pairs.
         public string Post(string target, params string[] fields) => Page = Checked("Generator.aspx", Send("Generator.aspx", Form(target, fields))).Text;
 
-        public string Tab(string div, params string[] fields) => Post("hfActiveDiv", fields.Concat(new[] { "hfActiveDiv", div }).ToArray());
+        public string Tab(string div, params string[] fields) => scripted ? PartialTab(div) : Post("hfActiveDiv", fields.Concat(new[] { "hfActiveDiv", div }).ToArray());
+
+        // An async postback (ASP.NET AJAX): the answer's parts are "length|type|id|content|"; the page keeps its <form>
+        // tag and takes the new hidden fields and content of UpdatePanel1.
+        private string PartialTab(string div)
+        {
+            string delta = Checked("Generator.aspx", Send("Generator.aspx", Form("hfActiveDiv", "hfActiveDiv", div,
+                "ScriptManager1", "UpdatePanel1|hfActiveDiv", "__ASYNCPOST", "true"), "X-MicrosoftAjax", "Delta=true")).Text;
+            string page = Regex.Match(Page, "<form [^>]*>").Value;
+            for (int i = 0; i < delta.Length;)
+            {
+                string[] part = delta.Substring(i).Split(new[] { '|' }, 4);
+                string content = part[3].Substring(0, int.Parse(part[0]));
+                i += part[0].Length + part[1].Length + part[2].Length + content.Length + 4;
+                if (part[1] == "hiddenField")
+                    page += "<input type=\"hidden\" name=\"" + part[2] + "\" value=\"" + HttpUtility.HtmlAttributeEncode(content) + "\" />";
+                else if (part[1] == "updatePanel")
+                    page += content;
+            }
+            return Page = page;
+        }
 
         // opens a tab and posts its fields by label (keys starting with # @ or h are posted as they are)
         public string Set(string tab, params string[] pairs)
@@ -97,9 +119,12 @@ namespace GWA.Tests
         // The CSV import of csvImportPanel: csvFileUpload and btnCsvImport; the file goes as application/octet-stream.
         public string UploadCsv(string fileName, byte[] data) => Upload("btnCsvImport", "Importuj", "csvFileUpload", fileName, data, "application/octet-stream");
 
-        // The page's form as multipart/form-data with the button pressed and the file in its field.
+        // The page's form as multipart/form-data with the button pressed and the file in its field; where neither the
+        // button nor the <form> asks for multipart/form-data, url-encoded with the file's name alone, as a browser posts it.
         private string Upload(string button, string text, string field, string fileName, byte[] data, string fileType)
         {
+            if (!Regex.IsMatch(Page, "<form [^>]*enctype=\"multipart/form-data\"|name=\"" + button + "\"[^>]*formenctype=\"multipart/form-data\""))
+                return Page = Checked("Generator.aspx", Send("Generator.aspx", Form("", button, text, field, fileName))).Text;
             string boundary = "----gwa" + Guid.NewGuid().ToString("N"), head = "";
             foreach (KeyValuePair<string, string> f in Form("", button, text))
                 head += "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n";
