@@ -11,16 +11,12 @@ namespace GWA.Tests
         private readonly WebSite site;
         public EditingTests(WebSite site) => this.site = site;
 
-        // a txtAdd command as the scripts send it (sendCommand): the command boxes, then extra fields
-        private static string Cmd(Browser c, string add, string mod, string col = "", string rows = "", params string[] more) =>
-            c.Post("txtAdd", new[] { "txtAdd", add, "txtAddMod", mod, "txtAddCol", col, "txtNumRows", rows }.Concat(more).ToArray());
-
         private Browser FormWithTables(string from, string to)
         {
             Browser c = new Browser(site);
             c.Set(Info, "1.6 Okres realizacji projektu: od", from, "do", to);
-            Assert.Contains("Wygenerowano nowe tabele budżetów i harmonogramu.", Cmd(c, "", "Date"));
-            Cmd(c, "", "AllRows");
+            Assert.Contains("Wygenerowano nowe tabele budżetów i harmonogramu.", c.Cmd("", "Date"));
+            c.Cmd("", "AllRows");
             return c;
         }
 
@@ -38,7 +34,7 @@ namespace GWA.Tests
         {
             Browser c = FormWithTables("01.03.2011", "30.06.2012");
             Assert.Contains("value=\"Szkolenia dla Łodzi\"", c.Set("divTableTitle", "Tytuł projektu", "Szkolenia dla Łodzi"));
-            Cmd(c, "", "AllRows");
+            c.Cmd("", "AllRows");
             Fill(c, new[] { "Szkolenia", "10", "100.50", "20", "100" }, new[] { "Doradztwo", "5", "200", "0", "0" });
             Assert.Equal(new[] { "10", "100.50", "1005.00", "20", "100.00", "2000.00", "3005" }, c.Row("Koszt 0"));
             c.Tab(Budzet);
@@ -48,8 +44,8 @@ namespace GWA.Tests
             // removing a task asks the page to recalculate (calculateBudget), which the script does
             c.Tab(Szcz);
             string guid = Regex.Matches(c.Page, "usunZadanie\\(&quot;(\\w+)&quot;\\)").Cast<Match>().Last().Groups[1].Value;
-            Assert.Contains("calculateBudget('" + guid + "');", Cmd(c, SZB, "UsunGuid", "", guid, "@@WalidacjaKosztyOgolem", guid + "#"));
-            Cmd(c, "", "WyliczanieBudzetu");
+            Assert.Contains("calculateBudget('" + guid + "');", c.Cmd(SZB, "UsunGuid", "", guid, "@@WalidacjaKosztyOgolem", guid + "#"));
+            c.Cmd("", "WyliczanieBudzetu");
             c.Tab(Budzet);
             Assert.Equal(new[] { "1005", "2000", "3005" }, c.Row("4.1 Koszty ogółem"));
             Assert.DoesNotContain("Doradztwo", c.Tab(Harm));
@@ -62,17 +58,17 @@ namespace GWA.Tests
             Fill(c, new[] { "Szkolenia", "3", "333.335" });
             // the unit price keeps two decimals
             Assert.Equal(new[] { "3", "333.33", "999.99", "999.99" }, c.Row("Koszt 0"));
-            Cmd(c, "", "WyliczanieBudzetu", "", "", c.RowField("KOSZTY POŚREDNIE (4.1.2)"), "100.00");
+            c.Cmd("", "WyliczanieBudzetu", "", "", c.RowField("KOSZTY POŚREDNIE (4.1.2)"), "100.00");
             Assert.Equal(new[] { "1099.99", "1099.99" }, c.Row("KOSZTY OGÓŁEM (4.1)"));
             // indirect costs as a percentage of the direct costs less cross-financing
             Assert.Equal(new[] { "10", "10" }, c.Row("Koszty pośrednie rozliczane ryczałtem"));
-            Cmd(c, "", "WyliczanieBudzetu", "", "", c.Names("koszt")[0][2], "T");
+            c.Cmd("", "WyliczanieBudzetu", "", "", c.Names("koszt")[0][2], "T");
             Assert.Equal(new[] { "90.91", "90.91" }, c.Row("jako % (Cross-financing"));
             Assert.Equal(new[] { "0", "0" }, c.Row("Koszty pośrednie rozliczane ryczałtem"));
 
             c.Set("divTableCharakterystykaProjektu", "Osoby bezrobotne", "7", "Osoby zatrudnione", "3");
             c.Tab(Budzet);
-            Cmd(c, "", "WyliczanieBudzetu", "", "", c.RowField("4.3 Wkład własny"), "100,5", c.RowField("4.2 Przychód projektu"), "0.01");
+            c.Cmd("", "WyliczanieBudzetu", "", "", c.RowField("4.3 Wkład własny"), "100,5", c.RowField("4.2 Przychód projektu"), "0.01");
             Assert.Equal(new[] { "999.48", "999.48" }, c.Row("4.4 Wnioskowane dofinansowanie"));
             Assert.Equal(new[] { "109.99" }, c.Row("Koszt przypadający na jednego uczestnika"));
         }
@@ -95,20 +91,20 @@ namespace GWA.Tests
         public void RowCostPhaseFoldAndNewDocumentCommands()
         {
             Browser c = FormWithTables("01.03.2011", "30.06.2012");
-            Assert.Equal(2, Regex.Matches(Cmd(c, "Wniosek/DaneProjektu/Miejsce", "Row", "", "1"), "usunWiersz").Count);
+            Assert.Equal(2, Regex.Matches(c.Cmd("Wniosek/DaneProjektu/Miejsce", "Row", "", "1"), "usunWiersz").Count);
             c.Tab(Szcz);
             string guid = Regex.Match(c.Page, "dodajKoszt\\(&quot;(\\w+)&quot;\\)").Groups[1].Value, task = SZB + "[@guid='" + guid + "' and Kategoria/@desc='Zadanie']";
-            Cmd(c, SZB, "Guid", guid, "2");
-            Cmd(c, task, "0", "v", "command");
+            c.Cmd(SZB, "Guid", guid, "2");
+            c.Cmd(task, "0", "v", "command");
             Assert.Empty(c.Names("koszt"));
-            Cmd(c, task, "1", "v", "command");
+            c.Cmd(task, "1", "v", "command");
             Assert.Equal(2, c.Names("koszt").Length);
 
             c.Tab(Harm);
-            Assert.Equal(2, Regex.Matches(Cmd(c, "", "GuidHarmonogram", guid), "value=\"Usuń etap\"").Count);
-            Assert.Single(Regex.Matches(Cmd(c, "Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[3]/Etap", "Usun", "", "3"), "value=\"Usuń etap\""));
+            Assert.Equal(2, Regex.Matches(c.Cmd("", "GuidHarmonogram", guid), "value=\"Usuń etap\"").Count);
+            Assert.Single(Regex.Matches(c.Cmd("Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[3]/Etap", "Usun", "", "3"), "value=\"Usuń etap\""));
 
-            Cmd(c, "", "NowyDokument");
+            c.Cmd("", "NowyDokument");
             Assert.DoesNotContain("class=\"zadanie\"", c.Tab(Szcz));
         }
 
@@ -119,13 +115,13 @@ namespace GWA.Tests
             Assert.Contains("<th colspan=\"12\">2011/2012", c.Tab(Harm));
             c.Tab(Info, Regex.Match(c.Page, "<select name=\"(\\$\\d+)\"[^>]*><option value=\"unchecked\">").Groups[1].Value, "checked");
             c.Set(Info, "do", "31.12.2013");
-            Cmd(c, "", "DateZapiszXml");
+            c.Cmd("", "DateZapiszXml");
             Assert.Contains("<th colspan=\"4\">2013", c.Tab(Harm));
             Assert.Single(Regex.Matches(c.Page, "value=\"checked\" selected"));
             Assert.Contains("<th>2011</th><th>2012</th><th>2013</th>", c.Tab(Budzet));
 
             c.Set(Info, "do", "30.09.2012");
-            Cmd(c, "", "DateEksport");
+            c.Cmd("", "DateEksport");
             Assert.Contains("<th>2011</th><th>2012</th><th>Ogółem</th>", c.Tab(Budzet));
             Assert.Contains("<th colspan=\"3\">2012", c.Tab(Harm));
         }

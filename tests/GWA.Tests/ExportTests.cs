@@ -105,7 +105,7 @@ namespace GWA.Tests
             return b;
         }
 
-        private static string PdfText(byte[] pdf)
+        internal static string PdfText(byte[] pdf)
         {
             Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
             string file = Path.GetTempFileName();

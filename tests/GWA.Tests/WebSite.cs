@@ -109,6 +109,10 @@ namespace GWA.Tests
         public string Command(string mod, params string[] fields) =>
             Post("txtAdd", fields.Concat(new[] { "txtAdd", "", "txtAddMod", mod, "txtAddCol", "", "txtNumRows", "" }).ToArray());
 
+        // A txtAdd command as the scripts send it (sendCommand): the command boxes, then extra fields.
+        public string Cmd(string add, string mod, string col = "", string rows = "", params string[] more) =>
+            Post("txtAdd", new[] { "txtAdd", add, "txtAddMod", mod, "txtAddCol", col, "txtNumRows", rows }.Concat(more).ToArray());
+
         // "Wczytaj wniosek": the uploadPanel tab, then its file field fuPlikXml and its button btnWyslij.
         public string Upload(string fileName, byte[] data)
         {

@@ -78,3 +78,19 @@ function odswiez(el, metoda, wartosc) {
     doPost();
     return true;
 }
+
+// Jak odswiez, ale porządkowanie wniosku jest poleceniem strony (np. UsunKomponentemPonadnarodowym), wysyłanym,
+// gdy nowa wartość zaczyna się od wartosc (pusta: zawsze).
+function odswiezPoleceniem(el, polecenie, wartosc) {
+    sendCommand('', el.value.indexOf(wartosc) === 0 ? polecenie : '');
+    return true;
+}
+
+// Polecenie strony z przycisku szablonu (np. DodajWskaznik, UsunCel): add = numer elementu nadrzędnego, rows = pozycja;
+// pytanie: potwierdzenie przed usunięciem.
+function polecenie(add, mod, rows, pytanie) {
+    if (!pytanie || confirm(pytanie)) {
+        sendCommand(add, mod, '', rows);
+    }
+    return false;
+}

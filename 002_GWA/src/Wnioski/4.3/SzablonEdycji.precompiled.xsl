@@ -344,7 +344,7 @@
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/Adres/Ulica" /><xsl:with-param name="etykieta" select="'2.5 Adres siedziby: ulica'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/Adres/NrDomu" /><xsl:with-param name="etykieta" select="'nr domu'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/Adres/NrLokalu" /><xsl:with-param name="etykieta" select="'nr lokalu'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
-      <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/KodPocztowy" /><xsl:with-param name="etykieta" select="'kod pocztowy'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/KodPocztowy | $b/Adres/KodPocztowy" /><xsl:with-param name="etykieta" select="'kod pocztowy'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/Adres/Miejscowosc" /><xsl:with-param name="etykieta" select="'miejscowość'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/Adres/Telefon" /><xsl:with-param name="etykieta" select="'telefon'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
       <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/Adres/Fax" /><xsl:with-param name="etykieta" select="'faks'" /><xsl:with-param name="typ" select="'krotkie'" /></xsl:call-template>
