@@ -15,11 +15,13 @@ namespace GWA.Tests
 
         public Form75Tests(WebSite site) => this.site = site;
 
-        private Browser Open75()
+        private Browser Open75() => Open75(new Browser(site), site);
+
+        // Opens the 7.5 empty form with a title, as a file the user has, in the given browser.
+        internal static Browser Open75(Browser s, WebSite site)
         {
             string xml = File.ReadAllText(Path.Combine(site.App, "Wnioski", "7.5", "PustyWniosek.xml"))
                 .Replace("<TytulProjektu val=\"\" />", "<TytulProjektu val=\"Projekt 7.5\" />");
-            Browser s = new Browser(site);
             Assert.Contains("Wniosek będzie edytowany w wersji 7.5.", s.Upload("wniosek75.xml", Encoding.UTF8.GetBytes(xml)));
             return s;
         }

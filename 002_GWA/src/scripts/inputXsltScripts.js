@@ -94,3 +94,38 @@ function polecenie(add, mod, rows, pytanie) {
     }
     return false;
 }
+
+// Koszt szczegółowego budżetu 7.5 (AddCategoryRow, RemoveCategoryRow): guid zadania (30000... dla kosztów pośrednich) i
+// pozycja wiersza wśród kosztów tego rodzaju; po usunięciu serwer odpowiada przeliczeniem budżetu, jak w usunKoszt.
+function kosztZadania(mod, guid, pozycja) {
+    if (mod === 'RemoveCategoryRow') {
+        if (!confirm('Usunąć koszt?')) {
+            return false;
+        }
+        InvokeMethodNow('WalidacjaKosztyOgolem', guid);
+    }
+    sendCommand(SZB, mod, guid, pozycja);
+    return false;
+}
+
+// Ustawienie kosztów pośrednich 7.5: polecenie strony dla TAK albo dla NIE (col: 'true' / 'false', jak czyta
+// KosztyPosrednieValueChanged), po nim przeliczenie budżetu (serwer odpowiada calculateBudget).
+function ustawienieKosztow(el, polecenieTak, polecenieNie) {
+    InvokeMethodNow('WalidacjaKosztyOgolem', el.id);
+    sendCommand('', el.value === 'T' ? polecenieTak : polecenieNie, el.value === 'T' ? 'true' : 'false');
+    return true;
+}
+
+// Harmonogram personelu 7.5: osoba to EtapHarmonogramu z atrybutem guid (pierwszy to wzór), jej wiersze to Etap z guidPersonel.
+var OSOBY = 'Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[@guid]';
+
+function osoba(mod, guid) {
+    if (mod === 'RowHarmonogram') {
+        sendCommand(OSOBY, mod, '', 1);
+    } else if (mod === 'GuidHarmonogramOsoba') {
+        sendCommand(OSOBY + '/Etap', mod, guid, 1);
+    } else if (confirm('Usunąć osobę z harmonogramu?')) {
+        sendCommand(OSOBY + '/Etap', mod, '', guid);
+    }
+    return false;
+}

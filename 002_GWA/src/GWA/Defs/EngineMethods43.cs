@@ -498,8 +498,9 @@ namespace GWA.Defs
                 {
                     XmlDocument xmlDocTemp = xmlDoc;
 
+                    // the KSI part is read from a copy that still holds KSIInfo (removed from xmlDoc above)
                     if (xmlDoc.onlyKSI)
-                        xmlDocTemp = xmlDoc.getPureKSI();
+                        xmlDocTemp = _xmlDoc.Clone().getPureKSI();
 
                     string xmlString = "";
                     xmlString = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>" +
@@ -509,7 +510,7 @@ namespace GWA.Defs
                         xmlDocTemp.DocumentElement.InnerXml + "</Dokumenty>";
 
                     System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(GWA.Defs.Serialization.Wniosek75.Dokumenty));
-                    System.IO.StringReader reader = new System.IO.StringReader(xmlString.Replace("<Dokumenty>", "<Dokumenty xmlns=\"http://www.generatorwnioskow.efs.gov.pl/gwa43.xsd\">"));
+                    System.IO.StringReader reader = new System.IO.StringReader(xmlString.Replace("<Dokumenty", "<Dokumenty xmlns=\"http://www.generatorwnioskow.efs.gov.pl/gwa43.xsd\""));
                     GWA.Defs.Serialization.Wniosek75.Dokumenty wniosekk = (GWA.Defs.Serialization.Wniosek75.Dokumenty)serializer.Deserialize(reader);
 
                     System.Xml.Serialization.XmlSerializer serializer2 = new System.Xml.Serialization.XmlSerializer(wniosekk.GetType());

@@ -100,7 +100,8 @@
     </tr>
   </xsl:template>
 
-  <!-- typ tnPolecenie: po zmianie strona wykonuje polecenie, gdy wartość zaczyna się od wartosc (pusta: zawsze) -->
+  <!-- typ tnPolecenie: po zmianie strona wykonuje polecenie, gdy wartość zaczyna się od wartosc (pusta: zawsze);
+       tnKoszty: polecenie dla TAK, wartosc dla NIE, potem przeliczenie budżetu; tnPrzelicz: zmiana przelicza budżet -->
   <xsl:template match="*" mode="pole">
     <xsl:param name="typ" select="'tekst'" />
     <xsl:param name="polecenie" select="''" />
@@ -109,9 +110,11 @@
       <xsl:when test="@readonly = '1' or $typ = 'odczyt'">
         <input type="text" readonly="readonly" class="odczyt" id="{@id}" value="{@val}" size="10" />
       </xsl:when>
-      <xsl:when test="$typ = 'tn' or $typ = 'tnOdswiez' or $typ = 'tnPolecenie'">
+      <xsl:when test="starts-with($typ, 'tn')">
         <select name="{@id}" id="{@id}">
           <xsl:choose>
+            <xsl:when test="$typ = 'tnPrzelicz'"><xsl:attribute name="onchange">gwaPrzelicz = true;</xsl:attribute></xsl:when>
+            <xsl:when test="$typ = 'tnKoszty'"><xsl:attribute name="onchange">return ustawienieKosztow(this, '<xsl:value-of select="$polecenie" />', '<xsl:value-of select="$wartosc" />');</xsl:attribute></xsl:when>
             <xsl:when test="$typ = 'tnOdswiez'"><xsl:attribute name="onchange">odswiez(this, '<xsl:if test="local-name() = 'CalyKraj'">UsunRegiony</xsl:if>', '');</xsl:attribute></xsl:when>
             <xsl:when test="$typ = 'tnPolecenie'"><xsl:attribute name="onchange">odswiezPoleceniem(this, '<xsl:value-of select="$polecenie" />', '<xsl:value-of select="$wartosc" />');</xsl:attribute></xsl:when>
           </xsl:choose>
@@ -482,62 +485,99 @@
 
   <!-- ===== IV. szczegółowy budżet ===== -->
 
+  <!-- Zadania części III z kosztami (csvType 2); koszty pośrednie rozliczane ryczałtem (procent) albo wyliczane z kosztów
+       csvType 6 (guid 300...); kwoty wpisane przeliczają budżet przy najbliższym wysłaniu (sprawdzLiczbe). -->
   <xsl:template name="szczegolowyBudzet">
     <xsl:variable name="b" select="$W/SzczegolowyBudzetProjektu" />
     <xsl:variable name="lata" select="$b/Kategoria[3]/Rok" />
+    <xsl:variable name="ryczalt" select="$b/LiczycProcentyKP/@val = 'T'" />
     <h3>IV. Szczegółowy budżet projektu <xsl:call-template name="znakPomocy"><xsl:with-param name="pomoc" select="'SzczegolowyBudzetProjektu'" /></xsl:call-template></h3>
-    <p>Zadania budżetu odpowiadają zadaniom części III (3.3).</p>
+    <p>Zadania budżetu odpowiadają zadaniom części III (3.3). <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Przelicz budżet'" /><xsl:with-param name="akcja" select="'return przeliczBudzet();'" /></xsl:call-template></p>
     <table class="budzet">
       <tr>
-        <th rowspan="2">Nr</th><th rowspan="2">Zadanie / kategoria kosztu</th><th rowspan="2">J.m.</th>
+        <th rowspan="2">Nr</th><th rowspan="2">Zadanie / kategoria kosztu</th><th rowspan="2">J.m.</th><th rowspan="2">Cross-financing</th><th rowspan="2">Pomoc publiczna</th>
+        <th rowspan="2">Stawka jednostkowa</th><th rowspan="2">Zadanie zlecone</th>
         <xsl:for-each select="$lata"><th colspan="3"><xsl:value-of select="@val" /></th></xsl:for-each>
-        <th rowspan="2">Razem</th>
+        <th rowspan="2">Razem</th><th rowspan="2">&#160;</th>
       </tr>
       <tr><xsl:for-each select="$lata"><th>Ilość</th><th>Cena jedn.</th><th>Łącznie</th></xsl:for-each></tr>
       <xsl:for-each select="$b/Kategoria[position() &gt; 3]">
+        <xsl:variable name="zadanie" select="../Kategoria[Kategoria/@desc = 'Zadanie' and @guid = current()/@guid]" />
         <xsl:choose>
+          <xsl:when test="$zadanie/Kategoria/@kind = 'ponadnarodowa' and $W/DaneProjektu/ProjektZKomponentemPonadnarodowym/@val != 'T'" />
           <xsl:when test="Kategoria/@desc = 'Zadanie'">
             <tr class="zadanie">
               <td>Zadanie <xsl:value-of select="@num" /></td>
-              <td colspan="2"><xsl:value-of select="Kategoria/@val" />&#160;</td>
+              <td colspan="6"><xsl:value-of select="Kategoria/@val" />&#160;</td>
               <xsl:for-each select="Rok"><td colspan="3"><xsl:apply-templates select="Suma" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td></xsl:for-each>
               <td><xsl:apply-templates select="Razem" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td>
+              <td><xsl:call-template name="zwijanie"><xsl:with-param name="xpath" select="concat($SZB, &quot;[@guid='&quot;, @guid, &quot;' and Kategoria/@desc='Zadanie']&quot;)" /></xsl:call-template></td>
             </tr>
           </xsl:when>
-          <xsl:when test="@csvType = '2' or @csvType = '6'">
+          <xsl:when test="@csvType = '2' and not($zadanie/@v = '0') or @csvType = '6' and not($ryczalt)">
+            <xsl:variable name="pozycja" select="count(preceding-sibling::Kategoria[@csvType = current()/@csvType and @guid != '']) + 1" />
             <tr class="koszt">
               <td><xsl:value-of select="@num" />&#160;</td>
               <td><xsl:apply-templates select="Kategoria" mode="pole"><xsl:with-param name="typ" select="'krotkie'" /></xsl:apply-templates></td>
               <td><xsl:apply-templates select="JednostkaMiary" mode="pole"><xsl:with-param name="typ" select="'krotkie'" /></xsl:apply-templates></td>
+              <xsl:for-each select="CrossFinancing | PomocPubliczna | StawkaJednostkowa | ZadaniaZlecone"><td><xsl:apply-templates select="." mode="pole"><xsl:with-param name="typ" select="'tnPrzelicz'" /></xsl:apply-templates></td></xsl:for-each>
+              <xsl:if test="@csvType = '6'"><td colspan="4">koszty pośrednie</td></xsl:if>
               <xsl:for-each select="Rok">
                 <td><xsl:apply-templates select="Ilosc" mode="pole"><xsl:with-param name="typ" select="'liczba'" /></xsl:apply-templates></td>
                 <td><xsl:apply-templates select="CenaJednostkowa" mode="pole"><xsl:with-param name="typ" select="'kwota'" /></xsl:apply-templates></td>
                 <td><xsl:apply-templates select="Lacznie" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td>
               </xsl:for-each>
               <td><xsl:apply-templates select="Razem" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td>
+              <td>
+                <input type="button" value="Dodaj koszt" onclick="return kosztZadania('AddCategoryRow', '{@guid}', {$pozycja});" />
+                <xsl:if test="../Kategoria[@csvType = current()/@csvType and @guid = current()/@guid][2]"><input type="button" value="Usuń koszt" onclick="return kosztZadania('RemoveCategoryRow', '{@guid}', {$pozycja});" /></xsl:if>
+              </td>
             </tr>
           </xsl:when>
+          <xsl:when test="@csvType = '2' or @csvType = '6'" />
           <xsl:otherwise>
             <tr class="suma">
               <td>&#160;</td>
-              <td colspan="2">
+              <td colspan="6">
                 <xsl:choose>
                   <xsl:when test="Kategoria/@applyTo">jako % (<xsl:value-of select="Kategoria/@applyTo" />)</xsl:when>
+                  <xsl:when test="contains(Kategoria/@val, '&lt;i&gt;')"><xsl:value-of select="concat(substring-before(Kategoria/@val, '&lt;i&gt;'), substring-before(substring-after(Kategoria/@val, '&lt;i&gt;'), '&lt;/i&gt;'), substring-after(Kategoria/@val, '&lt;/i&gt;'))" /></xsl:when>
                   <xsl:otherwise><xsl:value-of select="Kategoria/@val" /></xsl:otherwise>
                 </xsl:choose>
+                <xsl:if test="KosztyPosrednie and $ryczalt">: <xsl:apply-templates select="KosztyPosrednie" mode="pole"><xsl:with-param name="typ" select="'kwota'" /></xsl:apply-templates> %</xsl:if>
+                <xsl:if test="KosztyPosrednie and not($ryczalt) and $b/NieDotyczyKosztyPosrednie/@val != 'T' and not(../Kategoria[@csvType = '6'])">
+                  <input type="button" value="Dodaj koszt pośredni" onclick="return kosztZadania('AddCategoryRow', '30000000000000000000000000000000', 0);" />
+                </xsl:if>
               </td>
-              <xsl:for-each select="Rok"><td colspan="3"><xsl:apply-templates select="Suma" mode="pole"><xsl:with-param name="typ" select="'kwota'" /></xsl:apply-templates></td></xsl:for-each>
+              <xsl:variable name="typ"><xsl:choose><xsl:when test="Kategoria/@val = 'Wkład prywatny' or Kategoria/@val = 'w tym objęte pomocą publiczną' and $b/ObjetePomocaPubliczna/@val = 'N'">kwota</xsl:when><xsl:otherwise>odczyt</xsl:otherwise></xsl:choose></xsl:variable>
+              <xsl:for-each select="Rok"><td colspan="3"><xsl:apply-templates select="Suma" mode="pole"><xsl:with-param name="typ" select="$typ" /></xsl:apply-templates></td></xsl:for-each>
               <td><xsl:apply-templates select="Razem" mode="pole"><xsl:with-param name="typ" select="'odczyt'" /></xsl:apply-templates></td>
+              <td>&#160;</td>
             </tr>
           </xsl:otherwise>
         </xsl:choose>
+      </xsl:for-each>
+    </table>
+    <table class="pola">
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/LiczycProcentyKP" /><xsl:with-param name="etykieta" select="'Koszty pośrednie rozliczane ryczałtem'" /><xsl:with-param name="typ" select="'tnKoszty'" /><xsl:with-param name="polecenie" select="'KosztyPosrednieValueChanged'" /><xsl:with-param name="wartosc" select="'KosztyPosrednieValueChanged'" /><xsl:with-param name="pomoc" select="''" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/NieDotyczyKosztyPosrednie" /><xsl:with-param name="etykieta" select="'Koszty pośrednie nie dotyczą projektu'" /><xsl:with-param name="typ" select="'tnKoszty'" /><xsl:with-param name="polecenie" select="'KosztyPosrednieValueChanged_UsunObjetePomocaPubliczna'" /><xsl:with-param name="wartosc" select="'KosztyPosrednieValueChanged_OdblokujObjetePomocaPubliczna'" /><xsl:with-param name="pomoc" select="''" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/ZaliczycDoPomocyPublicznej" /><xsl:with-param name="etykieta" select="'Koszty pośrednie zaliczyć do pomocy publicznej'" /><xsl:with-param name="typ" select="'tnKoszty'" /><xsl:with-param name="polecenie" select="'WyliczObjetePomocaPubliczna'" /><xsl:with-param name="wartosc" select="'UsunObjetePomocaPubliczna'" /><xsl:with-param name="pomoc" select="''" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/ObjetePomocaPubliczna" /><xsl:with-param name="etykieta" select="'Koszty pośrednie w całości objęte pomocą publiczną'" /><xsl:with-param name="typ" select="'tnPrzelicz'" /><xsl:with-param name="pomoc" select="''" /></xsl:call-template>
+      <xsl:call-template name="pole"><xsl:with-param name="n" select="$b/MetodologiaWyliczenia" /><xsl:with-param name="etykieta" select="'Metodologia wyliczenia dofinansowania i wkładu prywatnego w ramach wydatków objętych pomocą publiczną'" /><xsl:with-param name="typ" select="'opis'" /><xsl:with-param name="pomoc" select="''" /></xsl:call-template>
+    </table>
+    <h4>Uzasadnienie kosztów</h4>
+    <table class="pola">
+      <xsl:for-each select="$b/Uzasadnieniekosztow/Uzasadnienie[position() &gt; 1]">
+        <xsl:call-template name="pole"><xsl:with-param name="n" select="Tresc" /><xsl:with-param name="etykieta" select="concat(Lp/@val, '. ', Tresc/@desc)" /><xsl:with-param name="typ" select="'opis'" /><xsl:with-param name="pomoc" select="''" /></xsl:call-template>
       </xsl:for-each>
     </table>
   </xsl:template>
 
   <!-- ===== V. harmonogram ===== -->
 
-  <!-- EtapHarmonogramu[2] to nagłówek, [3] wzór etapów zadania (guidZadanie 000...); zadania od [4]. -->
+  <!-- EtapHarmonogramu[2] to nagłówek (Etap[2] lata, [3] kwartały, [4] miesiące; Rok[1] każdego wiersza to wzór roku),
+       [3] wzór etapów zadania (guidZadanie 000...); zadania od [4]: Etap[1] wiersz zadania, dalej jego etapy.
+       Personel: osoba to EtapHarmonogramu z guid (wzór: guid pusty), jej wiersze to Etap z guidPersonel. -->
   <xsl:template name="harmonogram">
     <xsl:variable name="h" select="$W/HarmonogramRealizacjiProjektu/Harmonogram" />
     <xsl:variable name="n" select="$h/EtapHarmonogramu[2]" />
@@ -549,34 +589,87 @@
           <xsl:variable name="i" select="position() + 1" />
           <th colspan="{count(Okres)}"><xsl:value-of select="$n/Etap[2]/Rok[$i]/@val" />&#160;</th>
         </xsl:for-each>
+        <th rowspan="2">&#160;</th>
       </tr>
       <tr>
-        <xsl:for-each select="$n/Etap[4]/Rok[position() &gt; 1]/Okres"><th><xsl:value-of select="@val" /><xsl:text> </xsl:text></th></xsl:for-each>
+        <xsl:for-each select="$n/Etap[4]/Rok[position() &gt; 1]">
+          <xsl:variable name="i" select="position() + 1" />
+          <xsl:for-each select="Okres">
+            <xsl:variable name="j" select="position()" />
+            <th>
+              <xsl:choose>
+                <xsl:when test="@val = '-' or @val = ''"><xsl:value-of select="$n/Etap[3]/Rok[$i]/Okres[$j]/@val" /></xsl:when>
+                <xsl:otherwise><xsl:value-of select="@val" /></xsl:otherwise>
+              </xsl:choose>
+              <xsl:text> </xsl:text>
+            </th>
+          </xsl:for-each>
+        </xsl:for-each>
       </tr>
-      <xsl:for-each select="$h/EtapHarmonogramu[position() &gt; 3]">
-        <xsl:for-each select="Etap">
+      <xsl:for-each select="$h/EtapHarmonogramu[position() &gt; 3 and @guidZadanie != '' and (@guidZadanie != '10000000000000000000000000000000' or $W/DaneProjektu/ProjektZKomponentemPonadnarodowym/@val = 'T')]">
+        <xsl:variable name="zadanie" select="concat('Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[', count(preceding-sibling::EtapHarmonogramu) + 1, ']')" />
+        <xsl:for-each select="Etap[position() = 1 or not(../@v = '0')]">
           <tr>
             <xsl:choose>
               <xsl:when test="position() = 1">
                 <xsl:attribute name="class">zadanie</xsl:attribute>
                 <td>Zadanie <xsl:value-of select="@num" />: <xsl:value-of select="Opis/@val" />&#160;</td>
                 <xsl:for-each select="Rok[position() &gt; 1]/Okres"><td>&#160;</td></xsl:for-each>
+                <td>
+                  <xsl:call-template name="zwijanie"><xsl:with-param name="xpath" select="$zadanie" /><xsl:with-param name="v" select="../@v" /></xsl:call-template>
+                  <xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Dodaj etap'" /><xsl:with-param name="akcja" select="concat('return dodajEtap(&quot;', ../@guidZadanie, '&quot;);')" /></xsl:call-template>
+                </td>
               </xsl:when>
               <xsl:otherwise>
+                <xsl:attribute name="class">etap</xsl:attribute>
                 <td><xsl:apply-templates select="Opis" mode="pole"><xsl:with-param name="typ" select="'krotkie'" /></xsl:apply-templates></td>
-                <xsl:for-each select="Rok[position() &gt; 1]/Okres">
-                  <td>
-                    <select name="{@id}" id="{@id}">
-                      <option value="unchecked">&#160;</option>
-                      <option value="checked"><xsl:if test="@val = 'checked'"><xsl:attribute name="selected">selected</xsl:attribute></xsl:if>X</option>
-                    </select>
-                  </td>
-                </xsl:for-each>
+                <xsl:call-template name="miesiace" />
+                <td>
+                  <xsl:if test="position() &gt; 2"><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Usuń etap'" /><xsl:with-param name="akcja" select="concat('return usunWiersz(&quot;', $zadanie, '/Etap&quot;, ', position(), ');')" /></xsl:call-template></xsl:if>
+                  <xsl:text> </xsl:text>
+                </td>
               </xsl:otherwise>
             </xsl:choose>
           </tr>
         </xsl:for-each>
       </xsl:for-each>
+      <tr class="zadanie">
+        <td>Personel projektu</td>
+        <xsl:for-each select="$n/Etap[4]/Rok[position() &gt; 1]/Okres"><td>&#160;</td></xsl:for-each>
+        <td><input type="button" value="Dodaj osobę" onclick="return osoba('RowHarmonogram', '');" /></td>
+      </tr>
+      <xsl:for-each select="$h/EtapHarmonogramu[@guid != '' and Etap]">
+        <xsl:variable name="eh" select="count(preceding-sibling::EtapHarmonogramu) + 1" />
+        <xsl:for-each select="Etap">
+          <tr>
+            <xsl:attribute name="class"><xsl:choose><xsl:when test="position() = 1">osoba</xsl:when><xsl:otherwise>etap</xsl:otherwise></xsl:choose></xsl:attribute>
+            <td><xsl:apply-templates select="Opis" mode="pole"><xsl:with-param name="typ" select="'krotkie'" /></xsl:apply-templates></td>
+            <xsl:call-template name="miesiace" />
+            <td>
+              <xsl:choose>
+                <xsl:when test="position() = 1">
+                  <input type="button" value="Dodaj wiersz" onclick="return osoba('GuidHarmonogramOsoba', '{@guidPersonel}');" />
+                  <input type="button" value="Usuń osobę" onclick="return osoba('UsunGuidPersonel', '{@guidPersonel}');" />
+                </xsl:when>
+                <xsl:when test="position() &gt; 2"><xsl:call-template name="przycisk"><xsl:with-param name="tekst" select="'Usuń wiersz'" /><xsl:with-param name="akcja" select="concat('return usunWiersz(&quot;Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[', $eh, ']/Etap&quot;, ', position(), ');')" /></xsl:call-template></xsl:when>
+                <xsl:otherwise><xsl:text> </xsl:text></xsl:otherwise>
+              </xsl:choose>
+            </td>
+          </tr>
+        </xsl:for-each>
+      </xsl:for-each>
     </table>
+  </xsl:template>
+
+  <!-- Okresy (miesiące pierwszego roku, kwartały dalszych) wiersza harmonogramu: zaznaczone = "checked". -->
+  <xsl:template name="miesiace">
+    <xsl:for-each select="Rok[position() &gt; 1]/Okres">
+      <td>
+        <select name="{@id}" id="{@id}">
+          <option value="unchecked">&#160;</option>
+          <option value="checked"><xsl:if test="@val = 'checked'"><xsl:attribute name="selected">selected</xsl:attribute></xsl:if>X</option>
+        </select>
+      </td>
+    </xsl:for-each>
   </xsl:template>
 </xsl:stylesheet>
