@@ -80,9 +80,13 @@ function odswiez(el, metoda, wartosc) {
 }
 
 // Jak odswiez, ale porządkowanie wniosku jest poleceniem strony (np. UsunKomponentemPonadnarodowym), wysyłanym,
-// gdy nowa wartość zaczyna się od wartosc (pusta: zawsze).
+// gdy nowa wartość zaczyna się od wartosc (pusta: zawsze); inna wartość tylko odświeża stronę.
 function odswiezPoleceniem(el, polecenie, wartosc) {
-    sendCommand('', el.value.indexOf(wartosc) === 0 ? polecenie : '');
+    if (el.value.indexOf(wartosc) === 0) {
+        sendCommand('', polecenie);
+    } else {
+        doPost();
+    }
     return true;
 }
 
