@@ -120,11 +120,11 @@ namespace GWA.Tests
             s.Cmd("", "GuidHarmonogram", task, "");
             s.Post("txtAdd", "txtAdd", etap.Substring(1, etap.Length - 10), "txtAddMod", "1", "txtAddCol", "v", "txtNumRows", "command");
             s.Tab(Harm, etap + "Opis", "Rekrutacja", etap + "Rok[2]/Okres[1]", "checked", etap + "Rok[3]/Okres[2]", "checked");
-            Assert.Equal(2, Regex.Matches(Rows(s, "value=\"Rekrutacja\""), "selected=\"selected\">X").Count);
+            Assert.Equal(2, Regex.Matches(s.RowHtml("value=\"Rekrutacja\""), "selected=\"selected\">X").Count);
 
             Assert.Contains("Wygenerowano nowe tabele", s.Cmd("", "Date", "", "", DataDo, "31.03.2029"));
             Assert.Matches(">2029\\W*</th>", s.Tab(Harm));
-            Assert.Equal(2, Regex.Matches(Rows(s, "value=\"Rekrutacja\""), "selected=\"selected\">X").Count);
+            Assert.Equal(2, Regex.Matches(s.RowHtml("value=\"Rekrutacja\""), "selected=\"selected\">X").Count);
             Assert.Contains("<th colspan=\"3\">2029</th>", s.Tab(Szcz));
             Assert.Equal(3, s.Row("KOSZTY OGÓŁEM (4.1)").Length - 1);
             Assert.Contains("<th>2029</th>", s.Tab(Budzet));
@@ -175,10 +175,6 @@ namespace GWA.Tests
             Assert.EndsWith("_ksi.xml", link);
             Assert.Contains("<WnioskDofinansowanie>1000.00</WnioskDofinansowanie>", b.Get(link).Text);
         }
-
-        // the table rows of the page that hold text
-        private static string Rows(Browser s, string text) =>
-            string.Concat(Regex.Matches(s.Page, "<tr[^>]*>(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Value).Where(r => r.Contains(text)));
 
         private static Dictionary<string, byte[]> Entries(byte[] zip)
         {

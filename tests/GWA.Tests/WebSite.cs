@@ -170,8 +170,10 @@ namespace GWA.Tests
         }
 
         // numbers shown in, and the first field of, the first table row holding text
-        public string[] Row(string text) => All(Rows("[^>]*").First(r => r.Contains(text)), "<input[^>]*value=\"([0-9.,]+)\"");
-        public string RowField(string text) => Fields(Rows("[^>]*").First(r => r.Contains(text)))[0];
+        public string[] Row(string text) => All(RowHtml(text), "<input[^>]*value=\"([0-9.,]+)\"");
+        public string RowField(string text) => Fields(RowHtml(text))[0];
+        // the first table row holding text
+        public string RowHtml(string text) => Rows("[^>]*").First(r => r.Contains(text));
 
         // field names of each row of a class (koszt, zadanie) of the detailed budget
         public string[][] Names(string cls) => Rows(" class=\"" + cls + "\"").Select(Fields).ToArray();
