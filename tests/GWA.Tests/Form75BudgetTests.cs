@@ -60,6 +60,22 @@ namespace GWA.Tests
         }
 
         [Fact]
+        public void PreviewAndPdfListTheTaskAndItsCostInBothBudgets()
+        {
+            Browser s = Form();
+            string[] add = AddCost(s);
+            s.Cmd(SZB, "AddCategoryRow", add[0], add[1], Koszt(1, "Kategoria"), "Instruktor", Koszt(1, "Rok[1]/Ilosc"), "100", Koszt(1, "Rok[1]/CenaJednostkowa"), "80");
+            s.Post("btnPodglad");
+            string preview = s.Get("Podglad.aspx").Text;
+            Assert.Contains("<td>Kategoria / Kategoria</td><td>Szkolenia</td>", preview);
+            Assert.Contains("<td>Kategoria / Kategoria</td><td>Instruktor</td>", preview);
+            Assert.Contains("<td>Kategoria / Razem</td><td>8000.00</td>", preview);
+            Assert.Contains("KategoriaWydatku / Kategoria / Kategoria</td><td>Szkolenia</td>", preview);
+            string pdf = ExportTests.PdfText(s.Get(DownloadLink(s.Post("btnWygeneruj"), "[^']*\\.pdf")).Body);
+            Assert.Contains("Instruktor", pdf);
+        }
+
+        [Fact]
         public void RemovingACostRecalculatesAndFallingBelowTwoMillionAsksFirst()
         {
             Browser s = Form();

@@ -13,7 +13,7 @@
         <xsl:for-each select="Dokumenty/Wniosek/*[*]">
           <h3><xsl:value-of select="name()" /></h3>
           <table border="1" cellspacing="0" cellpadding="3">
-            <xsl:for-each select=".//*[@val and not(ancestor-or-self::*[@break = '1' and (@guid = '' or @add = '1')])]">
+            <xsl:for-each select=".//*[@val and not(ancestor-or-self::*[@break = '1' and (@guid = '' or @add = '1' and not(@guid))])]">
               <tr>
                 <td><xsl:for-each select="ancestor::*[count(ancestor::*) &gt; 2]"><xsl:value-of select="name()" /> / </xsl:for-each><xsl:value-of select="name()" /></td>
                 <td><xsl:value-of select="@val" /></td>
