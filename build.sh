@@ -19,12 +19,13 @@ case "$1" in
 test)
     dotnet build tests/GWA.Tests/GWA.Tests.csproj -nologo -v q
     runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+    log="${TMPDIR:-/tmp}/gwa-tests.log"
     set +e
-    mono "$runner" tests/GWA.Tests/bin/GWA.Tests.dll -noappdomain -parallel none | tee "${TMPDIR:-/tmp}/gwa-tests.log"
+    mono "$runner" tests/GWA.Tests/bin/GWA.Tests.dll -noappdomain -parallel none | tee "$log"
     status=${PIPESTATUS[0]}
-    total=$(grep -o 'Total: [0-9]*' "${TMPDIR:-/tmp}/gwa-tests.log" | tail -1 | grep -o '[0-9]*')
-    failed=$(grep -o 'Failed: [0-9]*' "${TMPDIR:-/tmp}/gwa-tests.log" | tail -1 | grep -o '[0-9]*')
-    errors=$(grep -o 'Errors: [0-9]*' "${TMPDIR:-/tmp}/gwa-tests.log" | tail -1 | grep -o '[0-9]*')
+    total=$(grep -o 'Total: [0-9]*' "$log" | tail -1 | grep -o '[0-9]*')
+    failed=$(grep -o 'Failed: [0-9]*' "$log" | tail -1 | grep -o '[0-9]*')
+    errors=$(grep -o 'Errors: [0-9]*' "$log" | tail -1 | grep -o '[0-9]*')
     failed=$(( ${failed:-0} + ${errors:-0} ))
     echo "$(( ${total:-0} - failed )) passed, $failed failed"
     exit $status
