@@ -1,4 +1,6 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 using System.Web;
 using System.Web.SessionState;
 namespace GWA.Engine
@@ -14,8 +16,10 @@ namespace GWA.Engine
 		}
 
 		public string ComputeSecurityCode (string id) {
-            string verificationHash = (id + GetClientsFingersprint()).GetHashCode().ToString("X2").Substring(1, 3);
-			return verificationHash;
+			using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(GWAApp.InstanceGuid))) {
+				string verificationHash = BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(id + GetClientsFingersprint())), 0, 16).Replace("-", "");
+				return verificationHash;
+			}
 		}
 
 		public override string CreateSessionID (HttpContext context) {
