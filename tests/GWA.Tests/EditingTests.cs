@@ -68,7 +68,9 @@ namespace GWA.Tests
 
             c.Set("divTableCharakterystykaProjektu", "Osoby bezrobotne", "7", "Osoby zatrudnione", "3");
             c.Tab(Budzet);
-            c.Cmd("", "WyliczanieBudzetu", "", "", c.RowField("4.3 Wkład własny"), "100,5", c.RowField("4.2 Przychód projektu"), "0.01");
+            c.Cmd("", "WyliczanieBudzetu", "", "", c.RowField("4.3 Wkład własny"), "100,5", c.RowField("4.2 Przychód projektu"), "0.019");
+            // a yearly value keeps two decimals, as its total does
+            Assert.Equal(new[] { "0.01", "0.01" }, c.Row("4.2 Przychód projektu"));
             Assert.Equal(new[] { "999.48", "999.48" }, c.Row("4.4 Wnioskowane dofinansowanie"));
             Assert.Equal(new[] { "109.99" }, c.Row("Koszt przypadający na jednego uczestnika"));
         }

@@ -59,7 +59,7 @@ namespace GWA.Defs
                     // On a successful parse the unit price is written back trimmed by
                     // cutDecimalText and with a dot separator, so the stored form is normalised as
                     // a side effect of recalculation.
-                    if (!double.TryParse(cutDecimalText(((XmlElement)zadanieRok.SelectSingleNode("CenaJednostkowa")).GetAttribute("val").Replace(".", ",")), out zadCena)) zadCena = 0; else ((XmlElement)zadanieRok.SelectSingleNode("CenaJednostkowa")).SetAttribute("val", cutDecimalText(((XmlElement)zadanieRok.SelectSingleNode("CenaJednostkowa")).GetAttribute("val")).Replace(",", "."));
+                    if (!double.TryParse(cutDecimalText(((XmlElement)zadanieRok.SelectSingleNode("CenaJednostkowa")).GetAttribute("val").Replace(".", ",")), out zadCena)) zadCena = 0; else ((XmlElement)zadanieRok.SelectSingleNode("CenaJednostkowa")).SetAttribute("val", cutDecimalText(((XmlElement)zadanieRok.SelectSingleNode("CenaJednostkowa")).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     zadLacznie = zadIlosc * zadCena;
                     // Each year's line total is rounded to two places before summing, so the task
                     // total equals the sum of the displayed year values; for example 3 × 1.115 =
@@ -312,13 +312,12 @@ namespace GWA.Defs
                     if (double.TryParse(cutDecimalText(((XmlElement)etapyKKPCalosc[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")), out kp_rok))
                     {
                         kkp_razem += kp_rok;
-                        // The guard checks the overall total, not the year's total; a year with
-                        // zero total costs can still divide by zero here and give Infinity or NaN.
-                        // Example: 2000 cross-financing against 40000 total gives 5.00.
+                        // A year with zero total costs gives 0. Example: 2000 cross-financing
+                        // against 40000 total gives 5.00.
                         if (kosztyCalosc > 0)
                         {
                             double.TryParse(cutDecimalText(((XmlElement)kosztyOgolemList[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")), out kp_rok_kkp);
-                            kkp_razem_proc = kp_rok / kp_rok_kkp;
+                            kkp_razem_proc = kp_rok_kkp > 0 ? kp_rok / kp_rok_kkp : 0;
                             kkp_razem_proc = kkp_razem_proc * 100.0; // 100%
                             kkp_razem_proc = (double)Math.Round(kkp_razem_proc, 2, MidpointRounding.AwayFromZero);
                             ((XmlElement)zadaniaRazemLata[i].SelectSingleNode("Suma")).SetAttribute("val", addZero(kkp_razem_proc.ToString()).Replace(",", "."));
@@ -327,7 +326,7 @@ namespace GWA.Defs
                         {
                             ((XmlElement)zadaniaRazemLata[i].SelectSingleNode("Suma")).SetAttribute("val", "0.00");
                         }
-                        ((XmlElement)etapyKKPCalosc[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)etapyKKPCalosc[i].SelectSingleNode("Suma")).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)etapyKKPCalosc[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)etapyKKPCalosc[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     }
                 }
                 sumaKKP.SetAttribute("val", addZero(kkp_razem.ToString()).Replace(",", "."));
@@ -382,7 +381,7 @@ namespace GWA.Defs
                             {
                                 ((XmlElement)kosztyPosrednieProcentLista[i].SelectSingleNode("Suma")).SetAttribute("val", "0.00");
                             }
-                            ((XmlElement)kosztyBezposredniaLista[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)kosztyBezposredniaLista[i].SelectSingleNode("Suma")).GetAttribute("val")).Replace(",", "."));
+                            ((XmlElement)kosztyBezposredniaLista[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)kosztyBezposredniaLista[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         }
                         else
                         {

@@ -466,7 +466,7 @@ namespace GWA.Defs
                 // years are left unchanged and count as 0.
                 if (double.TryParse(cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")), out val))
                 {
-                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     yearSum += val;
                 }
             }
@@ -480,7 +480,7 @@ namespace GWA.Defs
                 double val = 0.0;
                 if (double.TryParse(cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")), out val))
                 {
-                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     yearSum += val;
                 }
             }
@@ -493,7 +493,7 @@ namespace GWA.Defs
                 double val = 0.0;
                 if (double.TryParse(cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")), out val))
                 {
-                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     yearSum += val;
                 }
             }
@@ -505,7 +505,7 @@ namespace GWA.Defs
                 double val = 0.0;
                 if (double.TryParse(cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")), out val))
                 {
-                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)n).SetAttribute("val", cutDecimalText(((XmlElement)n).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     yearSum += val;
                 }
             }
@@ -524,19 +524,19 @@ namespace GWA.Defs
                 double val = 0.0;
                 if (double.TryParse(cutDecimalText(((XmlElement)w_4_1.SelectNodes("Rok")[c]).GetAttribute("val").Replace(".", ",")), out val))
                 {
-                    ((XmlElement)w_4_1.SelectNodes("Rok")[c]).SetAttribute("val", cutDecimalText(((XmlElement)w_4_1.SelectNodes("Rok")[c]).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)w_4_1.SelectNodes("Rok")[c]).SetAttribute("val", cutDecimalText(((XmlElement)w_4_1.SelectNodes("Rok")[c]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     summyA += val;
                 }
                 double usedVal = 0.0;
                 if (double.TryParse(cutDecimalText(((XmlElement)w_4_2.SelectNodes("Rok")[c]).GetAttribute("val").Replace(".", ",")), out usedVal))
                 {
-                    ((XmlElement)w_4_2.SelectNodes("Rok")[c]).SetAttribute("val", cutDecimalText(((XmlElement)w_4_2.SelectNodes("Rok")[c]).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)w_4_2.SelectNodes("Rok")[c]).SetAttribute("val", cutDecimalText(((XmlElement)w_4_2.SelectNodes("Rok")[c]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     summyA -= usedVal;
                 }
                 double own = 0.0;
                 if (double.TryParse(cutDecimalText(((XmlElement)w_4_3.SelectNodes("Rok")[c]).GetAttribute("val").Replace(".", ",")), out own))
                 {
-                    ((XmlElement)w_4_3.SelectNodes("Rok")[c]).SetAttribute("val", cutDecimalText(((XmlElement)w_4_3.SelectNodes("Rok")[c]).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)w_4_3.SelectNodes("Rok")[c]).SetAttribute("val", cutDecimalText(((XmlElement)w_4_3.SelectNodes("Rok")[c]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     summyA -= own;
                 }
                 ((XmlElement)w_4_2_1.SelectNodes("Rok")[c]).SetAttribute("val", summyA.ToString().Replace(",", "."));

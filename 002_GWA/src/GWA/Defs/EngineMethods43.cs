@@ -1068,7 +1068,7 @@ namespace GWA.Defs
                         else
                             ((XmlElement)lataCrossfinancing2applyTo[i].SelectSingleNode("Suma")).SetAttribute("val", "0.00");
 
-                        ((XmlElement)lataCrossfinancing[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)lataCrossfinancing[i].SelectSingleNode("Suma")).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)lataCrossfinancing[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)lataCrossfinancing[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     }
                 }
                 RazemCrossfinancing.SetAttribute("val", addZero(SumaCross.ToString()).Replace(",", "."));
@@ -1109,7 +1109,7 @@ namespace GWA.Defs
                             else
                                 ((XmlElement)lataPosredniePauschal[i].SelectSingleNode("Suma")).SetAttribute("val", "0.00");
 
-                            ((XmlElement)lataBezposrednie[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)lataBezposrednie[i].SelectSingleNode("Suma")).GetAttribute("val")).Replace(",", "."));
+                            ((XmlElement)lataBezposrednie[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)lataBezposrednie[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         }
                         else
                             ((XmlElement)lataPosredniePauschal[i].SelectSingleNode("Suma")).SetAttribute("val", "0.00");
@@ -1192,7 +1192,7 @@ namespace GWA.Defs
                 Lata4_2 = 0;
                 if (double.TryParse(cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")), out Lata4_2))
                 {
-                    ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     DLugoscKategorii4_2 += Lata4_2;
                 }
             }
@@ -1206,7 +1206,7 @@ namespace GWA.Defs
                     Lata4_3 = 0;
                     if (double.TryParse(cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")), out Lata4_3))
                     {
-                        ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         DLugoscKategorii4_3 += Lata4_3;
                     }
                 }
@@ -1221,7 +1221,7 @@ namespace GWA.Defs
                     Lata4_3_1 = 0;
                     if (double.TryParse(cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")), out Lata4_3_1))
                     {
-                        ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         DLugoscKategorii4_3_1 += Lata4_3_1;
                     }
                 }
@@ -1233,7 +1233,7 @@ namespace GWA.Defs
                     Lata4_3_2 = 0;
                     if (double.TryParse(cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")), out Lata4_3_2))
                     {
-                        ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)rok).SetAttribute("val", cutDecimalText(((XmlElement)rok).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         DLugoscKategorii4_3_2 += Lata4_3_2;
                     }
                 }
@@ -1251,19 +1251,19 @@ namespace GWA.Defs
                     double LataWartosc = 0;
                     if (double.TryParse(cutDecimalText(((XmlElement)Koszty4_1.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")), out LataWartosc))
                     {
-                        ((XmlElement)Koszty4_1.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((XmlElement)Koszty4_1.SelectNodes("Rok")[i]).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)Koszty4_1.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((XmlElement)Koszty4_1.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         LataWartosc4_1 += LataWartosc;
                     }
                     double LataPrzychod = 0;
                     if (double.TryParse(cutDecimalText(((XmlElement)Przychod4_2.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")), out LataPrzychod))
                     {
-                        ((XmlElement)Przychod4_2.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((XmlElement)Przychod4_2.SelectNodes("Rok")[i]).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)Przychod4_2.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((XmlElement)Przychod4_2.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         LataWartosc4_1 -= LataPrzychod;
                     }
                     double LataWkladWlasny = 0;
                     if (double.TryParse(cutDecimalText(((XmlElement)WkladWlasny4_3.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")), out LataWkladWlasny))
                     {
-                        ((XmlElement)WkladWlasny4_3.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((XmlElement)WkladWlasny4_3.SelectNodes("Rok")[i]).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)WkladWlasny4_3.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((XmlElement)WkladWlasny4_3.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         LataWartosc4_1 -= LataWkladWlasny;
                     }
                     ((XmlElement)WnioskowaneDofinansowanie4_4.SelectNodes("Rok")[i]).SetAttribute("val", LataWartosc4_1.ToString().Replace(",", "."));

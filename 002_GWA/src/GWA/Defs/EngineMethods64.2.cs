@@ -32,7 +32,7 @@ namespace GWA.Defs
                 // with a dot. Unparsable values are left unchanged and add nothing to the sum.
                 if (Double.TryParse(cutDecimalText(((System.Xml.XmlElement)y).GetAttribute("val").Replace(".", ",")), out rowsum))
                 {
-                    ((System.Xml.XmlElement)y).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)y).GetAttribute("val")).Replace(",", "."));
+                    ((System.Xml.XmlElement)y).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)y).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     // The total is rebuilt from the yearly values on every call, so an edited
                     // "Ogolem" value is always overwritten.
                     inner += rowsum;
@@ -51,7 +51,7 @@ namespace GWA.Defs
                         double wrow = 0;
                         if (Double.TryParse(cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")), out wrow))
                         {
-                            ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val")).Replace(",", "."));
+                            ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                             suma += wrow;
                         }
                     }
@@ -69,7 +69,7 @@ namespace GWA.Defs
                         double wrow = 0;
                         if (Double.TryParse(cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")), out wrow))
                         {
-                            ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val")).Replace(",", "."));
+                            ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                             suma += wrow;
                         }
                     }
@@ -86,7 +86,7 @@ namespace GWA.Defs
                     double wrow = 0;
                     if (Double.TryParse(cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")), out wrow))
                     {
-                        ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val")).Replace(",", "."));
+                        ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         suma += wrow;
                     }
                 }
@@ -101,7 +101,7 @@ namespace GWA.Defs
                     double wrow = 0;
                     if (Double.TryParse(cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")), out wrow))
                     {
-                        ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val")).Replace(",", "."));
+                        ((System.Xml.XmlElement)x).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)x).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                         suma += wrow;
                     }
                 }
@@ -126,7 +126,7 @@ namespace GWA.Defs
                         // parsed, it counts as zero.
                         if (Double.TryParse(cutDecimalText(((System.Xml.XmlElement)kosztyOgolem.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")), out _Trazem))
                         {
-                            ((System.Xml.XmlElement)kosztyOgolem.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)kosztyOgolem.SelectNodes("Rok")[i]).GetAttribute("val")).Replace(",", "."));
+                            ((System.Xml.XmlElement)kosztyOgolem.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)kosztyOgolem.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                             wartoscKosztyOgolem += _Trazem;
                         }
                         double _Wrazem = 0;
@@ -134,7 +134,7 @@ namespace GWA.Defs
                         // so writing it back here leaves it unchanged.
                         if (Double.TryParse(cutDecimalText(((System.Xml.XmlElement)wkladWlasny.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")), out _Wrazem))
                         {
-                            ((System.Xml.XmlElement)wkladWlasny.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)wkladWlasny.SelectNodes("Rok")[i]).GetAttribute("val")).Replace(",", "."));
+                            ((System.Xml.XmlElement)wkladWlasny.SelectNodes("Rok")[i]).SetAttribute("val", cutDecimalText(((System.Xml.XmlElement)wkladWlasny.SelectNodes("Rok")[i]).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                             wartoscKosztyOgolem -= _Wrazem;
                         }
 

@@ -436,7 +436,7 @@ namespace GWA.Defs
                     {
                         ((XmlElement)kategoriaCrossFinBruttoYears[i].SelectSingleNode("Suma")).SetAttribute("val", "0.00");
                     }
-                    ((XmlElement)kategoriaObjCfYears[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)kategoriaObjCfYears[i].SelectSingleNode("Suma")).GetAttribute("val")).Replace(",", "."));
+                    ((XmlElement)kategoriaObjCfYears[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)kategoriaObjCfYears[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                 }
             }
             kategoriaCrossFinRazem.SetAttribute("val", addZero(calaCF.ToString()).Replace(",", "."));
@@ -484,7 +484,7 @@ namespace GWA.Defs
                         {
                             ((XmlElement)kategoriaPosRyczaltemYears[i].SelectSingleNode("Suma")).SetAttribute("val", "0.00");
                         }
-                        ((XmlElement)kategoriaKosztBezYears[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)kategoriaKosztBezYears[i].SelectSingleNode("Suma")).GetAttribute("val")).Replace(",", "."));
+                        ((XmlElement)kategoriaKosztBezYears[i].SelectSingleNode("Suma")).SetAttribute("val", cutDecimalText(((XmlElement)kategoriaKosztBezYears[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")).Replace(",", "."));
                     }
                     else
                     {
