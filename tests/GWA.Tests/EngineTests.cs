@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using GWA.Defs;
@@ -31,6 +32,27 @@ namespace GWA.Tests
                 using (StringWriter writer = new StringWriter(sb))
                     GWAApp.LoadTransform(stylesheet).Transform(new XmlDocClass(xml), null, writer);
                 return sb.ToString();
+            });
+        }
+
+        // A task's rows added as DodajZadania of version 4.3 adds them; the document afterwards.
+        public string AddTask(string xml, string path)
+        {
+            return InRequest(() =>
+            {
+                XmlDocClass doc = new XmlDocClass(xml);
+                new EngineMethods43().DodajZadanie(path, 1, doc, new GWAGuid());
+                return doc.OuterXml;
+            });
+        }
+
+        public string YearHeaders(string xml)
+        {
+            return InRequest(() =>
+            {
+                XmlDocClass doc = new XmlDocClass(xml);
+                new EngineMethods43().uzupelnijNaglowikiLat_Budzet(doc);
+                return doc.OuterXml;
             });
         }
 
@@ -112,6 +134,29 @@ namespace GWA.Tests
             Assert.Equal(new DateTime(2012, 2, 29), doc.DataDo);
             ((XmlElement)doc.Wniosek.SelectSingleNode("DaneProjektu/OkresRealizacjiProjektu/DataDo")).SetAttribute("val", "31.02.2012");
             Assert.Null(doc.DataDo);
+        }
+
+        [Fact]
+        public void AddedTaskPassesOverCommentsInItsTemplate()
+        {
+            XmlDocClass doc = new XmlDocClass(runner.AddTask("<Dokumenty><Wniosek><SzczegolowyBudzetProjektu><Kategoria add='1' break='1' guid=''>"
+                + "<!-- wzór zadania --><Kategoria val='' break='1'/><Rok val='2012' break='1'><!-- rok --><Suma val='0' break='1'><!-- suma --></Suma></Rok>"
+                + "</Kategoria></SzczegolowyBudzetProjektu></Wniosek></Dokumenty>", "Wniosek/SzczegolowyBudzetProjektu/Kategoria"));
+
+            XmlNodeList zadania = doc.Wniosek.SelectNodes("SzczegolowyBudzetProjektu/Kategoria");
+            Assert.Equal(2, zadania.Count);
+            Assert.Equal("1", ((XmlElement)zadania[0].SelectSingleNode("Rok/Suma")).GetAttribute("break"));
+            Assert.Equal("0", ((XmlElement)zadania[1].SelectSingleNode("Rok/Suma")).GetAttribute("break"));
+            Assert.Equal(32, ((XmlElement)zadania[1]).GetAttribute("guid").Length);
+        }
+
+        [Fact]
+        public void YearHeadersFillTheColumnsOfTheHeaderRow()
+        {
+            XmlDocClass doc = new XmlDocClass(runner.YearHeaders("<Dokumenty><Wniosek><DaneProjektu><OkresRealizacjiProjektu><DataOd val='01.03.2011'/>"
+                + "<DataDo val='31.12.2013'/></OkresRealizacjiProjektu></DaneProjektu><BudzetProjektu><KategoriaWydatku><Kategoria><Kategoria val='Kategoria'/>"
+                + "<Rok val=''/><Rok val=''/></Kategoria></KategoriaWydatku></BudzetProjektu></Wniosek></Dokumenty>"));
+            Assert.Equal(new[] { "2011", "2012" }, doc.Wniosek.SelectNodes("BudzetProjektu/KategoriaWydatku/Kategoria/Rok/@val").Cast<XmlNode>().Select(a => a.Value));
         }
 
         [Theory]

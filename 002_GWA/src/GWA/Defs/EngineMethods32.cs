@@ -149,10 +149,9 @@ namespace GWA.Defs
                 {
                     System.Xml.XmlNodeList xmlnRok = elementWydatek.SelectNodes("Rok");
 
-                    // Assumes the header row has at least iIleLat Rok children; a project spanning
-                    // more years than there are Rok columns throws here. Example: 2014-03-01 to
+                    // Fills as many Rok columns as the header row has. Example: 2014-03-01 to
                     // 2016-02-28 gives 3 years, so headers 2014, 2015, 2016.
-                    for (int i = 0; i < iIleLat; i++)
+                    for (int i = 0; i < iIleLat && i < xmlnRok.Count; i++)
                     {
                         System.Xml.XmlElement elementNaglowek = (System.Xml.XmlElement)xmlnRok[i];
                         elementNaglowek.SetAttribute("val", (oDataOd.Year + i).ToString());

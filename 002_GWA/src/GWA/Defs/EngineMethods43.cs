@@ -397,7 +397,7 @@ namespace GWA.Defs
                                 ((XmlElement)rowBudget).SetAttribute("break", "0");
 
                             foreach (XmlNode rowBudgetSub in rowBudget.ChildNodes)
-                                if (((XmlElement)rowBudgetSub).GetAttribute("break") != "3")
+                                if (!(rowBudgetSub is XmlComment) && ((XmlElement)rowBudgetSub).GetAttribute("break") != "3")
                                     ((XmlElement)rowBudgetSub).SetAttribute("break", "0");
                         }
                     }
@@ -431,11 +431,13 @@ namespace GWA.Defs
 
                         foreach (XmlNode rowBudget in rowHarmo.ChildNodes)
                         {
+                            if (rowBudget is XmlComment)
+                                continue;
                             if (((XmlElement)rowBudget).GetAttribute("break") != "3" && ((XmlElement)rowBudget).GetAttribute("break") != "1")
                                 ((XmlElement)rowBudget).SetAttribute("break", "1");
 
                             foreach (XmlNode rowBudgetSub in rowBudget.ChildNodes)
-                                if (!(rowHarmo is XmlComment) && ((XmlElement)rowBudgetSub).GetAttribute("break") != "3" && ((XmlElement)rowBudgetSub).GetAttribute("break") != "1")
+                                if (!(rowBudgetSub is XmlComment) && ((XmlElement)rowBudgetSub).GetAttribute("break") != "3" && ((XmlElement)rowBudgetSub).GetAttribute("break") != "1")
                                     ((XmlElement)rowBudgetSub).SetAttribute("break", "1");
                         }
                     }

@@ -468,7 +468,7 @@ namespace GWA.Defs
                                             ((XmlElement)ab).SetAttribute("break", "0");
                                         foreach (XmlNode cb in ab.ChildNodes)
                                         {
-                                            if (((XmlElement)cb).GetAttribute("break") != "3")
+                                            if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
                                                 ((XmlElement)cb).SetAttribute("break", "0");
                                         }
                                     }
@@ -522,14 +522,13 @@ namespace GWA.Defs
                             ((XmlElement)chnode).SetAttribute("break", "1");
                         foreach (XmlNode ab in chnode.ChildNodes)
                         {
-
+                            if (ab is XmlComment)
+                                continue;
                             if (((XmlElement)ab).GetAttribute("break") != "3")
                                 ((XmlElement)ab).SetAttribute("break", "1");
                             foreach (XmlNode cb in ab.ChildNodes)
                             {
-                                // This tests chnode, which is already known not to be a comment,
-                                // so a comment at the cb level still reaches the cast.
-                                if (!(chnode is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
+                                if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
                                     ((XmlElement)cb).SetAttribute("break", "1");
                             }
                         }
@@ -540,9 +539,8 @@ namespace GWA.Defs
 
         /// <summary>
         /// Same duplication as the ref overload, but always with a freshly created guid, and
-        /// guidPersonel on direct children is also rewritten to it. Unlike the other overload it
-        /// does not skip comment nodes, so a comment among the cloned nodes or their children would
-        /// fail the XmlElement casts.
+        /// guidPersonel on direct children is also rewritten to it. Comment nodes among the
+        /// children are skipped, as in the other overload.
         /// </summary>
         public override void DodajZadanie(string _txtAdd, int _rows, XmlDocClass _xmlDoc)
         {
@@ -580,6 +578,8 @@ namespace GWA.Defs
                 {
                     foreach (XmlNode chnode in node.ChildNodes)
                     {
+                        if (chnode is XmlComment)
+                            continue;
                         bool _fGuidChildNode = false;
                         bool _fGuidPersonelChildNode = false;
                         foreach (XmlAttribute at in chnode.Attributes)
@@ -605,11 +605,13 @@ namespace GWA.Defs
                             ((XmlElement)chnode).SetAttribute("break", "0");
                         foreach (XmlNode ab in chnode.ChildNodes)
                         {
+                            if (ab is XmlComment)
+                                continue;
                             if (((XmlElement)ab).GetAttribute("break") != "3")
                                 ((XmlElement)ab).SetAttribute("break", "0");
                             foreach (XmlNode cb in ab.ChildNodes)
                             {
-                                if (((XmlElement)cb).GetAttribute("break") != "3")
+                                if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
                                     ((XmlElement)cb).SetAttribute("break", "0");
                             }
                         }
@@ -639,15 +641,19 @@ namespace GWA.Defs
 
                 foreach (XmlNode chnode in oldNodes.ChildNodes)
                 {
+                    if (chnode is XmlComment)
+                        continue;
                     if (((XmlElement)chnode).GetAttribute("break") != "3")
                         ((XmlElement)chnode).SetAttribute("break", "1");
                     foreach (XmlNode ab in chnode.ChildNodes)
                     {
+                        if (ab is XmlComment)
+                            continue;
                         if (((XmlElement)ab).GetAttribute("break") != "3")
                             ((XmlElement)ab).SetAttribute("break", "1");
                         foreach (XmlNode cb in ab.ChildNodes)
                         {
-                            if (((XmlElement)cb).GetAttribute("break") != "3")
+                            if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
                                 ((XmlElement)cb).SetAttribute("break", "1");
                         }
                     }
