@@ -3869,7 +3869,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         // Transformacja dokumentu XML
         using (StringWriter sr = new StringWriter(sb))
         {
-            xslt.Transform(myclone, arg, sr);
+            xslt.Transform(xmlDocRes, arg, sr);
             sr.Close();
         }
         // wstrzyknięcie wygenerowanego xhtml do generatora raportu pdf

@@ -34,7 +34,7 @@ public class PobierzPDF : System.Web.UI.Page
 		StringBuilder strbuilder = new StringBuilder();
 
 		using (StringWriter htmlwriter = new StringWriter(strbuilder)) {
-			objXslt.Transform(doc, ArgsList, htmlwriter);
+			objXslt.Transform(objTemp, ArgsList, htmlwriter);
 			htmlwriter.Close();
 		}
         

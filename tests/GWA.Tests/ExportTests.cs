@@ -37,6 +37,7 @@ namespace GWA.Tests
         public void PdfLinkDownloadsThePdfWithTheTitleAndAmounts()
         {
             Browser b = FilledForm();
+            b.Post("hfActiveDiv", "#Wniosek/Beneficjent/NazwaProjektodawcy", "Fundacja Rozwoju\r\nOddział w Łodzi", "hfActiveDiv", "divTableBeneficjent");
             string link = DownloadLink(b.Post("btnWygeneruj"), "Szkolenia_zawodowe_dla_mieszkancow_Lodzi_\\d{4}_\\d\\d_\\d\\d_\\d{4}\\.pdf");
             Reply pdf = b.Get(link);
             Assert.StartsWith("attachment; filename=" + link, pdf.Headers["Content-Disposition"]);
@@ -44,6 +45,8 @@ namespace GWA.Tests
             Assert.Contains(Title, text);
             Assert.Contains("1500.00", text);
             Assert.Contains("2500", text);
+            // a line break of a field stays a line break
+            Assert.Contains("Fundacja Rozwoju\nOddział w Łodzi", text);
         }
 
         [Fact]

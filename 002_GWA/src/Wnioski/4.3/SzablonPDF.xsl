@@ -18,12 +18,24 @@
             <xsl:for-each select=".//*[@val and not(ancestor-or-self::*[@break = '1' and (@guid = '' or @add = '1' and not(@guid))])]">
               <tr>
                 <td width="40%"><xsl:for-each select="ancestor::*[count(ancestor::*) &gt; 2]"><xsl:value-of select="name()" /> / </xsl:for-each><xsl:value-of select="name()" /></td>
-                <td><xsl:value-of select="@val" /></td>
+                <td><xsl:call-template name="wiersze"><xsl:with-param name="tekst" select="@val" /></xsl:call-template></td>
               </tr>
             </xsl:for-each>
           </table>
         </xsl:for-each>
       </body>
     </html>
+  </xsl:template>
+
+  <!-- Podziały wierszy w wartości (PobierzPDF zamienia je na <br>) jako podziały wierszy wydruku. -->
+  <xsl:template name="wiersze">
+    <xsl:param name="tekst" />
+    <xsl:choose>
+      <xsl:when test="contains($tekst, '&lt;br&gt;')">
+        <xsl:value-of select="substring-before($tekst, '&lt;br&gt;')" /><br />
+        <xsl:call-template name="wiersze"><xsl:with-param name="tekst" select="substring-after($tekst, '&lt;br&gt;')" /></xsl:call-template>
+      </xsl:when>
+      <xsl:otherwise><xsl:value-of select="$tekst" /></xsl:otherwise>
+    </xsl:choose>
   </xsl:template>
 </xsl:stylesheet>
