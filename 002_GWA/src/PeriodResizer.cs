@@ -107,7 +107,7 @@ public class PeriodResizer:XUtils
 
         }
         // The month count is the smaller of the two documents' Okres counts in the reference
-        // stage, so the copy never reads months that only one side has.
+        // stage; a month that the old document lacks in another stage keeps its new value.
         var minimumReferenceNodes = new[] { 
             xmlDoc.Wniosek.SelectNodes(String.Format("HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[{0}]/Etap[{1}]/Rok[2]/Okres[{2}]", 2, 1, "true()")).Count
             , oldXmlDoc.Wniosek.SelectNodes(String.Format("HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[{0}]/Etap[{1}]/Rok[2]/Okres[{2}]", 2, 1, "true()")).Count
@@ -152,7 +152,8 @@ public class PeriodResizer:XUtils
                     }
                     var xp4 = xp;
                     var existing_node = oldXmlDoc.Wniosek.SelectSingleNode(xp4);
-                    target_node.Attributes["val"].Value = existing_node.Attributes["val"].Value;
+                    if (existing_node != null)
+                        target_node.Attributes["val"].Value = existing_node.Attributes["val"].Value;
                         
                 }
 

@@ -110,7 +110,7 @@ namespace GWA.Defs
 			}
 			catch (Exception ex)
 			{
-
+				czyMoznaWyliczycStatystki = false;
 			}
 
 			try

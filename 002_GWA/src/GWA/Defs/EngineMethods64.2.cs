@@ -242,9 +242,9 @@ namespace GWA.Defs
             {
                 // When the table does not apply, every non-template row is deleted, so switching
                 // the project type discards entered risks.
-                foreach (System.Xml.XmlNode x in l)
+                for (int i = l.Count - 1; i >= 0; i--)
                 {
-                    x.ParentNode.RemoveChild(x);
+                    l[i].ParentNode.RemoveChild(l[i]);
                 }
             }
 

@@ -95,7 +95,7 @@ namespace GWA.Engine
 		/// <param name="strGuid">IN parameter. If null Guid is created.</param>
 		internal static void CreateIfNeed(ref GWAGuid strGuid)
 		{
-			if (!IsGuid(strGuid)) {
+			if (strGuid == null || !IsGuid(strGuid._guid)) {
 				strGuid = new GWAGuid();
 			}
 		}

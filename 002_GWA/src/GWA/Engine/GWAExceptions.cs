@@ -15,7 +15,7 @@ namespace GWA.Engine
 			} catch (Exception e) {
 				Console.WriteLine("Catch clause caught : " + e.Message);
 			}
-			throw new Exception("InitOK");
+			Console.WriteLine("InitOK");
 
 		}
 

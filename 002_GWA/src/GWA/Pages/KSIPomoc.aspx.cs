@@ -22,6 +22,7 @@ namespace GWA.Pages
 			Response.AddHeader("Content-length", GWASession.CurrentEngine.KSIHelpData.Length.ToString());
 			Response.Flush();
 			Response.BinaryWrite(GWASession.CurrentEngine.KSIHelpData);
+			Response.End();
 		}
 	}
 }
