@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 using static GWA.Tests.Browser;
@@ -138,9 +139,14 @@ namespace GWA.Tests
             s.Tab(Harm, etap + "Opis", "Rekrutacja", etap + "Rok[2]/Okres[1]", "checked", etap + "Rok[3]/Okres[2]", "checked");
             Assert.Equal(2, Regex.Matches(s.RowHtml("value=\"Rekrutacja\""), "selected=\"selected\">X").Count);
 
+            // later in the same year, then into the next one: the marked months stay, the added quarters are empty
+            Assert.Contains("Wygenerowano nowe tabele", s.Cmd("", "Date", "", "", DataDo, "30.09.2028"));
             Assert.Contains("Wygenerowano nowe tabele", s.Cmd("", "Date", "", "", DataDo, "31.03.2029"));
             Assert.Matches(">2029\\W*</th>", s.Tab(Harm));
             Assert.Equal(2, Regex.Matches(s.RowHtml("value=\"Rekrutacja\""), "selected=\"selected\">X").Count);
+            XmlDocument saved = new XmlDocument();
+            saved.LoadXml(Unzip(s.Get(DownloadLink(s.Post("btnZapiszXml"))).Body));
+            Assert.Equal(new[] { "", "checked", "", "", "" }, saved.SelectNodes("//Etap[Opis/@val='Rekrutacja']/Rok[position() > 2]/Okres/@val").Cast<XmlNode>().Select(a => a.Value));
             Assert.Contains("<th colspan=\"3\">2029</th>", s.Tab(Szcz));
             Assert.Equal(3, s.Row("KOSZTY OGÓŁEM (4.1)").Length - 1);
             Assert.Contains("<th>2029</th>", s.Tab(Budzet));

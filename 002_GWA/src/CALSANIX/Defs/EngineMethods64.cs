@@ -269,14 +269,15 @@ namespace GWA.Defs
                             if (monthsNodes.Count > 0 && monthsNodes.Count < 4)
                             {
                                 // Cells for the quarters after the old end quarter are added by
-                                // cloning the first cell and relabelling it. For example, an old
+                                // cloning the first cell. The header's cells are labelled with the
+                                // quarter, other rows' cells are left empty. For example, an old
                                 // end in Q2 adds Q3 and Q4.
                                 int quarterLast = GetQuarterNumberByDate(dataDoLast);
 
                                 for (int i = quarterLast + 1; i <= 4; i++)
                                 {
                                     XmlNode monthNode = monthsNodes[0].Clone();
-                                    ((XmlElement)monthNode).SetAttribute("val", GetQuarterNameByNumber(i));
+                                    ((XmlElement)monthNode).SetAttribute("val", harmonogramNode == etapHarmonogramuNodes[1] ? GetQuarterNameByNumber(i) : "");
                                     yearElement.AppendChild(monthNode);
                                 }
                             }
@@ -405,8 +406,11 @@ namespace GWA.Defs
                                 {
                                     string quarterName = GetQuarterNameByNumber(i);
 
+                                    // The header's cells get the quarter name. In other rows a
+                                    // cell keeps the value of the removed cell at its position,
+                                    // and a cell for an added quarter is empty.
                                     XmlNode monthNode = monthsNodes[0].Clone();
-                                    ((XmlElement)monthNode).SetAttribute("val", quarterName);
+                                    ((XmlElement)monthNode).SetAttribute("val", counter3 == 1 ? quarterName : i - quarterRange < monthsNodes.Count ? ((XmlElement)monthsNodes[i - quarterRange]).GetAttribute("val") : "");
                                     yearElement.AppendChild(monthNode);
                                 }
                             }
