@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Xunit;
 
 namespace GWA.Tests
@@ -126,6 +127,15 @@ namespace GWA.Tests
             c.Cmd("", "DateEksport");
             Assert.Contains("<th>2011</th><th>2012</th><th>Ogółem</th>", c.Tab(Budzet));
             Assert.Contains("<th colspan=\"3\">2012", c.Tab(Harm));
+
+            // the end moves into the next year, then later in it: the marks stay and only the header gets quarter names
+            string etap = "#Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[3]/Etap[2]/", dataDo = "#Wniosek/DaneProjektu/OkresRealizacjiProjektu/DataDo";
+            c.Cmd("", "Date", "", "", etap + "Rok[3]/Okres[3]", "checked", dataDo, "31.03.2013");
+            c.Cmd("", "Date", "", "", etap + "Rok[4]/Okres[1]", "checked", dataDo, "30.06.2013");
+            Assert.Equal(3, Regex.Matches(c.Tab(Harm), "value=\"checked\" selected").Count);
+            XmlDocument saved = new XmlDocument();
+            saved.LoadXml(Browser.Unzip(c.Get(Browser.DownloadLink(c.Post("btnZapiszXml"))).Body));
+            Assert.Empty(saved.SelectNodes("//Etap[@guid]/Rok/Okres[@val != '' and @val != 'checked']"));
         }
 
         [Fact]

@@ -374,7 +374,8 @@ namespace GWA.Defs
                             XmlNodeList EtapMiesiące = ostatniRok.SelectNodes("Okres");
                             // A partial last year (1–3 quarters) is completed up to Q4, because
                             // the project now continues past that year. Each new quarter clones
-                            // the first Okres and gets a label from GetQuarterNameByNumber.
+                            // the first Okres; in the header stage it gets a label from
+                            // GetQuarterNameByNumber, in other rows it is empty.
                             if (EtapMiesiące.Count > 0 && EtapMiesiące.Count < 4)
                             {
                                 int numerOkresuKonca = GetQuarterNumberByDate(koniecHarmonogramuLat);
@@ -384,7 +385,7 @@ namespace GWA.Defs
                                 {
                                     string nazwaOkresu = GetQuarterNameByNumber(k);
                                     XmlNode nowyOkres = EtapMiesiące[0].Clone();
-                                    ((XmlElement)nowyOkres).SetAttribute("val", nazwaOkresu);
+                                    ((XmlElement)nowyOkres).SetAttribute("val", etap == etapyharm[1] ? nazwaOkresu : "");
                                     ostatniRok.AppendChild(nowyOkres);
                                 }
                             }
@@ -512,9 +513,11 @@ namespace GWA.Defs
                                     string nazwaOkresu = GetQuarterNameByNumber(k);
                                     // The clone source EtapMiesiące[0] has already been detached
                                     // above. Cloning from it still works, because it only reads
-                                    // that node.
+                                    // that node. The header stage's cells get the quarter name. In
+                                    // other rows a cell keeps the value of the removed cell at its
+                                    // position, and a cell for an added quarter is empty.
                                     XmlNode nowyOkres = EtapMiesiące[0].Clone();
-                                    ((XmlElement)nowyOkres).SetAttribute("val", nazwaOkresu);
+                                    ((XmlElement)nowyOkres).SetAttribute("val", h3 == 1 ? nazwaOkresu : k - pierwszyOkres < EtapMiesiące.Count ? ((XmlElement)EtapMiesiące[k - pierwszyOkres]).GetAttribute("val") : "");
                                     ostatniRok.AppendChild(nowyOkres);
                                 }
                             }
