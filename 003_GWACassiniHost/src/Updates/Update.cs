@@ -234,7 +234,7 @@ namespace GWA.CassiniHost.Updates
                 String path = CombineInside(rootPath, file.Name);
                 try
                 {
-                    using (FileStream fs = new FileStream(path, FileMode.Create)) // Throws exception
+                    using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate)) // Throws exception
                         fs.Close();
                 }
                 catch (Exception e)
