@@ -2385,7 +2385,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             double sum = 0;
                             foreach (var item2 in otherList)
                             {
-                                sum += Convert.ToDouble(item2);
+                                sum += Convert.ToDouble(item2.ToString().Replace(".", ","));
                             }
                             itemRuleValue = sum.ToString();
                         }
@@ -2443,7 +2443,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             double sum2 = 0;
                             foreach (var item2 in otherList)
                             {
-                                sum2 += Convert.ToDouble(item2);
+                                sum2 += Convert.ToDouble(item2.ToString().Replace(".", ","));
                             }
                             txtRuleValue2 = sum2.ToString();
                         }
@@ -2453,7 +2453,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         }
 
                         if (!string.IsNullOrEmpty(txtRuleValue2))
-                            wartWal += Convert.ToDouble(txtRuleValue2);
+                            wartWal += Convert.ToDouble(txtRuleValue2.Replace(".", ","));
                     }
                 }
                 switch (item.Attributes["war"].Value)
@@ -3120,8 +3120,11 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
 
                                 if (theEntry.Name.ToLower().EndsWith(GWAUrlHandler.CsvExt))
                                 {
-                                    bytes = new byte[theEntry.Size];
-                                    s.Read(bytes, 0, bytes.Length);
+                                    using (MemoryStream entry = new MemoryStream())
+                                    {
+                                        s.CopyTo(entry);
+                                        bytes = entry.ToArray();
+                                    }
                                 }
                             }
                             s.Close();
@@ -3136,7 +3139,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                     GWASession.CurrentXmlDoc = _xmlDoc;
                     if (bytes != null)
                     {
-                        var csvContent = Encoding.Default.GetString(bytes);
+                        var csvContent = Encoding.GetEncoding("Windows-1250").GetString(bytes);
 
                         CsvManager mng = new CsvManager();
                         if (!mng.RenderXML(csvContent, out errorMsg))

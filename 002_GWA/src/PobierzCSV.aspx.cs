@@ -110,7 +110,7 @@ public class PobierzCSV : System.Web.UI.Page
 	private byte[] GetCsvBytes()
 	{
 		string CSVContents = GWASession.CurrentEngine.Methods.RenderCSV();
-		return System.Text.Encoding.Default.GetBytes(CSVContents);
+		return System.Text.Encoding.GetEncoding("Windows-1250").GetBytes(CSVContents);
 	}
 
 }

@@ -171,16 +171,21 @@ namespace GWA.Tests
         public void BudgetCsvGoesOutWithTheFormAndComesBackWithAChangedAmountButNotIntoOtherYears()
         {
             Browser s = Form();
-            s.Cmd("", "WyliczanieBudzetu", "", "", Koszt(1, "Kategoria"), "Trener", Koszt(1, "JednostkaMiary"), "godz", Koszt(1, "Rok[1]/Ilosc"), "10", Koszt(1, "Rok[1]/CenaJednostkowa"), "100");
+            s.Cmd("", "WyliczanieBudzetu", "", "", Koszt(1, "Kategoria"), "Trener", Koszt(1, "JednostkaMiary"), "godz", Koszt(1, "Rok[1]/Ilosc"), "10", Koszt(1, "Rok[1]/CenaJednostkowa"), "100",
+                "#" + SBP + "Uzasadnieniekosztow/Uzasadnienie[3]/Tresc", "Sala; sprzęt", "#" + SBP + "MetodologiaWyliczenia", "Stawka\ngodzinowa");
             Dictionary<string, byte[]> zip = Entries(s.Get(DownloadLink(s.Post("btnCsv"), "[^']*\\.zip")).Body);
             Assert.Equal(new[] { "budzet.csv", "wniosek.zip_pokl" }, zip.Keys.OrderBy(k => k));
-            string csv = Encoding.UTF8.GetString(zip["budzet.csv"]);
+            Encoding cp1250 = Encoding.GetEncoding("Windows-1250");
+            string csv = cp1250.GetString(zip["budzet.csv"]);
             Assert.Contains(";Trener;NIE;NIE;NIE;NIE;godz;10;100;1000;0;0;0;1000", csv);
+            Assert.Contains("USTAWIENIA OGÓLNE", csv);
 
-            byte[] changed = Encoding.UTF8.GetBytes(csv.Replace(";10;100;1000;", ";12;100;1200;"));
+            // a justification with a semicolon and a methodology with a line break come back whole
+            byte[] changed = cp1250.GetBytes(csv.Replace(";10;100;1000;", ";12;100;1200;"));
             s.Tab("csvImportPanel");
             Assert.Contains("Zaimportowano wartości budżetu z pliku csv.", s.UploadCsv("budzet.csv", changed));
             Assert.Equal(new[] { "1200.00", "0.00", "1200.00" }, s.Row("KOSZTY OGÓŁEM (4.1)"));
+            Assert.Contains("Sala; sprzęt", s.Page);
 
             Browser t = Form(null, "01.03.2026", "30.06.2027");
             t.Tab("csvImportPanel");

@@ -654,7 +654,7 @@ namespace GWA.Engine
                 sb.AppendLine();
 
                 sb.Append(GetPropertyDescription(typeof(Budzet), "MetodologiaWyliczenia")).Append(";");
-                sb.Append(MetodologiaWyliczenia);
+                sb.Append(MetodologiaWyliczenia.Replace("\n", string.Empty).Replace("\r", string.Empty).Replace("\t", string.Empty));
                 sb.AppendLine();
 
                 sb.Append(GetPropertyDescription(typeof(Budzet), "NieDotyczyKosztyPosrednie")).Append(";");
@@ -785,7 +785,7 @@ namespace GWA.Engine
                 sb.AppendLine();
 
                 sb.Append(GetPropertyDescription(typeof(Budzet), "MetodologiaWyliczenia")).Append(";");
-                sb.Append(MetodologiaWyliczenia);
+                sb.Append(MetodologiaWyliczenia.Replace("\n", string.Empty).Replace("\r", string.Empty).Replace("\t", string.Empty));
                 sb.AppendLine();
 
                 return sb.ToString();
@@ -943,7 +943,7 @@ namespace GWA.Engine
                 string liczycProcentyKP = budzetRecords[2].Split(';')[1];
                 string metodologiaWyliczenia = string.Empty;
                 if(budzetRecords[3].Split(';').Length > 1)
-                    metodologiaWyliczenia = budzetRecords[3].Split(';')[1];
+                    metodologiaWyliczenia = budzetRecords[3].Split(new[] { ';' }, 2)[1].TrimEnd(';');
                 string nieDotyczyKosztyPosrednieVal = string.Empty;
                 // For version 7.5 a missing fifth row defaults to "NIE" instead of failing.
                 if (wersjaWniosku == 7.5)
@@ -2103,13 +2103,13 @@ namespace GWA.Engine
             {
                 try
                 {
-                    string[] csvFieldsArray = csvUzasadnienie.Split(';');
+                    string[] csvFieldsArray = csvUzasadnienie.Split(new[] { ';' }, 3);
 
                     // Lp must be an integer; int.Parse throws otherwise and the wrapper reports a
                     // structure error.
                     Lp = int.Parse(csvFieldsArray[0]);
                     Description = csvFieldsArray[1];
-                    Tresc = csvFieldsArray[2];
+                    Tresc = csvFieldsArray[2].TrimEnd(';');
                 }
                 catch (Exception e)
                 {
