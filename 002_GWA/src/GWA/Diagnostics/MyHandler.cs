@@ -19,7 +19,6 @@ namespace GWA.Diagnostics
 			bool conn = Context.Response.IsClientConnected;
 			string strConn = conn.ToString();
 			Context.Response.Write("</BR>Client connection status : " + strConn);
-			Context.Response.Write("</BR>Client connection status : " + strConn);
 		}
 		public bool IsReusable
 		{

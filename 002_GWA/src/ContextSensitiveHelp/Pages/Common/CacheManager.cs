@@ -20,12 +20,13 @@ namespace ContextSensitiveHelp.Pages.Common
 		/// <summary>
 		/// Caches the messages
 		/// </summary>
-		private void RefreshMessages()
+		private XmlDocument RefreshMessages()
 		{
 			XmlDocument objDoc = new XmlDocument();
             objDoc.Load(XmlMessage.XmlFile);
 			objApplicationCache.Insert("appMessages", objDoc, new System.Web.Caching.CacheDependency(XmlMessage.XmlFile));
 			IsRefreshed = true;
+			return objDoc;
 		}
 
 		public CacheManager(System.Web.Caching.Cache objCache)
@@ -40,10 +41,11 @@ namespace ContextSensitiveHelp.Pages.Common
 		public void LoadMessages()
 		{
             
-			if ((objApplicationCache["appMessages"] == null)) {
-                RefreshMessages();
+			XmlDocument objDoc = (XmlDocument)objApplicationCache["appMessages"];
+			if ((objDoc == null)) {
+                objDoc = RefreshMessages();
 			}
-			XmlMessage.Xml = (XmlDocument)objApplicationCache["appMessages"];
+			XmlMessage.Xml = objDoc;
             
 		}
 	}

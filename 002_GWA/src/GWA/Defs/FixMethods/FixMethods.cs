@@ -261,12 +261,9 @@ namespace GWA.Defs.FixMethods
     {
         public override XmlDocClass Fix(XmlDocClass xmlDoc)
         {
-            // Starts at the document's children, so comments before or after the root element are
+            // Starts at the document itself, so comments before or after the root element are
             // removed too.
-            foreach (XmlNode xmlNode in xmlDoc.ChildNodes)
-            {
-                this.removeComments(xmlNode, xmlDoc);
-            }
+            this.removeComments(xmlDoc, xmlDoc);
 
             return xmlDoc;
         }
