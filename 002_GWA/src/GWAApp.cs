@@ -60,7 +60,7 @@ const string fnFormat = "yyyy_MM_dd_HHmm";
 /// order. For example, 'ą' at some index in ValidChars maps to the 'a' at the same index in
 /// ValidChar_.
 /// </summary>
-const string ValidChars = "[]()_. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZąćęłńóśżŹĄĆĘŁŃÓŚŻŹ0123456789";
+const string ValidChars = "[]()_. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZąćęłńóśżźĄĆĘŁŃÓŚŻŹ0123456789";
 const string ValidChar_ = "_____. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZacelnoszzACELNOSZZ0123456789";
 
 static string tempPath = "GWATemp-9D491983-8BEF-41d2-9E5F-3016625ADBD5";

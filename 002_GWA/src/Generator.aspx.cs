@@ -1963,7 +1963,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             {
                                 string node1 = GetNodeAttribute(nd, "nodes1");
                                 string dateString = xmlDoc.SelectSingleNode("Dokumenty/" + node1 + "/@val").Value;
-                                Regex regex = new Regex(@"^\d\d[\.|-]\d\d[\.|-][19|20]\d\d");
+                                Regex regex = new Regex(@"^\d\d[\.-]\d\d[\.-](19|20)\d\d$");
                                 if (!regex.IsMatch(dateString))
                                 {
                                     XmlElement error = xmlDoc.CreateElement("Blad");

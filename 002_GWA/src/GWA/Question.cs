@@ -70,6 +70,8 @@ namespace GWA
         /// </summary>
         public void AddFile(UsersFile uf)
         {
+            foreach (UsersFile old in this.Files)
+                System.IO.File.Delete(old.RealFileName);
             this.Files.Clear();
             this.Files.Add(uf);
         }

@@ -491,9 +491,12 @@ namespace GWA.Defs
 			Encoding encoding = Encoding.UTF8;
 			byte[] bytesToHash = encoding.GetBytes(checksumString);
 
-			MD5CryptoServiceProvider md5serv = new MD5CryptoServiceProvider();
-			md5serv.ComputeHash(bytesToHash);
-			byte[] bytes = md5serv.Hash;
+			byte[] bytes;
+			using (MD5CryptoServiceProvider md5serv = new MD5CryptoServiceProvider())
+			{
+				md5serv.ComputeHash(bytesToHash);
+				bytes = md5serv.Hash;
+			}
 			string ret = string.Empty;
 			for (int i = 0; i < bytes.Length; i += 2)
 			{

@@ -149,9 +149,7 @@ namespace GWA.Defs
                 XmlElement rp_wklad_pryw = (XmlElement)koszty_ogolem.SelectSingleNode("Kategoria[Kategoria/@val='4.3.2 w tym wkład prywatny']");
                 XmlElement rp_wklad_pryw_ogo = (XmlElement)rp_wklad_pryw.SelectSingleNode("Ogolem");
                 XmlElement sz_wklad_pryw_ogo = (XmlElement)sz_wklad_pryw.SelectSingleNode("Razem");
-                // This total is copied as is, without the comma-to-dot change used for the other
-                // totals.
-                rp_wklad_pryw_ogo.SetAttribute("val", sz_wklad_pryw_ogo.GetAttribute("val"));
+                rp_wklad_pryw_ogo.SetAttribute("val", sz_wklad_pryw_ogo.GetAttribute("val").Replace(",", "."));
                 XmlNodeList rp_wklad_pryw_rok = rp_wklad_pryw.SelectNodes("Rok");
                 XmlNodeList sz_wklad_pryw_rok = sz_wklad_pryw.SelectNodes("Rok");
 

@@ -148,8 +148,9 @@ namespace GWA.Defs
 
         public override void DodajZadanie(string _txtAdd, int _rows, XmlDocClass _xmlDoc, ref string strGuid)
         {
-            // strGuid is never assigned; callers get it back unchanged.
-            DodajZadanie(_txtAdd, _rows, _xmlDoc, new GWAGuid());
+            if (!GWAGuid.IsGuid(strGuid))
+                strGuid = new GWAGuid().ToString();
+            DodajZadanie(_txtAdd, _rows, _xmlDoc, new GWAGuid(strGuid));
         }
     }
 }

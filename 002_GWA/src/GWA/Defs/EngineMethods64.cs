@@ -493,7 +493,7 @@ namespace GWA.Defs
                 // wkład prywatny
                 XmlElement elBPWkladPrywatny = (XmlElement)xBudzetProjektu.SelectSingleNode("Kategoria[Kategoria/@val='Wkład prywatny']");
                 XmlElement elKWWkladPrywatny = (XmlElement)xKategoriaWydatkuOgolem.SelectSingleNode("Kategoria[Kategoria/@val='4.2.2 w tym wkład prywatny']");
-                ((XmlElement)elKWWkladPrywatny.SelectSingleNode("Ogolem")).SetAttribute("val", ((XmlElement)elBPWkladPrywatny.SelectSingleNode("Razem")).GetAttribute("val"));
+                ((XmlElement)elKWWkladPrywatny.SelectSingleNode("Ogolem")).SetAttribute("val", ((XmlElement)elBPWkladPrywatny.SelectSingleNode("Razem")).GetAttribute("val").Replace(",", "."));
                 XmlNodeList xBPSumyWiersz10 = elKWWkladPrywatny.SelectNodes("Rok");
                 XmlNodeList xBPSumyWiersz10Cala = elBPWkladPrywatny.SelectNodes("Rok");
 
@@ -568,9 +568,9 @@ namespace GWA.Defs
                     // Example: 1234.5 is formatted as "1234.50". The culture's comma is then
                     // turned into a dot, so "1234,50" also ends up as "1234.50". The row is found
                     // by its label on each pass, so the label text must match exactly.
-                    wezelRokWiersz.Attributes["val"].Value = iloscWzrost.ToString("#." + "00").Replace(",",".");
+                    wezelRokWiersz.Attributes["val"].Value = iloscWzrost.ToString("0." + "00").Replace(",",".");
                 }
-                ((XmlElement)elKWZaStawkaJednostkowa.SelectSingleNode("Ogolem")).Attributes["val"].Value = wartoscWierszaProcentStawkaJednostkowa.ToString("#." + "00").Replace(",", ".");
+                ((XmlElement)elKWZaStawkaJednostkowa.SelectSingleNode("Ogolem")).Attributes["val"].Value = wartoscWierszaProcentStawkaJednostkowa.ToString("0." + "00").Replace(",", ".");
 
             }
             catch (Exception)

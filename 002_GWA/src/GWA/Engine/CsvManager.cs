@@ -959,10 +959,10 @@ namespace GWA.Engine
                 }
                     
 
-                if (zaliczycDoPomocyPublicznejVal != "TAK" && zaliczycDoPomocyPublicznejVal != "NIE")
+                if (zaliczycDoPomocyPublicznejVal != "TAK" && zaliczycDoPomocyPublicznejVal != "NIE" && zaliczycDoPomocyPublicznejVal != string.Empty)
                     throw new Exception(string.Format("Pole '{0}' może przyjmować tylko wartości 'TAK' lub 'NIE'.", GetPropertyDescription(typeof(Budzet), "ObjetePomocaPubliczna")));
 
-                if (objetePomocaPublicznaVal != "TAK" && objetePomocaPublicznaVal != "NIE")
+                if (objetePomocaPublicznaVal != "TAK" && objetePomocaPublicznaVal != "NIE" && objetePomocaPublicznaVal != string.Empty)
                     throw new Exception(string.Format("Pole '{0}' może przyjmować tylko wartości 'TAK' lub 'NIE'.", GetPropertyDescription(typeof(Budzet), "LiczycProcentyKP")));
 
                 if (nieDotyczyKosztyPosrednieVal != "TAK" && nieDotyczyKosztyPosrednieVal != "NIE" && nieDotyczyKosztyPosrednieVal != string.Empty)
@@ -974,7 +974,7 @@ namespace GWA.Engine
                 if (objetePomocaPublicznaVal == "NIE")
                     liczycProcentyKP = "0,00";
 
-                if (!Regex.IsMatch(liczycProcentyKP, @"[0-9]+"))
+                if (!Regex.IsMatch(liczycProcentyKP, @"^[0-9]+([.,][0-9]+)? ?%?$"))
                     throw new Exception(string.Format("Pole '{0}' może przyjmować tylko wartości liczbowe.", GetPropertyDescription(typeof(Budzet), "KosztyPosrednie")));
                
                 int val = 0;
@@ -1078,7 +1078,10 @@ namespace GWA.Engine
 
                         sb.Append("0"); // razem csv
 
-                        csvRecords[cForeignPartnership] = sb.ToString();
+                        if (cForeignPartnership == cManagmentProject)
+                            csvRecords.Insert(cForeignPartnership, sb.ToString());
+                        else
+                            csvRecords[cForeignPartnership] = sb.ToString();
                         cForeignPartnership = cForeignPartnership + 1;
 
                         // Removes every row from just after the inserted empty row up to, but not
