@@ -24,9 +24,9 @@ namespace GWA.KSI
 
             if (destination == null)
             {
-                System.Xml.XmlReader reader = GWAApp.CreateXmlReader(System.IO.Path.Combine(GWASession.CurrentEngine.WorkDir, GWASession.CurrentEngine.KSIPustyWniosek));
                 XmlDocument ksiEmpty = new XmlDocument();
-                ksiEmpty.Load(reader);
+                using (System.Xml.XmlReader reader = GWAApp.CreateXmlReader(System.IO.Path.Combine(GWASession.CurrentEngine.WorkDir, GWASession.CurrentEngine.KSIPustyWniosek)))
+                    ksiEmpty.Load(reader);
                 setConstants(ksiEmpty);
                 addKSIInfo(source, ksiEmpty);
                 addDictionary(source, setKSI);
