@@ -72,7 +72,6 @@ namespace GWA.CassiniHost.Updates
             catch (Exception e)
             {
                 LogException(String.Format("UPDATE: host: Exception: {0}", e));
-                e.ToString();
                 return false; 
             }
 
@@ -118,7 +117,6 @@ namespace GWA.CassiniHost.Updates
             catch (Exception e) 
             { 
                 LogException(String.Format("UPDATE: app: Exception: {0}", e));
-                e.ToString();
                 return false; 
             }
 
@@ -181,7 +179,6 @@ namespace GWA.CassiniHost.Updates
                 LogException(String.Format("UPDATE: host: Exception: "+e.ToString())); 
                 if(progress != null && progress.Visible)
                     progress.Close();
-                e.ToString(); 
             }
 
             return false;
@@ -220,7 +217,6 @@ namespace GWA.CassiniHost.Updates
                 LogException(String.Format("UPDATE: app: Exception: " + e.ToString()));
                 if (progress != null && progress.Visible)
                     progress.Close();
-                e.ToString();
             }
             return false; // Nie potrzebujemy ponownego uruchomienia aplikacji
         }
@@ -237,10 +233,9 @@ namespace GWA.CassiniHost.Updates
                     using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate)) // Throws exception
                         fs.Close();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     LogException(String.Format("UPDATE: swap required by '{0}'", file.Name));
-                    e.ToString();
                     return true;
                 }
             }
