@@ -43,8 +43,8 @@ public class GWAUrlHandler : IHttpHandlerFactory
 		}
 
 		IHttpHandler handler = null;
-		string status = context.Server.MapPath("~/Pages/" + filename);
-		if (File.Exists(status)) {
+		string pagePath = context.Server.MapPath("~/Pages/" + filename);
+		if (File.Exists(pagePath)) {
 			handler = PageParser.GetCompiledPageInstance(VirtualPathUtility.ToAbsolute("~/Pages/" + filename), context.Server.MapPath("~/Pages/" + filename), context);
 		} else if (File.Exists(pathTranslated)) {
 			LogFile.Append("HANDLER: try ADMIN starting: "  + debugm);

@@ -95,11 +95,11 @@ public class PeriodResizer:XUtils
     {
         //RESIZE TIMETABLE
         //RESTORE PHASE IDS
-        GWA.XmlDocClass oldxmlc_work = xmlDoc.Clone();
-        GWA.XmlDocClass newxmlc_work = oldXmlDoc.Clone();
+        GWA.XmlDocClass newxmlc_work = xmlDoc.Clone();
+        GWA.XmlDocClass oldxmlc_work = oldXmlDoc.Clone();
         try
         {
-            GWASession.CurrentEngine.Methods.RestoreLostPhases(newxmlc_work, oldxmlc_work);
+            GWASession.CurrentEngine.Methods.RestoreLostPhases(oldxmlc_work, newxmlc_work);
             GWASession.CurrentEngine.Methods.RestoreLostPhases(this.oldXmlDoc, this.xmlDoc);
         }
         catch (Exception e)
@@ -134,9 +134,9 @@ public class PeriodResizer:XUtils
                                       | HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[{0}]/Etap[{1}]/Razem/@val
                                         ";
 
-                        XmlNodeList all_old_beneficary_nodes = xmlDoc.Wniosek.SelectNodes(String.Format(xp2, harmonogram, etap));
+                        XmlNodeList beneficiary_nodes = xmlDoc.Wniosek.SelectNodes(String.Format(xp2, harmonogram, etap));
 
-                        foreach (XmlAttribute item in all_old_beneficary_nodes)
+                        foreach (XmlAttribute item in beneficiary_nodes)
                         {
                             item.Value = "0";
                         }

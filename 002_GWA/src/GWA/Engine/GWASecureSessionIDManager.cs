@@ -9,15 +9,15 @@ namespace GWA.Engine
 	{
         private static readonly string instanceguid = GWAApp.InstanceGuid;
 
-		public string GetClientsFingersprint()
+		public string GetClientsFingerprint()
 		{
-			string fingersprint = HttpContext.Current.Request.UserHostAddress + GWAApp.InstanceGuid;
-			return fingersprint;
+			string fingerprint = HttpContext.Current.Request.UserHostAddress + GWAApp.InstanceGuid;
+			return fingerprint;
 		}
 
 		public string ComputeSecurityCode (string id) {
 			using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(GWAApp.InstanceGuid))) {
-				string verificationHash = BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(id + GetClientsFingersprint())), 0, 16).Replace("-", "");
+				string verificationHash = BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(id + GetClientsFingerprint())), 0, 16).Replace("-", "");
 				return verificationHash;
 			}
 		}

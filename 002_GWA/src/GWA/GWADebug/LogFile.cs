@@ -32,14 +32,14 @@ namespace GWA.GWADebug
         /// <summary>
         /// inicjalizuje logFileName dodajac roznne znaki
         /// </summary>
-        public static void InitLogFileMame()
+        public static void InitLogFileName()
         {
             if (!LogInited)
             {
-                var ss = HttpContext.Current.Request.ApplicationPath;
-                var s2 = HttpContext.Current.Request.MapPath(ss);
-                var s3 = Path.Combine(s2, logFolderName);
-                var path = Path.Combine(s3, logFileName);
+                var appPath = HttpContext.Current.Request.ApplicationPath;
+                var appDir = HttpContext.Current.Request.MapPath(appPath);
+                var logDir = Path.Combine(appDir, logFolderName);
+                var path = Path.Combine(logDir, logFileName);
                 logFileName = path;
                 LogInited = true;
             }
@@ -49,7 +49,7 @@ namespace GWA.GWADebug
         {
             if (!LogInited)
             {
-                InitLogFileMame();
+                InitLogFileName();
             }
 
             string CallerName = "Unknown";
