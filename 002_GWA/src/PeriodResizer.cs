@@ -150,8 +150,7 @@ public class PeriodResizer:XUtils
                                     }
                         break; 
                     }
-                    var xp4 = xp;
-                    var existing_node = oldXmlDoc.Wniosek.SelectSingleNode(xp4);
+                    var existing_node = oldXmlDoc.Wniosek.SelectSingleNode(xp);
                     if (existing_node != null)
                         target_node.Attributes["val"].Value = existing_node.Attributes["val"].Value;
                         
@@ -167,7 +166,6 @@ public class PeriodResizer:XUtils
     /// </summary>
     public void FinalizeAll()
     {
-        XmlDocClass x = new XmlDocClass(this.xmlDoc);
         this.FinalizeBudgetResize();
         this.FinalizeDetailedBudgetResize();
         this.FinalizeTimetableResize();

@@ -53,9 +53,6 @@ namespace GWA
                 // Rethrowing this way resets the stack trace of the exception.
                 throw ex;
             }
-
-            HttpApplication application = (HttpApplication)source;
-            HttpContext context = application.Context;
         }        
 
         private void Session_End(object sender, EventArgs e)
@@ -72,10 +69,6 @@ namespace GWA
             {
                 var ex = this.Server.GetLastError().GetBaseException();
                 string s = ex.ToString();
-
-                string dir = GWAApp.Instance.workDir;
-                string curdate = (DateTime.Now).ToString("yyyy-MM-dd");
-
 
                 LogFile.Append(s);
             }

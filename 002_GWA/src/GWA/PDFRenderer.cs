@@ -40,7 +40,6 @@ namespace GWA
 
 				process.Start();
 				process.WaitForExit();
-				int code = process.ExitCode;
 				process.Close();
 				process.Dispose();
 				PDFContent = File.ReadAllBytes(outname);

@@ -52,7 +52,6 @@ namespace GWA
             this.FileSize = content.LongLength;
             string tfn = GWAApp.GetTempFileName();
             System.IO.File.WriteAllBytes(tfn, content);
-            this.FileName = fn;
             this.RealFileName = tfn;
             this.CreationDate = DateTime.Now;
         }

@@ -7,8 +7,7 @@ namespace GWA.Engine
 	{
 		public static CultureInfo CreateGWACulture()
 		{
-			var ret = new CultureInfo("pl-PL", false);
-			return ret;
+			return new CultureInfo("pl-PL", false);
 		}
 
 		public static void InitCulture()

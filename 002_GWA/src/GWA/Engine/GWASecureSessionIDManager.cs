@@ -35,8 +35,7 @@ namespace GWA.Engine
 			bool ret = false;
 			bool hashOK = true;
 			try {
-                string suffix = id.Split('_')[0];
-                string baseID = suffix;
+                string baseID = id.Split('_')[0];
                 string clientHash = id.Split('_')[1];
 				string serverHash = ComputeSecurityCode(baseID);
 				ret = base.Validate(baseID);

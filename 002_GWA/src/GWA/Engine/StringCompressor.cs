@@ -18,8 +18,6 @@ namespace GWA.Engine
 			}
 			compressed.Position = 0;
 
-			MemoryStream dumpStream = new MemoryStream();
-
 			byte[] gZipBuffer = new byte[compressed.Length];
 			compressed.Read(gZipBuffer, 0, gZipBuffer.Length);
 
