@@ -908,7 +908,7 @@ namespace GWA.Engine
                 {
                     if (wersjaWniosku == 7.5)
                     {
-                        var message07 = String.Format(
+                        var message75 = String.Format(
                          "Liczba właściwości budżetu w pliku *.csv w sekcji {0} różni się od liczby właściwości, która wymagana jest przez aplikację.</br> \r\n                        Budżet powinien posiadać {1} właściwości głównych:</br>{2}, {3}, {4}, {5}, {6}.",
                          CsvSection.USTAWIENIA_OGOLNE,
                          expectedBudgetFieldsCount,
@@ -917,7 +917,7 @@ namespace GWA.Engine
                          GetPropertyDescription(typeof(Budzet), "KosztyPosrednie"),
                          GetPropertyDescription(typeof(Budzet), "MetodologiaWyliczenia"),
                          GetPropertyDescription(typeof(Budzet), "NieDotyczyKosztyPosrednie"));
-                        throw new Exception(message07);
+                        throw new Exception(message75);
 
                     }
                     else
@@ -938,9 +938,9 @@ namespace GWA.Engine
                 // Rows are read by position, not by label: 0 = first flag, 1 = second flag, 2 =
                 // indirect-cost value, 3 = methodology, 4 = "not applicable" flag. A file with the
                 // rows reordered is therefore misread rather than rejected.
-                string zaliczycDoPomocyPublicznejVal = budzetRecords[0].Split(';')[1].ToUpper();
-                string objetePomocaPublicznaVal = budzetRecords[1].Split(';')[1].ToUpper();
-                string liczycProcentyKP = budzetRecords[2].Split(';')[1];
+                string objetePomocaPublicznaVal = budzetRecords[0].Split(';')[1].ToUpper();
+                string liczycProcentyKPVal = budzetRecords[1].Split(';')[1].ToUpper();
+                string kosztyPosrednieVal = budzetRecords[2].Split(';')[1];
                 string metodologiaWyliczenia = string.Empty;
                 if(budzetRecords[3].Split(';').Length > 1)
                     metodologiaWyliczenia = budzetRecords[3].Split(new[] { ';' }, 2)[1].TrimEnd(';');
@@ -959,10 +959,10 @@ namespace GWA.Engine
                 }
                     
 
-                if (zaliczycDoPomocyPublicznejVal != "TAK" && zaliczycDoPomocyPublicznejVal != "NIE" && zaliczycDoPomocyPublicznejVal != string.Empty)
+                if (objetePomocaPublicznaVal != "TAK" && objetePomocaPublicznaVal != "NIE" && objetePomocaPublicznaVal != string.Empty)
                     throw new Exception(string.Format("Pole '{0}' może przyjmować tylko wartości 'TAK' lub 'NIE'.", GetPropertyDescription(typeof(Budzet), "ObjetePomocaPubliczna")));
 
-                if (objetePomocaPublicznaVal != "TAK" && objetePomocaPublicznaVal != "NIE" && objetePomocaPublicznaVal != string.Empty)
+                if (liczycProcentyKPVal != "TAK" && liczycProcentyKPVal != "NIE" && liczycProcentyKPVal != string.Empty)
                     throw new Exception(string.Format("Pole '{0}' może przyjmować tylko wartości 'TAK' lub 'NIE'.", GetPropertyDescription(typeof(Budzet), "LiczycProcentyKP")));
 
                 if (nieDotyczyKosztyPosrednieVal != "TAK" && nieDotyczyKosztyPosrednieVal != "NIE" && nieDotyczyKosztyPosrednieVal != string.Empty)
@@ -971,20 +971,20 @@ namespace GWA.Engine
 
                 // When the second flag is "NIE" the indirect-cost value is forced to zero, so
                 // whatever the file holds in that row is ignored.
-                if (objetePomocaPublicznaVal == "NIE")
-                    liczycProcentyKP = "0,00";
+                if (liczycProcentyKPVal == "NIE")
+                    kosztyPosrednieVal = "0,00";
 
-                if (!Regex.IsMatch(liczycProcentyKP, @"^[0-9]+([.,][0-9]+)? ?%?$"))
+                if (!Regex.IsMatch(kosztyPosrednieVal, @"^[0-9]+([.,][0-9]+)? ?%?$"))
                     throw new Exception(string.Format("Pole '{0}' może przyjmować tylko wartości liczbowe.", GetPropertyDescription(typeof(Budzet), "KosztyPosrednie")));
                
                 int val = 0;
                 // Usunięcie znaku % z wartości kosztów pośrednich
-                if(liczycProcentyKP.Contains("%")){
-                    liczycProcentyKP= liczycProcentyKP.Replace("%","");
+                if(kosztyPosrednieVal.Contains("%")){
+                    kosztyPosrednieVal= kosztyPosrednieVal.Replace("%","");
                 }
                 // A leading "%" has already been stripped; text that still does not parse as an
                 // integer leaves val at 0, which passes the allowed-values check below.
-                int.TryParse(liczycProcentyKP, out val);
+                int.TryParse(kosztyPosrednieVal, out val);
                 // Only these percentages are accepted for indirect costs; any other whole number
                 // aborts the import.
                 switch (val)
@@ -1000,36 +1000,36 @@ namespace GWA.Engine
                         throw new Exception(string.Format("Pole '{0}' może przyjmować tylko wartości liczbowe o wartościach: 0, 4, 5, 7, 8, 9.", GetPropertyDescription(typeof(Budzet), "KosztyPosrednie")));
                 }
 
-                ZaliczycDoPomocyPublicznej = zaliczycDoPomocyPublicznejVal == "TAK";
+                ZaliczycDoPomocyPublicznej = objetePomocaPublicznaVal == "TAK";
 
-                ObjetePomocaPubliczna = zaliczycDoPomocyPublicznejVal == "TAK";
+                ObjetePomocaPubliczna = objetePomocaPublicznaVal == "TAK";
                 NieDotyczyKosztyPosrednie = nieDotyczyKosztyPosrednieVal != "NIE" && nieDotyczyKosztyPosrednieVal != string.Empty;
-                LiczycProcentyKP = objetePomocaPublicznaVal == "TAK";
-                KosztyPosrednie = liczycProcentyKP;
+                LiczycProcentyKP = liczycProcentyKPVal == "TAK";
+                KosztyPosrednie = kosztyPosrednieVal;
                 // The methodology text is kept only when some cost row above the flat-rate section
-                // is marked for cross-financing; otherwise it is cleared.
-                MetodologiaWyliczenia = isCheckAid(csvStream) ? metodologiaWyliczenia : string.Empty;
+                // is marked as public aid; otherwise it is cleared.
+                MetodologiaWyliczenia = HasPomocPubliczna(csvStream) ? metodologiaWyliczenia : string.Empty;
             }
 
 
-            private bool isCheckAid(string csvStream)
+            private bool HasPomocPubliczna(string csvStream)
             {
                 List<String> kategoriaRecords = CsvManager.GetCsvRecordsBySection(csvStream, CsvSection.KATEGORIE, 2);
-                string[] templateFieldRules = null;
+                string[] fields = null;
 
                 foreach (string csvRecord in kategoriaRecords)
                 {
-                    templateFieldRules = csvRecord.Split(';');
+                    fields = csvRecord.Split(';');
 
-                    string nazwaKategorii = templateFieldRules[1];
+                    string nazwaKategorii = fields[1];
                     // Scanning stops at the flat-rate indirect section, so cross-financing marks
                     // on rows below it do not count.
                     if (nazwaKategorii == CsvSection.KOSZTY_POSREDNIE_RYCZALT) break;
 
-                    // Column 3 is read here, while the exported header places cross-financing in
-                    // column 2; the result depends on that column order.
-                    string crossfinancingVal = templateFieldRules[3].ToUpper();
-                    if (crossfinancingVal == "TAK") return true;
+                    // Column 3 holds the public-aid flag (Pomoc publiczna), column 2 the
+                    // cross-financing flag; the result depends on that column order.
+                    string pomocPublicznaVal = fields[3].ToUpper();
+                    if (pomocPublicznaVal == "TAK") return true;
 
                 }
                 return false;
@@ -1044,15 +1044,15 @@ namespace GWA.Engine
                 if (GWASession.CurrentXmlDoc.SelectNodes("//Wniosek/DaneProjektu/ProjektZKomponentemPonadnarodowym[@val='N']").Count > 0)
                 {
                     // współpraca ponadnarodowa // "Współpraca ponadnarodowa"
-                    var cForeignPartnership = csvRecords.FindIndex(s => s.Split(';')[1].Equals(CsvSection.WSPOLPRACA_PONADNARODOWA_KOSZTY));
+                    var wspolpracaIndex = csvRecords.FindIndex(s => s.Split(';')[1].Equals(CsvSection.WSPOLPRACA_PONADNARODOWA_KOSZTY));
 
                     // Zarządzanie projektem // "Zarządzanie projektem"
-                    var cManagmentProject = csvRecords.FindIndex(s => s.Split(';')[1].Equals(CsvSection.ZARZADANIE_PROJEKTEM));
+                    var zarzadzanieIndex = csvRecords.FindIndex(s => s.Split(';')[1].Equals(CsvSection.ZARZADANIE_PROJEKTEM));
 
                     // jeśli są oba indeksy to można dodać
-                    if (cForeignPartnership > 0 && cManagmentProject > 0)
+                    if (wspolpracaIndex > 0 && zarzadzanieIndex > 0)
                     {
-                        cForeignPartnership  = cForeignPartnership + 1;
+                        wspolpracaIndex  = wspolpracaIndex + 1;
 
                         // dodanie do istniejącej listy index
                         var sb = new StringBuilder();
@@ -1066,9 +1066,9 @@ namespace GWA.Engine
 
                         // The zero-filled row copies the column count of the row it replaces, so
                         // the number of year triples stays the same as in the file.
-                        var max = csvRecords[cForeignPartnership].Split(';');
+                        var replacedFields = csvRecords[wspolpracaIndex].Split(';');
                         int i = 7;
-                        while (i < max.Length-1)
+                        while (i < replacedFields.Length-1)
                         {
                             sb.Append("0;"); //liczba 0
                             sb.Append("0;"); //cena jednostkowa 0
@@ -1078,15 +1078,15 @@ namespace GWA.Engine
 
                         sb.Append("0"); // razem csv
 
-                        if (cForeignPartnership == cManagmentProject)
-                            csvRecords.Insert(cForeignPartnership, sb.ToString());
+                        if (wspolpracaIndex == zarzadzanieIndex)
+                            csvRecords.Insert(wspolpracaIndex, sb.ToString());
                         else
-                            csvRecords[cForeignPartnership] = sb.ToString();
-                        cForeignPartnership = cForeignPartnership + 1;
+                            csvRecords[wspolpracaIndex] = sb.ToString();
+                        wspolpracaIndex = wspolpracaIndex + 1;
 
                         // Removes every row from just after the inserted empty row up to, but not
                         // including, the project management row.
-                        if (cForeignPartnership < cManagmentProject && cManagmentProject- cForeignPartnership > 0) csvRecords.RemoveRange(cForeignPartnership, cManagmentProject - cForeignPartnership);
+                        if (wspolpracaIndex < zarzadzanieIndex && zarzadzanieIndex- wspolpracaIndex > 0) csvRecords.RemoveRange(wspolpracaIndex, zarzadzanieIndex - wspolpracaIndex);
 
 
                     }
@@ -1204,13 +1204,13 @@ namespace GWA.Engine
 
                 for (int i = 0; i < uzasadnienieRecords.Count; i++)
                 {
-                    string[] templateFieldRules = uzasadnienieRecords[i].Split(';');
+                    string[] fields = uzasadnienieRecords[i].Split(';');
 
                     // The first justification label must start with "Uzasadnienie"; each following
                     // one must be exactly "Uzasadnienie:".
-                    if ( (i == 0 && templateFieldRules[1].StartsWith("Uzasadnienie") == false) || 
-                         (i > 0 && templateFieldRules[1].Equals("Uzasadnienie:") == false))
-                        throw new Exception(string.Format("Niepoprawna struktura danych podczas importu uzasadnień. Niepoprawna nazwa tytułu etykiety ({0}) dla tabeli uzasadnienie kosztów.", templateFieldRules[1]));
+                    if ( (i == 0 && fields[1].StartsWith("Uzasadnienie") == false) || 
+                         (i > 0 && fields[1].Equals("Uzasadnienie:") == false))
+                        throw new Exception(string.Format("Niepoprawna struktura danych podczas importu uzasadnień. Niepoprawna nazwa tytułu etykiety ({0}) dla tabeli uzasadnienie kosztów.", fields[1]));
 
                     Uzasadnienia.Add(new Uzasadnienie(uzasadnienieRecords[i]));
                 }
