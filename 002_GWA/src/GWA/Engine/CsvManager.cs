@@ -1421,30 +1421,30 @@ namespace GWA.Engine
             private void SetUzasadnienia()
             {  
                 // Wczytanie informacji o uzasadnieniach.
-                XmlNode uzasadnieniekNode = GWASession.CurrentXmlDoc.DocumentElement.SelectSingleNode("//Wniosek/SzczegolowyBudzetProjektu/Uzasadnieniekosztow");
+                XmlNode uzasadnieniaKosztowNode = GWASession.CurrentXmlDoc.DocumentElement.SelectSingleNode("//Wniosek/SzczegolowyBudzetProjektu/Uzasadnieniekosztow");
                 // Node 0 is a header; nodes 1 and 2 are overwritten in place from the first two
                 // imported entries, and every node after index 2 is removed before the remaining
                 // entries are appended.
-                XmlNodeList uzasadnienieNode = GWASession.CurrentXmlDoc.DocumentElement.SelectNodes("//Wniosek/SzczegolowyBudzetProjektu/Uzasadnieniekosztow/Uzasadnienie");
+                XmlNodeList uzasadnienieNodes = GWASession.CurrentXmlDoc.DocumentElement.SelectNodes("//Wniosek/SzczegolowyBudzetProjektu/Uzasadnieniekosztow/Uzasadnienie");
 
                 // Usunięcie dodatkowych uzasadnień
-                for (int i = 0; i < uzasadnienieNode.Count; i++)
+                for (int i = 0; i < uzasadnienieNodes.Count; i++)
                     if (i > 2)
-                        uzasadnieniekNode.RemoveChild(uzasadnienieNode[i]);
+                        uzasadnieniaKosztowNode.RemoveChild(uzasadnienieNodes[i]);
 
                 for (int i = 0; i < Uzasadnienia.Count; i++)
                 {
                     if (i > 1)
                     {
                         XmlNode uzasadnienieToAdd = ConvertToXML(Uzasadnienia[i]);
-                        uzasadnieniekNode.AppendChild(uzasadnienieToAdd);
+                        uzasadnieniaKosztowNode.AppendChild(uzasadnienieToAdd);
                     }
                     else
                     {
                         // Nadpisywanie pól Uzasadnienia.
-                        ((XmlElement)uzasadnienieNode[i+1].SelectSingleNode("Lp")).SetAttribute("val", Uzasadnienia[i].Lp.ToString());
-                        ((XmlElement)uzasadnienieNode[i + 1].SelectSingleNode("Tresc")).SetAttribute("val", Uzasadnienia[i].Tresc);
-                        ((XmlElement)uzasadnienieNode[i + 1].SelectSingleNode("Tresc")).SetAttribute("desc", Uzasadnienia[i].Description);
+                        ((XmlElement)uzasadnienieNodes[i+1].SelectSingleNode("Lp")).SetAttribute("val", Uzasadnienia[i].Lp.ToString());
+                        ((XmlElement)uzasadnienieNodes[i + 1].SelectSingleNode("Tresc")).SetAttribute("val", Uzasadnienia[i].Tresc);
+                        ((XmlElement)uzasadnienieNodes[i + 1].SelectSingleNode("Tresc")).SetAttribute("desc", Uzasadnienia[i].Description);
                     }
 
                 }
@@ -1458,97 +1458,97 @@ namespace GWA.Engine
             private XmlNode ConvertToXML(Kategoria kategoria)
             {
                 // Tworzenie nowego rodzica o nazwie "Kategoria"            
-                XmlNode kategoriaNode = GWASession.CurrentXmlDoc.CreateElement("Kategoria");
-                ((XmlElement)kategoriaNode).SetAttribute("add", "1");
-                ((XmlElement)kategoriaNode).SetAttribute("break", "1");
+                XmlElement kategoriaNode = GWASession.CurrentXmlDoc.CreateElement("Kategoria");
+                kategoriaNode.SetAttribute("add", "1");
+                kategoriaNode.SetAttribute("break", "1");
 
-                ((XmlElement)kategoriaNode).SetAttribute("csvType", ((int)kategoria.Typ).ToString());
-                ((XmlElement)kategoriaNode).SetAttribute("guid", kategoria.Guid);
-                ((XmlElement)kategoriaNode).SetAttribute("num", kategoria.NumerPorzadkowy.ToString());
+                kategoriaNode.SetAttribute("csvType", ((int)kategoria.Typ).ToString());
+                kategoriaNode.SetAttribute("guid", kategoria.Guid);
+                kategoriaNode.SetAttribute("num", kategoria.NumerPorzadkowy.ToString());
                 if (kategoria.Typ == CsvType.ZadanieDlaKosztowBezposrednich)
-                    ((XmlElement)kategoriaNode).SetAttribute("v", "0");
+                    kategoriaNode.SetAttribute("v", "0");
                 else if (kategoria.Typ == CsvType.ZadanieDlaKosztowPosrednich)
-                    ((XmlElement)kategoriaNode).SetAttribute("v", "1");
+                    kategoriaNode.SetAttribute("v", "1");
 
                 // Tworzenie nowego Elementu ("Kategoria", np. "Wynagrodzenia personelu projektu")
-                XmlNode nazwaKategorii = GWASession.CurrentXmlDoc.CreateElement("Kategoria");
-                ((XmlElement)nazwaKategorii).SetAttribute("val", kategoria.NazwaKategorii);
-                ((XmlElement)nazwaKategorii).SetAttribute("edit", "1");
-                ((XmlElement)nazwaKategorii).SetAttribute("break", "1");
+                XmlElement nazwaKategorii = GWASession.CurrentXmlDoc.CreateElement("Kategoria");
+                nazwaKategorii.SetAttribute("val", kategoria.NazwaKategorii);
+                nazwaKategorii.SetAttribute("edit", "1");
+                nazwaKategorii.SetAttribute("break", "1");
                 kategoriaNode.AppendChild(nazwaKategorii);
 
 
-                XmlNode CrossFinancing = GWASession.CurrentXmlDoc.CreateElement("CrossFinancing");
-                ((XmlElement)CrossFinancing).SetAttribute("val", kategoria.CrossFinancing.Value ? "T" : "N");
-                ((XmlElement)CrossFinancing).SetAttribute("edit", "1");
-                ((XmlElement)CrossFinancing).SetAttribute("break", "1");
-                kategoriaNode.AppendChild(CrossFinancing);
+                XmlElement crossFinancing = GWASession.CurrentXmlDoc.CreateElement("CrossFinancing");
+                crossFinancing.SetAttribute("val", kategoria.CrossFinancing.Value ? "T" : "N");
+                crossFinancing.SetAttribute("edit", "1");
+                crossFinancing.SetAttribute("break", "1");
+                kategoriaNode.AppendChild(crossFinancing);
 
 
-                XmlNode PomocPubliczna = GWASession.CurrentXmlDoc.CreateElement("PomocPubliczna");
-                ((XmlElement)PomocPubliczna).SetAttribute("val", kategoria.PomocPubliczna.Value ? "T" : "N");
-                ((XmlElement)PomocPubliczna).SetAttribute("edit", "1");
-                ((XmlElement)PomocPubliczna).SetAttribute("break", "1");
-                kategoriaNode.AppendChild(PomocPubliczna);
+                XmlElement pomocPubliczna = GWASession.CurrentXmlDoc.CreateElement("PomocPubliczna");
+                pomocPubliczna.SetAttribute("val", kategoria.PomocPubliczna.Value ? "T" : "N");
+                pomocPubliczna.SetAttribute("edit", "1");
+                pomocPubliczna.SetAttribute("break", "1");
+                kategoriaNode.AppendChild(pomocPubliczna);
 
 
-                XmlNode StawkaJednostkowa = GWASession.CurrentXmlDoc.CreateElement("StawkaJednostkowa");
-                ((XmlElement)StawkaJednostkowa).SetAttribute("val", kategoria.StawkaJednostkowa.Value ? "T" : "N");
-                ((XmlElement)StawkaJednostkowa).SetAttribute("edit", "1");
-                ((XmlElement)StawkaJednostkowa).SetAttribute("break", "1");
-                kategoriaNode.AppendChild(StawkaJednostkowa);
+                XmlElement stawkaJednostkowa = GWASession.CurrentXmlDoc.CreateElement("StawkaJednostkowa");
+                stawkaJednostkowa.SetAttribute("val", kategoria.StawkaJednostkowa.Value ? "T" : "N");
+                stawkaJednostkowa.SetAttribute("edit", "1");
+                stawkaJednostkowa.SetAttribute("break", "1");
+                kategoriaNode.AppendChild(stawkaJednostkowa);
 
 
-                XmlNode ZadaniaZlecone = GWASession.CurrentXmlDoc.CreateElement("ZadaniaZlecone");
-                ((XmlElement)ZadaniaZlecone).SetAttribute("val", kategoria.ZadaniaZlecone.Value ? "T" : "N");
-                ((XmlElement)ZadaniaZlecone).SetAttribute("edit", "1");
-                ((XmlElement)ZadaniaZlecone).SetAttribute("break", "1");
-                kategoriaNode.AppendChild(ZadaniaZlecone);
+                XmlElement zadaniaZlecone = GWASession.CurrentXmlDoc.CreateElement("ZadaniaZlecone");
+                zadaniaZlecone.SetAttribute("val", kategoria.ZadaniaZlecone.Value ? "T" : "N");
+                zadaniaZlecone.SetAttribute("edit", "1");
+                zadaniaZlecone.SetAttribute("break", "1");
+                kategoriaNode.AppendChild(zadaniaZlecone);
 
 
-                XmlNode JednostkaMiary = GWASession.CurrentXmlDoc.CreateElement("JednostkaMiary");
-                ((XmlElement)JednostkaMiary).SetAttribute("val", kategoria.JednostkaMiary);
-                ((XmlElement)JednostkaMiary).SetAttribute("edit", "1");
-                ((XmlElement)JednostkaMiary).SetAttribute("break", "1");
-                kategoriaNode.AppendChild(JednostkaMiary);
+                XmlElement jednostkaMiary = GWASession.CurrentXmlDoc.CreateElement("JednostkaMiary");
+                jednostkaMiary.SetAttribute("val", kategoria.JednostkaMiary);
+                jednostkaMiary.SetAttribute("edit", "1");
+                jednostkaMiary.SetAttribute("break", "1");
+                kategoriaNode.AppendChild(jednostkaMiary);
 
                 // Tworzenie nowego Elementu (Razem)
-                XmlNode pLabel = GWASession.CurrentXmlDoc.CreateElement("Razem");
-                ((XmlElement)pLabel).SetAttribute("val", kategoria.Razem.ToString("F").Replace(",", "."));
-                ((XmlElement)pLabel).SetAttribute("edit", "1");
-                ((XmlElement)pLabel).SetAttribute("break", "1");
-                kategoriaNode.AppendChild(pLabel);
+                XmlElement razem = GWASession.CurrentXmlDoc.CreateElement("Razem");
+                razem.SetAttribute("val", kategoria.Razem.ToString("F").Replace(",", "."));
+                razem.SetAttribute("edit", "1");
+                razem.SetAttribute("break", "1");
+                kategoriaNode.AppendChild(razem);
 
                 // Writes one Rok per imported year; each list must hold at least Lata.Count
                 // values, or an index error aborts the import.
                 for (int i = 0; i < Lata.Count; i++)
                 {
                     // Tworzenie nowego Elementu (nr Roku)
-                    XmlNode yearLabel = GWASession.CurrentXmlDoc.CreateElement("Rok");
-                    ((XmlElement)yearLabel).SetAttribute("break", "1");
+                    XmlElement rok = GWASession.CurrentXmlDoc.CreateElement("Rok");
+                    rok.SetAttribute("break", "1");
 
                     // Tworzenie nowego Elementu (Liczba)
-                    XmlNode Liczba = GWASession.CurrentXmlDoc.CreateElement("Ilosc");
-                    ((XmlElement)Liczba).SetAttribute("val", kategoria.Liczba[i].ToString("F").Replace(",", "."));
-                    ((XmlElement)Liczba).SetAttribute("edit", "1");
-                    ((XmlElement)Liczba).SetAttribute("break", "1");
-                    yearLabel.AppendChild(Liczba);
+                    XmlElement ilosc = GWASession.CurrentXmlDoc.CreateElement("Ilosc");
+                    ilosc.SetAttribute("val", kategoria.Liczba[i].ToString("F").Replace(",", "."));
+                    ilosc.SetAttribute("edit", "1");
+                    ilosc.SetAttribute("break", "1");
+                    rok.AppendChild(ilosc);
 
                     // Tworzenie nowego Elementu (Cena jednostkowa)
-                    XmlNode CenaJednostkowa = GWASession.CurrentXmlDoc.CreateElement("CenaJednostkowa");
-                    ((XmlElement)CenaJednostkowa).SetAttribute("val", kategoria.CenaJednostkowa[i].ToString("F").Replace(",", "."));
-                    ((XmlElement)CenaJednostkowa).SetAttribute("edit", "1");
-                    ((XmlElement)CenaJednostkowa).SetAttribute("break", "1");
-                    yearLabel.AppendChild(CenaJednostkowa);
+                    XmlElement cenaJednostkowa = GWASession.CurrentXmlDoc.CreateElement("CenaJednostkowa");
+                    cenaJednostkowa.SetAttribute("val", kategoria.CenaJednostkowa[i].ToString("F").Replace(",", "."));
+                    cenaJednostkowa.SetAttribute("edit", "1");
+                    cenaJednostkowa.SetAttribute("break", "1");
+                    rok.AppendChild(cenaJednostkowa);
 
                     // Tworzenie nowego Elementu (Lacznie)
-                    XmlNode Lacznie = GWASession.CurrentXmlDoc.CreateElement("Lacznie");
-                    ((XmlElement)Lacznie).SetAttribute("val", kategoria.Lacznie[i].ToString("F").Replace(",", "."));
-                    ((XmlElement)Lacznie).SetAttribute("edit", "1");
-                    ((XmlElement)Lacznie).SetAttribute("break", "1");
-                    yearLabel.AppendChild(Lacznie);
+                    XmlElement lacznie = GWASession.CurrentXmlDoc.CreateElement("Lacznie");
+                    lacznie.SetAttribute("val", kategoria.Lacznie[i].ToString("F").Replace(",", "."));
+                    lacznie.SetAttribute("edit", "1");
+                    lacznie.SetAttribute("break", "1");
+                    rok.AppendChild(lacznie);
 
-                    kategoriaNode.AppendChild(yearLabel);
+                    kategoriaNode.AppendChild(rok);
                 }
 
                 return kategoriaNode;
@@ -1562,19 +1562,19 @@ namespace GWA.Engine
             private XmlNode ConvertToXML(Uzasadnienie uzasadnienie)
             {
                 // Tworzenie nowego rodzica o nazwie "Uzasadnienie"            
-                XmlNode uzasadnienieNode = GWASession.CurrentXmlDoc.CreateElement("Uzasadnienie");
-                ((XmlElement)uzasadnienieNode).SetAttribute("add", "1");
-                ((XmlElement)uzasadnienieNode).SetAttribute("break", "1");
+                XmlElement uzasadnienieNode = GWASession.CurrentXmlDoc.CreateElement("Uzasadnienie");
+                uzasadnienieNode.SetAttribute("add", "1");
+                uzasadnienieNode.SetAttribute("break", "1");
 
-                XmlNode lp = GWASession.CurrentXmlDoc.CreateElement("Lp");
-                ((XmlElement)lp).SetAttribute("break", "1");
-                ((XmlElement)lp).SetAttribute("val", uzasadnienie.Lp.ToString());
+                XmlElement lp = GWASession.CurrentXmlDoc.CreateElement("Lp");
+                lp.SetAttribute("break", "1");
+                lp.SetAttribute("val", uzasadnienie.Lp.ToString());
                 uzasadnienieNode.AppendChild(lp);
 
-                XmlNode tresc = GWASession.CurrentXmlDoc.CreateElement("Tresc");
-                ((XmlElement)tresc).SetAttribute("break", "1");
-                ((XmlElement)tresc).SetAttribute("val", uzasadnienie.Tresc);
-                ((XmlElement)tresc).SetAttribute("desc", uzasadnienie.Description);
+                XmlElement tresc = GWASession.CurrentXmlDoc.CreateElement("Tresc");
+                tresc.SetAttribute("break", "1");
+                tresc.SetAttribute("val", uzasadnienie.Tresc);
+                tresc.SetAttribute("desc", uzasadnienie.Description);
                 uzasadnienieNode.AppendChild(tresc);
 
                 return uzasadnienieNode;
@@ -1609,11 +1609,11 @@ namespace GWA.Engine
                 XmlNodeList kategorie = GWASession.CurrentXmlDoc.DocumentElement.SelectNodes("//Wniosek/SzczegolowyBudzetProjektu/Kategoria");
                 List<XmlNode> foundCategories = new List<XmlNode>();
 
-                XmlNode tmp;
+                XmlNode nazwaNode;
                 foreach (XmlNode kategoria in kategorie)
                 {
-                    tmp = kategoria.SelectSingleNode("Kategoria");
-                    if (tmp != null && ((XmlElement)tmp).GetAttribute("val") == name)
+                    nazwaNode = kategoria.SelectSingleNode("Kategoria");
+                    if (nazwaNode != null && ((XmlElement)nazwaNode).GetAttribute("val") == name)
                         foundCategories.Add(kategoria);
                 }
 
@@ -1633,11 +1633,11 @@ namespace GWA.Engine
                 XmlNodeList kategorie = GWASession.CurrentXmlDoc.DocumentElement.SelectNodes("//Wniosek/SzczegolowyBudzetProjektu/Kategoria");
                 XmlNode foundCategory = null;
 
-                XmlNode tmp;
+                XmlNode nazwaNode;
                 foreach (XmlNode kategoria in kategorie)
                 {
-                    tmp = kategoria.SelectSingleNode("Kategoria");
-                    if (tmp != null && ((XmlElement)tmp).GetAttribute("val") == name)
+                    nazwaNode = kategoria.SelectSingleNode("Kategoria");
+                    if (nazwaNode != null && ((XmlElement)nazwaNode).GetAttribute("val") == name)
                     {
                         foundCategory = kategoria;
                         break;
@@ -2018,12 +2018,12 @@ namespace GWA.Engine
                 XmlNode result = null;
                 XmlNodeList kategorie = GWASession.CurrentXmlDoc.DocumentElement.SelectNodes("//Wniosek/SzczegolowyBudzetProjektu/Kategoria");
                 
-                XmlElement tmp;
+                XmlElement nazwaNode;
                 foreach (XmlNode kategoria in kategorie)
                 {
-                    tmp = (XmlElement)kategoria.SelectSingleNode("Kategoria");
+                    nazwaNode = (XmlElement)kategoria.SelectSingleNode("Kategoria");
                     
-                    if (tmp!=null && tmp.GetAttribute("val") == name)
+                    if (nazwaNode!=null && nazwaNode.GetAttribute("val") == name)
                     {
                         result = kategoria;
                         break;
