@@ -65,7 +65,7 @@ const string ValidChar_ = "_____. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRST
 
 static string tempPath = "GWATemp-9D491983-8BEF-41d2-9E5F-3016625ADBD5";
 public static string TempFolder = Path.Combine(Path.GetTempPath(), tempPath);
-public static string DynamicWorkPsychFolder;
+public static string DynamicWorkPhysicalFolder;
 
 public static string SuperScriptUrl;
 public GeneratorsCollection Generators;
@@ -138,7 +138,7 @@ public static GeneratorsCollection LoadGenerators()
 	XsltSettings sttings=new XsltSettings(true, true);
     string test = "";
     XmlDocument doc = new XmlDocument();
-    doc.LoadXml(LoadAllText(ResolvePsychicalPath(GWA.Properties.Settings.Default.GeneratorsConfig + test)));
+    doc.LoadXml(LoadAllText(ResolvePhysicalPath(GWA.Properties.Settings.Default.GeneratorsConfig + test)));
     GWA.GWADebug.LogFile.Append("Loaded generators");
     XmlNodeList wnioski = doc.DocumentElement.SelectNodes("Wniosek");
     GeneratorsCollection generators = new GeneratorsCollection();
@@ -156,7 +156,7 @@ public static GeneratorsCollection LoadGenerators()
         // collection is never returned, so callers see no partial entry.
         generators.Add(verNo, generator);
 
-        generator.WorkDir = ResolvePsychicalPath(wniosek.SelectSingleNode("WorkDir/@val").Value);
+        generator.WorkDir = ResolvePhysicalPath(wniosek.SelectSingleNode("WorkDir/@val").Value);
         generator.WorkUrl = ResolveUrlPath(wniosek.SelectSingleNode("WorkDir/@val").Value);
         generator.GrafikaDir = Path.Combine(generator.WorkDir, "grafika");
         generator.GrafikaURL = VirtualPathUtility.Combine(VirtualPathUtility.AppendTrailingSlash(generator.WorkUrl), "grafika");
@@ -167,7 +167,7 @@ public static GeneratorsCollection LoadGenerators()
         }
         else
         {
-            generator.PotrzebnyUpgrade = ResolvePsychicalPath(wniosek.SelectSingleNode("PotrzebnyUpgrade/@val").Value);
+            generator.PotrzebnyUpgrade = ResolvePhysicalPath(wniosek.SelectSingleNode("PotrzebnyUpgrade/@val").Value);
         }
         // Update file names
         XmlNodeList xlstUpgrades = wniosek.SelectNodes("Upgrade");
@@ -561,7 +561,7 @@ private static string RemoveSection(Section section, string document)
 /// </summary>
 public static void InitHtmldoc()
 {
-    Instance.htmlDocDir = ResolvePsychicalPath(GWA.Properties.Settings.Default.HtmlDocDir);
+    Instance.htmlDocDir = ResolvePhysicalPath(GWA.Properties.Settings.Default.HtmlDocDir);
 }
 
 /// <summary>
@@ -592,14 +592,14 @@ public static bool InitializeApp()
 {
     GWA.GWADebug.LogFile.Append("Initialize()");
     NameValueCollection config = System.Configuration.ConfigurationManager.AppSettings;
-    string appPsychUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
-    string appPsychDir = System.Web.HttpContext.Current.Request.MapPath(appPsychUrl);
-    Instance.appDir = appPsychDir;
-    Instance.workDir = ResolvePsychicalPath(config["workDir"]);
-    Instance.workDirUrl = ResolvePsychicalPath(config["workDirUrl"]);
+    string appUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
+    string appPhysicalDir = System.Web.HttpContext.Current.Request.MapPath(appUrl);
+    Instance.appDir = appPhysicalDir;
+    Instance.workDir = ResolvePhysicalPath(config["workDir"]);
+    Instance.workDirUrl = ResolvePhysicalPath(config["workDirUrl"]);
     if (config["htmlDocDir"] != null)
     {
-        Instance.htmlDocDir = ResolvePsychicalPath(config["htmlDocDir"]);
+        Instance.htmlDocDir = ResolvePhysicalPath(config["htmlDocDir"]);
     }
     else
     {
@@ -994,23 +994,23 @@ public static string LoadAllText(string filename)
 // ----------------------------------------
 public static void PrepareWorkDir()
 {
-    DynamicWorkPsychFolder = System.Web.HttpContext.Current.Server.MapPath(DynamicWorkUrl);
-    if (!Directory.Exists(DynamicWorkPsychFolder))
+    DynamicWorkPhysicalFolder = System.Web.HttpContext.Current.Server.MapPath(DynamicWorkUrl);
+    if (!Directory.Exists(DynamicWorkPhysicalFolder))
     {
-        Directory.CreateDirectory(DynamicWorkPsychFolder);
+        Directory.CreateDirectory(DynamicWorkPhysicalFolder);
     }
 }
 
 /// <summary>
 /// Path.GetFileName drops any directory part, so writes always land directly in
-/// DynamicWorkPsychFolder. Failures are logged and reported as false.
+/// DynamicWorkPhysicalFolder. Failures are logged and reported as false.
 /// </summary>
 public static bool WriteFileInWorkDir(string name, byte[] data)
 {
     try
     {
         name = Path.GetFileName(name);
-        name = Path.Combine(DynamicWorkPsychFolder, name);
+        name = Path.Combine(DynamicWorkPhysicalFolder, name);
         File.WriteAllBytes(name, data);
         return true;
     }
@@ -1025,7 +1025,7 @@ public static bool WriteFileInWorkDir(string name, string data)
     try
     {
         name = Path.GetFileName(name);
-        name = Path.Combine(DynamicWorkPsychFolder, name);
+        name = Path.Combine(DynamicWorkPhysicalFolder, name);
         File.WriteAllText(name, data);
         return true;
     }
@@ -1078,7 +1078,7 @@ public static string ReplaceStartingString(string path, string startingtext, str
 /// "~" is replaced by the physical folder of the current request's "." path, so this needs an HTTP
 /// context.
 /// </summary>
-public static string ResolvePsychicalPath(string s)
+public static string ResolvePhysicalPath(string s)
 {
     string mappedApp = System.Web.HttpContext.Current.Request.MapPath(".");
     string ret = ReplaceStartingString(s, "~", System.Web.HttpContext.Current.Request.MapPath(".")).Replace("\\\\", "\\");
@@ -1106,11 +1106,11 @@ public static string ResolveUrlPath(string s)
         return s;
     }
     string appUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
-    string psychicalPath = ReplaceStartingStringInUrl(s, "~", AppPsychUrl);
-    return psychicalPath;
+    string url = ReplaceStartingStringInUrl(s, "~", AppRootUrl);
+    return url;
 }
 
-public static string AppPsychUrl
+public static string AppRootUrl
 {
     get { return VirtualPathUtility.AppendTrailingSlash(VirtualPathUtility.ToAbsolute("~")); }
 }

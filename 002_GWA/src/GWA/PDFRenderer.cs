@@ -20,7 +20,7 @@ namespace GWA
 
 		public string PathToExe
 		{
-			get { return GWAApp.ResolvePsychicalPath(Path.Combine(GWA.Properties.Settings.Default.HtmlDocDir, htmldocexe)); }
+			get { return GWAApp.ResolvePhysicalPath(Path.Combine(GWA.Properties.Settings.Default.HtmlDocDir, htmldocexe)); }
 		}
 
 		public byte[] RenderPDF()

@@ -21,7 +21,7 @@ namespace GWA.Engine
         /// </summary>
         public GWAXslPrecompiler()
         {
-            prep = GWAApp.LoadTransform(GWAApp.ResolvePsychicalPath(EditorTransform));
+            prep = GWAApp.LoadTransform(GWAApp.ResolvePhysicalPath(EditorTransform));
         }
         /// <summary>
         /// Precompiles the specified <paramref name="xsldoc">XSL document.</paramref>
