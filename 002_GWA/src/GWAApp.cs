@@ -56,12 +56,12 @@ private class Nested
 }
 const string fnFormat = "yyyy_MM_dd_HHmm";
 /// <summary>
-/// ValidChars and ValidChar_ are matched by position, so both strings must stay the same length and
+/// ValidChars and TransliteratedChars are matched by position, so both strings must stay the same length and
 /// order. For example, 'ą' at some index in ValidChars maps to the 'a' at the same index in
-/// ValidChar_.
+/// TransliteratedChars.
 /// </summary>
 const string ValidChars = "[]()_. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZąćęłńóśżźĄĆĘŁŃÓŚŻŹ0123456789";
-const string ValidChar_ = "_____. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZacelnoszzACELNOSZZ0123456789";
+const string TransliteratedChars = "_____. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZacelnoszzACELNOSZZ0123456789";
 
 static string tempPath = "GWATemp-9D491983-8BEF-41d2-9E5F-3016625ADBD5";
 public static string TempFolder = Path.Combine(Path.GetTempPath(), tempPath);
@@ -170,10 +170,10 @@ public static GeneratorsCollection LoadGenerators()
             generator.PotrzebnyUpgrade = ResolvePhysicalPath(wniosek.SelectSingleNode("PotrzebnyUpgrade/@val").Value);
         }
         // Update file names
-        XmlNodeList xlstUpgrades = wniosek.SelectNodes("Upgrade");
-        foreach (XmlNode xlstUpgrade in xlstUpgrades)
+        XmlNodeList upgradeNodes = wniosek.SelectNodes("Upgrade");
+        foreach (XmlNode upgradeNode in upgradeNodes)
         {
-            updateFiles.Add(((XmlElement)xlstUpgrade).GetAttribute("to"), ((XmlElement)xlstUpgrade).GetAttribute("filename"));
+            updateFiles.Add(((XmlElement)upgradeNode).GetAttribute("to"), ((XmlElement)upgradeNode).GetAttribute("filename"));
         }
         generator.UpdateFiles = updateFiles;
 
@@ -309,16 +309,16 @@ public static GeneratorsCollection LoadGenerators()
         // KlasaBazowa must name a type in this assembly. If it is not found, Methods stays unset,
         // and the Fix step below would then fail on a null Methods.
         string baseClass = wniosek.SelectSingleNode("KlasaBazowa/@class").Value;
-        Assembly exec = Assembly.GetExecutingAssembly();
-        Type type = exec.GetType(baseClass);
+        Assembly assembly = Assembly.GetExecutingAssembly();
+        Type type = assembly.GetType(baseClass);
         if (type != null)
         {
             // The class is created through its parameterless constructor, which may be non-public.
             // If it does not derive from EngineMethodsBaseClass, the "as" cast leaves Methods
             // null.
-            object tt = type.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
+            object methods = type.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
 
-            generator.Methods = tt as EngineMethodsBaseClass;
+            generator.Methods = methods as EngineMethodsBaseClass;
 
         }
 
@@ -327,11 +327,11 @@ public static GeneratorsCollection LoadGenerators()
         // converter is created.
         if (KSIConverterClass.Length > 0)
         {
-            Type KSItype = exec.GetType(KSIConverterClass);
+            Type KSItype = assembly.GetType(KSIConverterClass);
             if (KSItype != null)
             {
-                object tt = KSItype.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
-                generator.ksiConverter = tt as GWA.KSI.KSIConverter;
+                object converter = KSItype.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
+                generator.ksiConverter = converter as GWA.KSI.KSIConverter;
 
             }
 
@@ -339,8 +339,8 @@ public static GeneratorsCollection LoadGenerators()
         generator.Sections = new Dictionary<string, EngineDefinition.Section>();
         // Only the first "sekcje" element is read. Duplicate SectionId values make Add throw. If
         // several sections are marked default, the last one wins.
-        XmlNodeList sekcije = wniosek.SelectNodes("sekcje[1]/sekcja");
-        foreach (XmlNode sekcja in sekcije)
+        XmlNodeList sekcje = wniosek.SelectNodes("sekcje[1]/sekcja");
+        foreach (XmlNode sekcja in sekcje)
         {
             EngineDefinition.Section section = new EngineDefinition.Section();
 
@@ -373,12 +373,12 @@ public static GeneratorsCollection LoadGenerators()
         }
 
 
-        XmlElement XmlPkp = (XmlElement)wniosek.SelectSingleNode("LinkDlaNiedowidzacych");
-        if (XmlPkp != null)
+        XmlElement xmlNdwLink = (XmlElement)wniosek.SelectSingleNode("LinkDlaNiedowidzacych");
+        if (xmlNdwLink != null)
         {
             // Only the exact value "T" turns the link on. A missing element or any other value
             // turns it off.
-            generator.ShowNDWLink = XmlPkp.GetAttribute("val") == "T";
+            generator.ShowNDWLink = xmlNdwLink.GetAttribute("val") == "T";
         }
         else
         {
@@ -625,7 +625,7 @@ public static bool InitializeApp()
 /// is also excluded by the "j &gt; 0" test, so '[' becomes '_' as well. For example, "[ą]" gives
 /// "_a_".
 /// </summary>
-public static string Clean2(string fn)
+public static string TransliterateFileName(string fn)
 {
     string fn2 = "";
     for (int i = 0; i < (fn.Length); i++)
@@ -633,7 +633,7 @@ public static string Clean2(string fn)
         int j = ValidChars.IndexOf(fn[i], 0);
         if (j > 0)
         {
-            fn2 += ValidChar_[j];
+            fn2 += TransliteratedChars[j];
         }
         else
         {
@@ -657,14 +657,14 @@ public static string CleanFilename(string fn)
             fn2 += (fn[i]);
         }
     }
-    fn2 = Clean2(fn2);
+    fn2 = TransliterateFileName(fn2);
     fn2 = fn2.Trim().Replace(' ', '_');
     return fn2;
 }
 
 public static void SetFileName(string path)
 {
-    path = Clean2(path);
+    path = TransliterateFileName(path);
     GWASession.FileName = GetFileNameFromPath(path);
     GWASession.GenerPage.hfNazwaPliku.Value = path;
 }
@@ -700,7 +700,7 @@ public static string GetFileNameFromPath(string path)
 /// Digits stripped in a row are collected and put back at the end. A non-digit ending clears the
 /// digits collected so far. For example, "abc12_xml" gives "abc12", and "abc_1_zip" gives "abc".
 /// </summary>
-public static string TrucEndingFilename(string fn)
+public static string TruncateEndingFilename(string fn)
 {
     string newfn = fn;
     // "zip_pokl" must stay before "zip", and the comparison ignores case.
@@ -758,10 +758,10 @@ public static string GetFileName()
     System.DateTime now = System.DateTime.Now;
     string when = now.ToString(fnFormat);
     fn = fn.Replace(".", "_");
-    fn = Clean2(fn);
+    fn = TransliterateFileName(fn);
     // Old suffixes such as "_xml" or "zip" are removed before the new timestamp is added, so
     // re-saving does not pile up endings.
-    fn = TrucEndingFilename(fn);
+    fn = TruncateEndingFilename(fn);
     fn = fn + "_" + when;
     // The replacement chain shrinks runs of underscores. For example, "a___b" becomes "a_b".
     fn = fn.Replace("____", "_").Replace("___", "_").Replace("__", "_").Replace("__", "_");
@@ -812,8 +812,8 @@ public static string DoTransform(XslCompiledTransform trans, XmlDocument xmlDoc)
     {
         try
         {
-            XsltArgumentList cxta = new XsltArgumentList();
-            trans.Transform(xmlDoc, cxta, writer);
+            XsltArgumentList arguments = new XsltArgumentList();
+            trans.Transform(xmlDoc, arguments, writer);
             writer.Close();
         }
         catch (Exception e)
@@ -1039,7 +1039,7 @@ public static bool WriteFileInWorkDir(string name, string data)
 /// <summary>
 /// Hashes the UTF-16LE bytes of s and returns 32 lowercase hex characters.
 /// </summary>
-public static string FullMD5Shorcut(string s)
+public static string FullMD5(string s)
 {
     MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
     byte[] originalBytes = Encoding.Unicode.GetBytes(s);
@@ -1057,19 +1057,19 @@ public static string FullMD5Shorcut(string s)
 /// </summary>
 public static string ShortMD5(string s)
 {
-    string res1 = FullMD5Shorcut(s);
-    return FullMD5Shorcut(res1).Substring(1, 4);
+    string res1 = FullMD5(s);
+    return FullMD5(res1).Substring(1, 4);
 }
 
 /// <summary>
 /// Skips one extra character after startingtext, the separator. For example, "~/dir/x" with "~"
 /// gives Combine(replacement, "dir/x"). A path that is exactly "~" makes Substring throw.
 /// </summary>
-public static string ReplaceStartingString(string path, string startingtext, string replacemnt)
+public static string ReplaceStartingString(string path, string startingtext, string replacement)
 {
     if (path.StartsWith(startingtext))
     {
-        path = Path.Combine(replacemnt, path.Substring(startingtext.Length + 1));
+        path = Path.Combine(replacement, path.Substring(startingtext.Length + 1));
     }
     return path;
 }
@@ -1085,11 +1085,11 @@ public static string ResolvePhysicalPath(string s)
     return ret;
 }
 
-public static string ReplaceStartingStringInUrl(string path, string startingtext, string replacemnt)
+public static string ReplaceStartingStringInUrl(string path, string startingtext, string replacement)
 {
     if (path.StartsWith(startingtext))
     {
-        path = VirtualPathUtility.Combine(replacemnt, path.Substring(startingtext.Length + 1));
+        path = VirtualPathUtility.Combine(replacement, path.Substring(startingtext.Length + 1));
     }
     return path;
 }
