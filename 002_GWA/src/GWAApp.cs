@@ -77,9 +77,9 @@ public string XslLoadMode = System.Configuration.ConfigurationManager.AppSetting
 public static string InstanceGuid;
 public string appDir;
 
-// katalog, w ktorym s? pliki tworz?ce silnik
+// katalog, w ktorym są pliki tworzące silnik
 public string workDir;
-// katalog, w ktorym s? dynamiczne pliki silnika
+// katalog, w ktorym są dynamiczne pliki silnika
 public string workDirUrl;
 public string htmlDocDir;
 public string versionNo;
@@ -118,13 +118,11 @@ public static XmlReader CreateXmlReader(string filename)
 
 public static XmlReader CreateXmlReaderFromString(string content)
 {
-    XmlTextReader reader = new XmlTextReader(new StringReader(content));
-    return reader;
+    return new XmlTextReader(new StringReader(content));
 }
 public static XmlReader CreateXmlReader(XmlDocument xmlDoc)
 {
-    XmlReader XmlReader = CreateXmlReaderFromString(xmlDoc.OuterXml);
-    return XmlReader;
+    return CreateXmlReaderFromString(xmlDoc.OuterXml);
 }
 
 public static bool isOffline = true;
@@ -135,10 +133,8 @@ public static bool isOffline = true;
 public static GeneratorsCollection LoadGenerators()
 {
     GWAXslPrecompiler precomp = new GWAXslPrecompiler();
-	XsltSettings sttings=new XsltSettings(true, true);
-    string test = "";
     XmlDocument doc = new XmlDocument();
-    doc.LoadXml(LoadAllText(ResolvePhysicalPath(GWA.Properties.Settings.Default.GeneratorsConfig + test)));
+    doc.LoadXml(LoadAllText(ResolvePhysicalPath(GWA.Properties.Settings.Default.GeneratorsConfig)));
     GWA.GWADebug.LogFile.Append("Loaded generators");
     XmlNodeList wnioski = doc.DocumentElement.SelectNodes("Wniosek");
     GeneratorsCollection generators = new GeneratorsCollection();
@@ -1081,8 +1077,7 @@ public static string ReplaceStartingString(string path, string startingtext, str
 public static string ResolvePhysicalPath(string s)
 {
     string mappedApp = System.Web.HttpContext.Current.Request.MapPath(".");
-    string ret = ReplaceStartingString(s, "~", System.Web.HttpContext.Current.Request.MapPath(".")).Replace("\\\\", "\\");
-    return ret;
+    return ReplaceStartingString(s, "~", mappedApp).Replace("\\\\", "\\");
 }
 
 public static string ReplaceStartingStringInUrl(string path, string startingtext, string replacement)
@@ -1106,8 +1101,7 @@ public static string ResolveUrlPath(string s)
         return s;
     }
     string appUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
-    string url = ReplaceStartingStringInUrl(s, "~", AppRootUrl);
-    return url;
+    return ReplaceStartingStringInUrl(s, "~", AppRootUrl);
 }
 
 public static string AppRootUrl
@@ -1121,7 +1115,7 @@ public static string GetEngineVersion()
     AssemblyName an = execAss.GetName();
     Version ver = an.Version;
     string RetVal;
-    RetVal = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+    RetVal = ver.ToString();
     RetVal = RetVal.Substring(0, RetVal.Length - 2);
     if (isOffline)
     {
