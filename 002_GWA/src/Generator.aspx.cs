@@ -36,7 +36,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     private  const int maxfilesize = 512000;
     public const string EVENTTARGET = "__EVENTTARGET";
     public const string EVENTARGUMENT = "__EVENTARGUMENT";
-    private const string APP_UEL_ENCODED = "application/x-www-form-urlencoded";
+    private const string APP_URL_ENCODED = "application/x-www-form-urlencoded";
 
     // Zakładki
     private const string ZAKLADKA_STRONA_TYTULOWA = "divTableTitle";
@@ -75,7 +75,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     private bool cmdShowValidationError = false;
     private bool XmlUpdated = false;
 
-    private string session_lang = string.Empty;
 
     /// <summary>
     /// Wnioske nie został przywrócony z sesji - utworzono nowy wniosek 
@@ -322,12 +321,12 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
 
         if (IsPostBack) // zapobieganie podwójnemu wolaniu PostBack, który już nastąpił
         {
-            if (Request.Form["__EVENTTARGET"] == "logout")
+            if (Request.Form[EVENTTARGET] == "logout")
             {
                 Server.Transfer("wyloguj.aspx");
             }
             // Ustawienie atrybutu lub dodanie nowego elementu
-            else if (Request.Form["__EVENTTARGET"] == "txtAdd" && txtNumRows.Text == "command")
+            else if (Request.Form[EVENTTARGET] == "txtAdd" && txtNumRows.Text == "command")
             {
                 string txtAdd_ = txtAdd.Text;
                 string txtAddCol_ = txtAddCol.Text;
@@ -344,8 +343,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             // Dodanie nowego wiersza
             else if
             (
-                Request.Form["__EVENTTARGET"] == "txtAdd" || txtAddMod.Text.StartsWith("Date")
-                || Request.Form["__EVENTTARGET"] == "btnSprawdz"
+                Request.Form[EVENTTARGET] == "txtAdd" || txtAddMod.Text.StartsWith("Date")
+                || Request.Form[EVENTTARGET] == "btnSprawdz"
             )
             {
                 if (hfActiveDiv.Value == ZAKLADKA_KSI)
@@ -361,7 +360,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                     GWASession.CurrentEngine.ksiConverter.convert(xmlDoc);
                 }
 
-                if (Request.Form["__EVENTTARGET"] == "btnSprawdz")
+                if (Request.Form[EVENTTARGET] == "btnSprawdz")
                 {
                     PrzeliczWniosek(); // policz wniosek zanim będzie sprawdzany
                 }
@@ -1031,19 +1030,19 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
 
             if (hfActiveDiv.Value == ZAKLADKA_UPLOAD_PANEL)
             {
-                Form.Enctype = APP_UEL_ENCODED;
+                Form.Enctype = APP_URL_ENCODED;
                 uploadPanel.Visible = true;
                 uploadPanel.Attributes.CssStyle.Add(HtmlTextWriterStyle.Display, "static");
             }
             else if (hfActiveDiv.Value == ZAKLADKA_CSV_IMPORT_PANEL)
             {
-                Form.Enctype = APP_UEL_ENCODED;
+                Form.Enctype = APP_URL_ENCODED;
                 csvImportPanel.Visible = true;
                 csvImportPanel.Attributes.CssStyle.Add(HtmlTextWriterStyle.Display, "static");
             }
             else
             {
-                Form.Enctype = APP_UEL_ENCODED;
+                Form.Enctype = APP_URL_ENCODED;
                 uploadPanel.Visible = false;
                 csvImportPanel.Visible = false;
             }
