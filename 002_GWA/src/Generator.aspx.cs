@@ -328,15 +328,15 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             // Ustawienie atrybutu lub dodanie nowego elementu
             else if (Request.Form[EVENTTARGET] == "txtAdd" && txtNumRows.Text == "command")
             {
-                string txtAdd_ = txtAdd.Text;
-                string txtAddCol_ = txtAddCol.Text;
-                string txtAddMod_ = txtAddMod.Text;
+                string xpath = txtAdd.Text;
+                string attributeName = txtAddCol.Text;
+                string attributeValue = txtAddMod.Text;
 
-                XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(txtAdd_);
+                XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(xpath);
                 foreach (XmlNode node in nodes)
                 {
-                    XmlAttribute at = node.Attributes[txtAddCol_] ?? node.Attributes.Append(xmlDoc.CreateAttribute(txtAddCol_));
-                    at.Value = txtAddMod_;
+                    XmlAttribute at = node.Attributes[attributeName] ?? node.Attributes.Append(xmlDoc.CreateAttribute(attributeName));
+                    at.Value = attributeValue;
                 }
                 txtNumRows.Text = String.Empty;
             }
@@ -743,20 +743,20 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         break;
                     case "KosztyPosrednieValueChanged_UsunObjetePomocaPubliczna":
                         XmlNode razemNodeXmlDoc = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Razem");
-                        XmlNodeList omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        XmlNodeList pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
                         XmlNodeList wTymObjetePomocaPubliczna = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='w tym objęte pomocą publiczną']/Rok/Suma");
                         for (int i2 = 0; i2 < wTymObjetePomocaPubliczna.Count; i2++)
                         {
                             decimal w = Decimal.Parse(wTymObjetePomocaPubliczna[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal ch = Decimal.Parse(omocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
+                            decimal ch = Decimal.Parse(pomocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal f = ch - w;
                             wTymObjetePomocaPubliczna[i2].Attributes["val"].Value = "0.00";
-                            omocNodesList[i2].Attributes["val"].Value = f.ToString();
+                            pomocNodesList[i2].Attributes["val"].Value = f.ToString();
                         }
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
 
                         decimal ht = 0;
-                        foreach (XmlNode item in omocNodesList)
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             ht += Decimal.Parse(item.Attributes["val"].Value.Replace(".", ","));
                         }
@@ -769,14 +769,14 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         XmlElement xml = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='5' and Kategoria[@val='Koszty pośrednie rozliczane ryczałtem']]/KosztyPosrednie");
                         xml.SetAttribute("val", "0.00");
 
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
-                        foreach (XmlNode item in omocNodesList)
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             item.ParentNode.RemoveChild(item);
                         }
                         Methods.DodajPodzadanie("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']", 0, 6, xmlDoc);
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
-                        foreach (XmlNode item in omocNodesList)
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             item.ChildNodes[0].Attributes["val"].Value = "--Nie dotyczy--";
                             item.ChildNodes[1].Attributes["val"].Value = "-";
@@ -787,20 +787,20 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         //zapamietujemy sumy wiersza wydatki z pomocą publiczną
                         //aby poźniej odjąć z cały wiersz 'w tym objete pomocą publiczną'
                         razemNodeXmlDoc = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Razem");
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
                         wTymObjetePomocaPubliczna = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='w tym objęte pomocą publiczną']/Rok/Suma");
                         for (int i2 = 0; i2 < wTymObjetePomocaPubliczna.Count; i2++)
                         {
                             decimal w = Decimal.Parse(wTymObjetePomocaPubliczna[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal ch = Decimal.Parse(omocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
+                            decimal ch = Decimal.Parse(pomocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal f = ch - w;
                             wTymObjetePomocaPubliczna[i2].Attributes["val"].Value = "0.00";
-                            omocNodesList[i2].Attributes["val"].Value = f.ToString();
+                            pomocNodesList[i2].Attributes["val"].Value = f.ToString();
                         }
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
 
                         ht = 0;
-                        foreach (XmlNode item in omocNodesList)
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             ht += Decimal.Parse(item.Attributes["val"].Value.Replace(".", ","));
                         }
@@ -814,23 +814,23 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         foreach (XmlNode node in nodesZal)
                             node.Attributes["val"].Value = "T";
                         XmlNode razemNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Razem");
-                        XmlNodeList omocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        XmlNodeList pomocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
                         XmlNodeList kpNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='KOSZTY POŚREDNIE (4.1.2)']/Rok/Suma");
                         XmlNodeList tKpNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='w tym objęte pomocą publiczną']/Rok/Suma");
                         for (int i2 = 0; i2 < kpNodes.Count; i2++)
                         {
                             decimal tkp = Decimal.Parse(tKpNodes[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal omoc = Decimal.Parse(omocNodes[i2].Attributes["val"].Value.Replace(".", ","));
+                            decimal pomoc = Decimal.Parse(pomocNodes[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal kp = Decimal.Parse(kpNodes[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal zg = omoc - tkp + kp;
+                            decimal zg = pomoc - tkp + kp;
                             tKpNodes[i2].Attributes["val"].Value = kpNodes[i2].Attributes["val"].Value.ToString();
-                            omocNodes[i2].Attributes["val"].Value = zg.ToString();
+                            pomocNodes[i2].Attributes["val"].Value = zg.ToString();
                         }
 
-                        omocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
 
                         decimal suma = 0;
-                        foreach (XmlNode item in omocNodes)
+                        foreach (XmlNode item in pomocNodes)
                         {
                             suma += Decimal.Parse(item.Attributes["val"].Value.Replace(".", ","));
                         }
@@ -1018,8 +1018,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             numPodzadania(xmlDoc);
 
             // update xml document do nowszej wersji
-            GWA.Engine.EngineDefinition enfDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
-            int code = enfDef.Methods.SynchroWithDetailedBudget(xmlDoc);
+            GWA.Engine.EngineDefinition engineDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
+            int code = engineDef.Methods.SynchroWithDetailedBudget(xmlDoc);
             if (code == -1)
             {
                 throw new Exception();
@@ -1130,14 +1130,14 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             }
         }
         GWA.GWADebug.LogFile.Append("1 xslt done");
-        string odSql = sb.ToString().TrimEnd(' ');
+        string renderedBody = sb.ToString().TrimEnd(' ');
         string endPattern = "\"\r\n";
-        if (odSql.EndsWith(endPattern) && GWASession.ShowKSI)
+        if (renderedBody.EndsWith(endPattern) && GWASession.ShowKSI)
         {
-            odSql = odSql.Substring(0, odSql.Length - 3) + "\n";
+            renderedBody = renderedBody.Substring(0, renderedBody.Length - 3) + "\n";
         }
 
-        XmlDocClass xmlDocRes = new XmlDocClass(odSql, true);
+        XmlDocClass xmlDocRes = new XmlDocClass(renderedBody, true);
         // Korekta selektorów dla ajaxa
         XmlNodeList selektory = xmlDocRes.SelectNodes("//input|//select|//textarea");
         foreach (XmlElement item in selektory)
@@ -1988,7 +1988,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             }
                             else if (tempTestXmlRozdzielony.SelectNodes(rule).Count == 0)
                             {
-                                if (rule == "CelProjektu_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujaDuplikatyWswkaznikowCeluGlownego(xmlDoc, xmlNodesLists[0])
+                                if (rule == "CelProjektu_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujaDuplikatyWskaznikowCeluGlownego(xmlDoc, xmlNodesLists[0])
                                     ||
                                      rule == "Zadania_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujeDuplikatyCeleWZadaniu(xmlDoc)
                                     || rule == "Ryzyko_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujaDuplikatyCeluWRyzyku(xmlDoc, xmlNodesLists[0])
@@ -2139,7 +2139,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     /// <param name="xmlDoc"></param>
     /// <param name="nodesLists"></param>
     /// <returns></returns>
-    bool CzyWystepujaDuplikatyWswkaznikowCeluGlownego(XmlDocClass xmlDoc, XmlNodeList nodesLists)
+    bool CzyWystepujaDuplikatyWskaznikowCeluGlownego(XmlDocClass xmlDoc, XmlNodeList nodesLists)
     {
         XmlDocument myClone = xmlDoc.Clone();
         XmlNodeList nodesLists2 = myClone.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny='T']/SzczegolyCelu/Wskaznik");
@@ -2404,10 +2404,10 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
 
                         if (!string.IsNullOrEmpty(itemRuleValue))
                         {
-                            double tempTuleValue = 0;
-                            if (Double.TryParse(itemRuleValue.Replace(".", ","), out tempTuleValue))
+                            double tempRuleValue = 0;
+                            if (Double.TryParse(itemRuleValue.Replace(".", ","), out tempRuleValue))
                             {
-                                wartPowiel += tempTuleValue;
+                                wartPowiel += tempRuleValue;
                             }
 
                             if (index == 0)
@@ -2652,8 +2652,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         {
             cmdRenderXML = true;
 
-            string dlgt = GWAApp.GetFileName() + (xmlDoc.onlyKSI ? GWAUrlHandler.KSIExt : GWAUrlHandler.ZippedXmlExt);
-            RegisterDownloadUrl(dlgt);
+            string downloadName = GWAApp.GetFileName() + (xmlDoc.onlyKSI ? GWAUrlHandler.KSIExt : GWAUrlHandler.ZippedXmlExt);
+            RegisterDownloadUrl(downloadName);
 
         }
 
@@ -2937,12 +2937,12 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                 }
                 if (GWAApp.Instance.Generators.ContainsKey(xmlDocOut.WersjaWnioskuVal))
                 {
-                    var enfDef = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
+                    var engineDef = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
 
-                    enfDef.Methods.EnableFixing(xmlDocOut);
+                    engineDef.Methods.EnableFixing(xmlDocOut);
 
 
-                    string val = enfDef.Methods.ComputeCheckSum(xmlDocOut);
+                    string val = engineDef.Methods.ComputeCheckSum(xmlDocOut);
                   
 
                     double version = 0;
@@ -2954,7 +2954,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             isOldFormat = true;
                     }
                     else
-                      if (enfDef.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
+                      if (engineDef.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
                     {
                         // update aktualnego wniosku
                         GWASession.CurrentEngine = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
@@ -2978,8 +2978,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             break;
                         }
 
-                        var enfDef2 = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
-                        if (enfDef2.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
+                        var engineDef2 = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
+                        if (engineDef2.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
                         {
 
                             GWASession.CurrentEngine = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
@@ -3198,8 +3198,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         // upgrade wersji do poprawnej
         try
         {
-            var enfDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
-            var updateFile = GWAApp.Instance.GetUpdateFileName(xmlDoc.WersjaWnioskuVal, enfDef.PotrzebnyUpgrade);
+            var engineDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
+            var updateFile = GWAApp.Instance.GetUpdateFileName(xmlDoc.WersjaWnioskuVal, engineDef.PotrzebnyUpgrade);
             String lastVersion = xmlDoc.WersjaWnioskuVal;
 
             if (updateFile != String.Empty)
@@ -3235,9 +3235,9 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             }
             else
             {
-                if (!String.IsNullOrEmpty(enfDef.PotrzebnyUpgrade))
+                if (!String.IsNullOrEmpty(engineDef.PotrzebnyUpgrade))
                 {
-                    String updateto = enfDef.PotrzebnyUpgrade;
+                    String updateto = engineDef.PotrzebnyUpgrade;
                 }
                 Log.AddErrorMessage(String.Format("Nie można uaktualnić wniosku z wersji {0} do obecnie obowiązującej wersji. Wniosek będzie edytowany w wersji {0}.", lastVersion));
             }
