@@ -1648,7 +1648,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         )
         {
 
-            string nvw = newval.ToString().Replace(" ", ""); // eliminacja spacji
+            string nvw = newval.Replace(" ", ""); // eliminacja spacji
 
             nvw = nvw.Replace(",", "."); // analiza bez separatorów dziesiętnych
 
@@ -1666,9 +1666,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         }
 
 
-
-        newval.Trim();
-        string o = ((XmlElement)node).GetAttribute("val");
 
         ((XmlElement)node).SetAttribute("val", newval.Trim());
     }
@@ -2071,7 +2068,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         XmlElement errors = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("ListaBledow");
         XmlDocument myClone = xmlDoc.Clone();
 
-        XmlNodeList miejsca = (XmlNodeList)myClone.DocumentElement.SelectNodes("Wniosek/DaneProjektu/Miejsce");
+        XmlNodeList miejsca = myClone.DocumentElement.SelectNodes("Wniosek/DaneProjektu/Miejsce");
 
         List<XmlNode> miejscaError1 = new List<XmlNode>();
 
@@ -2287,14 +2284,12 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     /// w przeciwynm przypadku ustawia atrybut val="F"
     /// </summary>
     /// <param name="xmlDoc">xmlDoc</param>
-    public void CheckValidationRules(XmlDocClass _xmlDocWniosek)
+    public void CheckValidationRules(XmlDocClass xmlDoc)
     {
 
         int blad = 0;
 
-        rozwinZadania(_xmlDocWniosek); // rozwinięcie zadań przed przeliczeniami!
-
-        XmlDocClass xmlDoc = _xmlDocWniosek;
+        rozwinZadania(xmlDoc); // rozwinięcie zadań przed przeliczeniami!
 
         // wyczyszczenie ListaBlędów jeżeli ona zawiera jakieś dane
         XmlElement errors = null;
@@ -3235,10 +3230,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             }
             else
             {
-                if (!String.IsNullOrEmpty(engineDef.PotrzebnyUpgrade))
-                {
-                    String updateto = engineDef.PotrzebnyUpgrade;
-                }
                 Log.AddErrorMessage(String.Format("Nie można uaktualnić wniosku z wersji {0} do obecnie obowiązującej wersji. Wniosek będzie edytowany w wersji {0}.", lastVersion));
             }
         }
@@ -3758,8 +3749,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     {
         try
         {
-            var nm = string.Empty;
-            var url = string.Empty;
             var doc = GWASession.CurrentEngine.PomocKontekstowa;
 
             var node = doc.DocumentElement.SelectSingleNode("Element[@id='" + strContext + "']");
@@ -3802,9 +3791,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     #endregion
 
 
-    public void numPodzadania(GWA.XmlDocClass _xmlDoc)
+    public void numPodzadania(GWA.XmlDocClass xmlDoc)
     {
-        GWA.XmlDocClass xmlDoc = _xmlDoc;
         int lp = 1;
 
         XmlNodeList cols = xmlDoc.DocumentElement.SelectNodes("//Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='2' and position()>2]");
