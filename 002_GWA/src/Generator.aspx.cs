@@ -389,7 +389,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                     case "UsunGuid":
 
                         string guidUsun = txtNumRows.Text;
-                        XmlNodeList xNusun = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guid='" + guidUsun.ToString() + "']");
+                        XmlNodeList xNusun = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guid='" + guidUsun + "']");
                         if (xNusun != null)
                         {
                             if (xNusun.Count > 0)
@@ -418,7 +418,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                     case "UsunGuidPersonel":
 
                         string guidUsunPersonel = txtNumRows.Text;
-                        XmlNodeList xNusunPersonel = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guidPersonel='" + guidUsunPersonel.ToString() + "']");
+                        XmlNodeList xNusunPersonel = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guidPersonel='" + guidUsunPersonel + "']");
                         if (xNusunPersonel != null)
                         {
                             if (xNusunPersonel.Count > 0)
@@ -823,7 +823,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             decimal pomoc = Decimal.Parse(pomocNodes[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal kp = Decimal.Parse(kpNodes[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal zg = pomoc - tkp + kp;
-                            tKpNodes[i2].Attributes["val"].Value = kpNodes[i2].Attributes["val"].Value.ToString();
+                            tKpNodes[i2].Attributes["val"].Value = kpNodes[i2].Attributes["val"].Value;
                             pomocNodes[i2].Attributes["val"].Value = zg.ToString();
                         }
 
@@ -2317,15 +2317,15 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         XmlNodeList mNewWal = mNewWals.DocumentElement.SelectNodes("wal");
         foreach (XmlNode item in mNewWal)
         {
-            string part1 = item.Attributes["part1"].Value.ToString();
-            string part2 = item.Attributes["part2"].Value.ToString();
-            string parents = item.Attributes["parent"].Value.ToString();
-            string val = item.Attributes["val"].Value.ToString();
+            string part1 = item.Attributes["part1"].Value;
+            string part2 = item.Attributes["part2"].Value;
+            string parents = item.Attributes["parent"].Value;
+            string val = item.Attributes["val"].Value;
             item.Attributes["id"].Value.ToString();
-            string alertBledu = item.Attributes["alertBledu"].Value.ToString();
+            string alertBledu = item.Attributes["alertBledu"].Value;
             item.Attributes["alertPoprawnosci"].Value.ToString();
-            string inDiv = item.Attributes["inDiv"].Value.ToString();
-            string opisPola = item.Attributes["opisPola"].Value.ToString();
+            string inDiv = item.Attributes["inDiv"].Value;
+            string opisPola = item.Attributes["opisPola"].Value;
             item.Attributes["field"].Value.ToString();
             string[] Xpart1 = part1.Split(';');
             string[] Xpart2 = part2.Split(';');
