@@ -56,16 +56,16 @@ private class Nested
 }
 const string fnFormat = "yyyy_MM_dd_HHmm";
 /// <summary>
-/// ValidChars and ValidChar_ are matched by position, so both strings must stay the same length and
+/// ValidChars and TransliteratedChars are matched by position, so both strings must stay the same length and
 /// order. For example, 'ą' at some index in ValidChars maps to the 'a' at the same index in
-/// ValidChar_.
+/// TransliteratedChars.
 /// </summary>
 const string ValidChars = "[]()_. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZąćęłńóśżźĄĆĘŁŃÓŚŻŹ0123456789";
-const string ValidChar_ = "_____. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZacelnoszzACELNOSZZ0123456789";
+const string TransliteratedChars = "_____. abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZacelnoszzACELNOSZZ0123456789";
 
 static string tempPath = "GWATemp-9D491983-8BEF-41d2-9E5F-3016625ADBD5";
 public static string TempFolder = Path.Combine(Path.GetTempPath(), tempPath);
-public static string DynamicWorkPsychFolder;
+public static string DynamicWorkPhysicalFolder;
 
 public static string SuperScriptUrl;
 public GeneratorsCollection Generators;
@@ -77,9 +77,9 @@ public string XslLoadMode = System.Configuration.ConfigurationManager.AppSetting
 public static string InstanceGuid;
 public string appDir;
 
-// katalog, w ktorym s? pliki tworz?ce silnik
+// katalog, w ktorym są pliki tworzące silnik
 public string workDir;
-// katalog, w ktorym s? dynamiczne pliki silnika
+// katalog, w ktorym są dynamiczne pliki silnika
 public string workDirUrl;
 public string htmlDocDir;
 public string versionNo;
@@ -118,13 +118,11 @@ public static XmlReader CreateXmlReader(string filename)
 
 public static XmlReader CreateXmlReaderFromString(string content)
 {
-    XmlTextReader reader = new XmlTextReader(new StringReader(content));
-    return reader;
+    return new XmlTextReader(new StringReader(content));
 }
 public static XmlReader CreateXmlReader(XmlDocument xmlDoc)
 {
-    XmlReader XmlReader = CreateXmlReaderFromString(xmlDoc.OuterXml);
-    return XmlReader;
+    return CreateXmlReaderFromString(xmlDoc.OuterXml);
 }
 
 public static bool isOffline = true;
@@ -135,10 +133,8 @@ public static bool isOffline = true;
 public static GeneratorsCollection LoadGenerators()
 {
     GWAXslPrecompiler precomp = new GWAXslPrecompiler();
-	XsltSettings sttings=new XsltSettings(true, true);
-    string test = "";
     XmlDocument doc = new XmlDocument();
-    doc.LoadXml(LoadAllText(ResolvePsychicalPath(GWA.Properties.Settings.Default.GeneratorsConfig + test)));
+    doc.LoadXml(LoadAllText(ResolvePhysicalPath(GWA.Properties.Settings.Default.GeneratorsConfig)));
     GWA.GWADebug.LogFile.Append("Loaded generators");
     XmlNodeList wnioski = doc.DocumentElement.SelectNodes("Wniosek");
     GeneratorsCollection generators = new GeneratorsCollection();
@@ -156,7 +152,7 @@ public static GeneratorsCollection LoadGenerators()
         // collection is never returned, so callers see no partial entry.
         generators.Add(verNo, generator);
 
-        generator.WorkDir = ResolvePsychicalPath(wniosek.SelectSingleNode("WorkDir/@val").Value);
+        generator.WorkDir = ResolvePhysicalPath(wniosek.SelectSingleNode("WorkDir/@val").Value);
         generator.WorkUrl = ResolveUrlPath(wniosek.SelectSingleNode("WorkDir/@val").Value);
         generator.GrafikaDir = Path.Combine(generator.WorkDir, "grafika");
         generator.GrafikaURL = VirtualPathUtility.Combine(VirtualPathUtility.AppendTrailingSlash(generator.WorkUrl), "grafika");
@@ -167,13 +163,13 @@ public static GeneratorsCollection LoadGenerators()
         }
         else
         {
-            generator.PotrzebnyUpgrade = ResolvePsychicalPath(wniosek.SelectSingleNode("PotrzebnyUpgrade/@val").Value);
+            generator.PotrzebnyUpgrade = ResolvePhysicalPath(wniosek.SelectSingleNode("PotrzebnyUpgrade/@val").Value);
         }
         // Update file names
-        XmlNodeList xlstUpgrades = wniosek.SelectNodes("Upgrade");
-        foreach (XmlNode xlstUpgrade in xlstUpgrades)
+        XmlNodeList upgradeNodes = wniosek.SelectNodes("Upgrade");
+        foreach (XmlNode upgradeNode in upgradeNodes)
         {
-            updateFiles.Add(((XmlElement)xlstUpgrade).GetAttribute("to"), ((XmlElement)xlstUpgrade).GetAttribute("filename"));
+            updateFiles.Add(((XmlElement)upgradeNode).GetAttribute("to"), ((XmlElement)upgradeNode).GetAttribute("filename"));
         }
         generator.UpdateFiles = updateFiles;
 
@@ -309,16 +305,16 @@ public static GeneratorsCollection LoadGenerators()
         // KlasaBazowa must name a type in this assembly. If it is not found, Methods stays unset,
         // and the Fix step below would then fail on a null Methods.
         string baseClass = wniosek.SelectSingleNode("KlasaBazowa/@class").Value;
-        Assembly exec = Assembly.GetExecutingAssembly();
-        Type type = exec.GetType(baseClass);
+        Assembly assembly = Assembly.GetExecutingAssembly();
+        Type type = assembly.GetType(baseClass);
         if (type != null)
         {
             // The class is created through its parameterless constructor, which may be non-public.
             // If it does not derive from EngineMethodsBaseClass, the "as" cast leaves Methods
             // null.
-            object tt = type.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
+            object methods = type.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
 
-            generator.Methods = tt as EngineMethodsBaseClass;
+            generator.Methods = methods as EngineMethodsBaseClass;
 
         }
 
@@ -327,11 +323,11 @@ public static GeneratorsCollection LoadGenerators()
         // converter is created.
         if (KSIConverterClass.Length > 0)
         {
-            Type KSItype = exec.GetType(KSIConverterClass);
+            Type KSItype = assembly.GetType(KSIConverterClass);
             if (KSItype != null)
             {
-                object tt = KSItype.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
-                generator.ksiConverter = tt as GWA.KSI.KSIConverter;
+                object converter = KSItype.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, new object[] { });
+                generator.ksiConverter = converter as GWA.KSI.KSIConverter;
 
             }
 
@@ -339,8 +335,8 @@ public static GeneratorsCollection LoadGenerators()
         generator.Sections = new Dictionary<string, EngineDefinition.Section>();
         // Only the first "sekcje" element is read. Duplicate SectionId values make Add throw. If
         // several sections are marked default, the last one wins.
-        XmlNodeList sekcije = wniosek.SelectNodes("sekcje[1]/sekcja");
-        foreach (XmlNode sekcja in sekcije)
+        XmlNodeList sekcje = wniosek.SelectNodes("sekcje[1]/sekcja");
+        foreach (XmlNode sekcja in sekcje)
         {
             EngineDefinition.Section section = new EngineDefinition.Section();
 
@@ -373,12 +369,12 @@ public static GeneratorsCollection LoadGenerators()
         }
 
 
-        XmlElement XmlPkp = (XmlElement)wniosek.SelectSingleNode("LinkDlaNiedowidzacych");
-        if (XmlPkp != null)
+        XmlElement xmlNdwLink = (XmlElement)wniosek.SelectSingleNode("LinkDlaNiedowidzacych");
+        if (xmlNdwLink != null)
         {
             // Only the exact value "T" turns the link on. A missing element or any other value
             // turns it off.
-            generator.ShowNDWLink = XmlPkp.GetAttribute("val") == "T";
+            generator.ShowNDWLink = xmlNdwLink.GetAttribute("val") == "T";
         }
         else
         {
@@ -561,7 +557,7 @@ private static string RemoveSection(Section section, string document)
 /// </summary>
 public static void InitHtmldoc()
 {
-    Instance.htmlDocDir = ResolvePsychicalPath(GWA.Properties.Settings.Default.HtmlDocDir);
+    Instance.htmlDocDir = ResolvePhysicalPath(GWA.Properties.Settings.Default.HtmlDocDir);
 }
 
 /// <summary>
@@ -592,14 +588,14 @@ public static bool InitializeApp()
 {
     GWA.GWADebug.LogFile.Append("Initialize()");
     NameValueCollection config = System.Configuration.ConfigurationManager.AppSettings;
-    string appPsychUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
-    string appPsychDir = System.Web.HttpContext.Current.Request.MapPath(appPsychUrl);
-    Instance.appDir = appPsychDir;
-    Instance.workDir = ResolvePsychicalPath(config["workDir"]);
-    Instance.workDirUrl = ResolvePsychicalPath(config["workDirUrl"]);
+    string appUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
+    string appPhysicalDir = System.Web.HttpContext.Current.Request.MapPath(appUrl);
+    Instance.appDir = appPhysicalDir;
+    Instance.workDir = ResolvePhysicalPath(config["workDir"]);
+    Instance.workDirUrl = ResolvePhysicalPath(config["workDirUrl"]);
     if (config["htmlDocDir"] != null)
     {
-        Instance.htmlDocDir = ResolvePsychicalPath(config["htmlDocDir"]);
+        Instance.htmlDocDir = ResolvePhysicalPath(config["htmlDocDir"]);
     }
     else
     {
@@ -625,7 +621,7 @@ public static bool InitializeApp()
 /// is also excluded by the "j &gt; 0" test, so '[' becomes '_' as well. For example, "[ą]" gives
 /// "_a_".
 /// </summary>
-public static string Clean2(string fn)
+public static string TransliterateFileName(string fn)
 {
     string fn2 = "";
     for (int i = 0; i < (fn.Length); i++)
@@ -633,7 +629,7 @@ public static string Clean2(string fn)
         int j = ValidChars.IndexOf(fn[i], 0);
         if (j > 0)
         {
-            fn2 += ValidChar_[j];
+            fn2 += TransliteratedChars[j];
         }
         else
         {
@@ -657,14 +653,14 @@ public static string CleanFilename(string fn)
             fn2 += (fn[i]);
         }
     }
-    fn2 = Clean2(fn2);
+    fn2 = TransliterateFileName(fn2);
     fn2 = fn2.Trim().Replace(' ', '_');
     return fn2;
 }
 
 public static void SetFileName(string path)
 {
-    path = Clean2(path);
+    path = TransliterateFileName(path);
     GWASession.FileName = GetFileNameFromPath(path);
     GWASession.GenerPage.hfNazwaPliku.Value = path;
 }
@@ -700,7 +696,7 @@ public static string GetFileNameFromPath(string path)
 /// Digits stripped in a row are collected and put back at the end. A non-digit ending clears the
 /// digits collected so far. For example, "abc12_xml" gives "abc12", and "abc_1_zip" gives "abc".
 /// </summary>
-public static string TrucEndingFilename(string fn)
+public static string TruncateEndingFilename(string fn)
 {
     string newfn = fn;
     // "zip_pokl" must stay before "zip", and the comparison ignores case.
@@ -758,10 +754,10 @@ public static string GetFileName()
     System.DateTime now = System.DateTime.Now;
     string when = now.ToString(fnFormat);
     fn = fn.Replace(".", "_");
-    fn = Clean2(fn);
+    fn = TransliterateFileName(fn);
     // Old suffixes such as "_xml" or "zip" are removed before the new timestamp is added, so
     // re-saving does not pile up endings.
-    fn = TrucEndingFilename(fn);
+    fn = TruncateEndingFilename(fn);
     fn = fn + "_" + when;
     // The replacement chain shrinks runs of underscores. For example, "a___b" becomes "a_b".
     fn = fn.Replace("____", "_").Replace("___", "_").Replace("__", "_").Replace("__", "_");
@@ -812,8 +808,8 @@ public static string DoTransform(XslCompiledTransform trans, XmlDocument xmlDoc)
     {
         try
         {
-            XsltArgumentList cxta = new XsltArgumentList();
-            trans.Transform(xmlDoc, cxta, writer);
+            XsltArgumentList arguments = new XsltArgumentList();
+            trans.Transform(xmlDoc, arguments, writer);
             writer.Close();
         }
         catch (Exception e)
@@ -994,23 +990,23 @@ public static string LoadAllText(string filename)
 // ----------------------------------------
 public static void PrepareWorkDir()
 {
-    DynamicWorkPsychFolder = System.Web.HttpContext.Current.Server.MapPath(DynamicWorkUrl);
-    if (!Directory.Exists(DynamicWorkPsychFolder))
+    DynamicWorkPhysicalFolder = System.Web.HttpContext.Current.Server.MapPath(DynamicWorkUrl);
+    if (!Directory.Exists(DynamicWorkPhysicalFolder))
     {
-        Directory.CreateDirectory(DynamicWorkPsychFolder);
+        Directory.CreateDirectory(DynamicWorkPhysicalFolder);
     }
 }
 
 /// <summary>
 /// Path.GetFileName drops any directory part, so writes always land directly in
-/// DynamicWorkPsychFolder. Failures are logged and reported as false.
+/// DynamicWorkPhysicalFolder. Failures are logged and reported as false.
 /// </summary>
 public static bool WriteFileInWorkDir(string name, byte[] data)
 {
     try
     {
         name = Path.GetFileName(name);
-        name = Path.Combine(DynamicWorkPsychFolder, name);
+        name = Path.Combine(DynamicWorkPhysicalFolder, name);
         File.WriteAllBytes(name, data);
         return true;
     }
@@ -1025,7 +1021,7 @@ public static bool WriteFileInWorkDir(string name, string data)
     try
     {
         name = Path.GetFileName(name);
-        name = Path.Combine(DynamicWorkPsychFolder, name);
+        name = Path.Combine(DynamicWorkPhysicalFolder, name);
         File.WriteAllText(name, data);
         return true;
     }
@@ -1039,7 +1035,7 @@ public static bool WriteFileInWorkDir(string name, string data)
 /// <summary>
 /// Hashes the UTF-16LE bytes of s and returns 32 lowercase hex characters.
 /// </summary>
-public static string FullMD5Shorcut(string s)
+public static string FullMD5(string s)
 {
     MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
     byte[] originalBytes = Encoding.Unicode.GetBytes(s);
@@ -1057,19 +1053,19 @@ public static string FullMD5Shorcut(string s)
 /// </summary>
 public static string ShortMD5(string s)
 {
-    string res1 = FullMD5Shorcut(s);
-    return FullMD5Shorcut(res1).Substring(1, 4);
+    string res1 = FullMD5(s);
+    return FullMD5(res1).Substring(1, 4);
 }
 
 /// <summary>
 /// Skips one extra character after startingtext, the separator. For example, "~/dir/x" with "~"
 /// gives Combine(replacement, "dir/x"). A path that is exactly "~" makes Substring throw.
 /// </summary>
-public static string ReplaceStartingString(string path, string startingtext, string replacemnt)
+public static string ReplaceStartingString(string path, string startingtext, string replacement)
 {
     if (path.StartsWith(startingtext))
     {
-        path = Path.Combine(replacemnt, path.Substring(startingtext.Length + 1));
+        path = Path.Combine(replacement, path.Substring(startingtext.Length + 1));
     }
     return path;
 }
@@ -1078,18 +1074,17 @@ public static string ReplaceStartingString(string path, string startingtext, str
 /// "~" is replaced by the physical folder of the current request's "." path, so this needs an HTTP
 /// context.
 /// </summary>
-public static string ResolvePsychicalPath(string s)
+public static string ResolvePhysicalPath(string s)
 {
     string mappedApp = System.Web.HttpContext.Current.Request.MapPath(".");
-    string ret = ReplaceStartingString(s, "~", System.Web.HttpContext.Current.Request.MapPath(".")).Replace("\\\\", "\\");
-    return ret;
+    return ReplaceStartingString(s, "~", mappedApp).Replace("\\\\", "\\");
 }
 
-public static string ReplaceStartingStringInUrl(string path, string startingtext, string replacemnt)
+public static string ReplaceStartingStringInUrl(string path, string startingtext, string replacement)
 {
     if (path.StartsWith(startingtext))
     {
-        path = VirtualPathUtility.Combine(replacemnt, path.Substring(startingtext.Length + 1));
+        path = VirtualPathUtility.Combine(replacement, path.Substring(startingtext.Length + 1));
     }
     return path;
 }
@@ -1106,11 +1101,10 @@ public static string ResolveUrlPath(string s)
         return s;
     }
     string appUrl = System.Web.HttpContext.Current.Request.ApplicationPath;
-    string psychicalPath = ReplaceStartingStringInUrl(s, "~", AppPsychUrl);
-    return psychicalPath;
+    return ReplaceStartingStringInUrl(s, "~", AppRootUrl);
 }
 
-public static string AppPsychUrl
+public static string AppRootUrl
 {
     get { return VirtualPathUtility.AppendTrailingSlash(VirtualPathUtility.ToAbsolute("~")); }
 }
@@ -1121,7 +1115,7 @@ public static string GetEngineVersion()
     AssemblyName an = execAss.GetName();
     Version ver = an.Version;
     string RetVal;
-    RetVal = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+    RetVal = ver.ToString();
     RetVal = RetVal.Substring(0, RetVal.Length - 2);
     if (isOffline)
     {

@@ -36,7 +36,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     private  const int maxfilesize = 512000;
     public const string EVENTTARGET = "__EVENTTARGET";
     public const string EVENTARGUMENT = "__EVENTARGUMENT";
-    private const string APP_UEL_ENCODED = "application/x-www-form-urlencoded";
+    private const string APP_URL_ENCODED = "application/x-www-form-urlencoded";
 
     // Zakładki
     private const string ZAKLADKA_STRONA_TYTULOWA = "divTableTitle";
@@ -75,7 +75,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     private bool cmdShowValidationError = false;
     private bool XmlUpdated = false;
 
-    private string session_lang = string.Empty;
 
     /// <summary>
     /// Wnioske nie został przywrócony z sesji - utworzono nowy wniosek 
@@ -322,30 +321,30 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
 
         if (IsPostBack) // zapobieganie podwójnemu wolaniu PostBack, który już nastąpił
         {
-            if (Request.Form["__EVENTTARGET"] == "logout")
+            if (Request.Form[EVENTTARGET] == "logout")
             {
                 Server.Transfer("wyloguj.aspx");
             }
             // Ustawienie atrybutu lub dodanie nowego elementu
-            else if (Request.Form["__EVENTTARGET"] == "txtAdd" && txtNumRows.Text == "command")
+            else if (Request.Form[EVENTTARGET] == "txtAdd" && txtNumRows.Text == "command")
             {
-                string txtAdd_ = txtAdd.Text;
-                string txtAddCol_ = txtAddCol.Text;
-                string txtAddMod_ = txtAddMod.Text;
+                string xpath = txtAdd.Text;
+                string attributeName = txtAddCol.Text;
+                string attributeValue = txtAddMod.Text;
 
-                XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(txtAdd_);
+                XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(xpath);
                 foreach (XmlNode node in nodes)
                 {
-                    XmlAttribute at = node.Attributes[txtAddCol_] ?? node.Attributes.Append(xmlDoc.CreateAttribute(txtAddCol_));
-                    at.Value = txtAddMod_;
+                    XmlAttribute at = node.Attributes[attributeName] ?? node.Attributes.Append(xmlDoc.CreateAttribute(attributeName));
+                    at.Value = attributeValue;
                 }
                 txtNumRows.Text = String.Empty;
             }
             // Dodanie nowego wiersza
             else if
             (
-                Request.Form["__EVENTTARGET"] == "txtAdd" || txtAddMod.Text.StartsWith("Date")
-                || Request.Form["__EVENTTARGET"] == "btnSprawdz"
+                Request.Form[EVENTTARGET] == "txtAdd" || txtAddMod.Text.StartsWith("Date")
+                || Request.Form[EVENTTARGET] == "btnSprawdz"
             )
             {
                 if (hfActiveDiv.Value == ZAKLADKA_KSI)
@@ -361,7 +360,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                     GWASession.CurrentEngine.ksiConverter.convert(xmlDoc);
                 }
 
-                if (Request.Form["__EVENTTARGET"] == "btnSprawdz")
+                if (Request.Form[EVENTTARGET] == "btnSprawdz")
                 {
                     PrzeliczWniosek(); // policz wniosek zanim będzie sprawdzany
                 }
@@ -390,7 +389,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                     case "UsunGuid":
 
                         string guidUsun = txtNumRows.Text;
-                        XmlNodeList xNusun = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guid='" + guidUsun.ToString() + "']");
+                        XmlNodeList xNusun = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guid='" + guidUsun + "']");
                         if (xNusun != null)
                         {
                             if (xNusun.Count > 0)
@@ -419,7 +418,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                     case "UsunGuidPersonel":
 
                         string guidUsunPersonel = txtNumRows.Text;
-                        XmlNodeList xNusunPersonel = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guidPersonel='" + guidUsunPersonel.ToString() + "']");
+                        XmlNodeList xNusunPersonel = xmlDoc.DocumentElement.SelectNodes(txtAdd.Text + "[@guidPersonel='" + guidUsunPersonel + "']");
                         if (xNusunPersonel != null)
                         {
                             if (xNusunPersonel.Count > 0)
@@ -744,20 +743,20 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         break;
                     case "KosztyPosrednieValueChanged_UsunObjetePomocaPubliczna":
                         XmlNode razemNodeXmlDoc = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Razem");
-                        XmlNodeList omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        XmlNodeList pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
                         XmlNodeList wTymObjetePomocaPubliczna = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='w tym objęte pomocą publiczną']/Rok/Suma");
                         for (int i2 = 0; i2 < wTymObjetePomocaPubliczna.Count; i2++)
                         {
                             decimal w = Decimal.Parse(wTymObjetePomocaPubliczna[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal ch = Decimal.Parse(omocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
+                            decimal ch = Decimal.Parse(pomocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal f = ch - w;
                             wTymObjetePomocaPubliczna[i2].Attributes["val"].Value = "0.00";
-                            omocNodesList[i2].Attributes["val"].Value = f.ToString();
+                            pomocNodesList[i2].Attributes["val"].Value = f.ToString();
                         }
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
 
                         decimal ht = 0;
-                        foreach (XmlNode item in omocNodesList)
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             ht += Decimal.Parse(item.Attributes["val"].Value.Replace(".", ","));
                         }
@@ -770,14 +769,14 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         XmlElement xml = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='5' and Kategoria[@val='Koszty pośrednie rozliczane ryczałtem']]/KosztyPosrednie");
                         xml.SetAttribute("val", "0.00");
 
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
-                        foreach (XmlNode item in omocNodesList)
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             item.ParentNode.RemoveChild(item);
                         }
                         Methods.DodajPodzadanie("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']", 0, 6, xmlDoc);
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
-                        foreach (XmlNode item in omocNodesList)
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='6']");
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             item.ChildNodes[0].Attributes["val"].Value = "--Nie dotyczy--";
                             item.ChildNodes[1].Attributes["val"].Value = "-";
@@ -788,20 +787,20 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         //zapamietujemy sumy wiersza wydatki z pomocą publiczną
                         //aby poźniej odjąć z cały wiersz 'w tym objete pomocą publiczną'
                         razemNodeXmlDoc = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Razem");
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
                         wTymObjetePomocaPubliczna = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='w tym objęte pomocą publiczną']/Rok/Suma");
                         for (int i2 = 0; i2 < wTymObjetePomocaPubliczna.Count; i2++)
                         {
                             decimal w = Decimal.Parse(wTymObjetePomocaPubliczna[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal ch = Decimal.Parse(omocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
+                            decimal ch = Decimal.Parse(pomocNodesList[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal f = ch - w;
                             wTymObjetePomocaPubliczna[i2].Attributes["val"].Value = "0.00";
-                            omocNodesList[i2].Attributes["val"].Value = f.ToString();
+                            pomocNodesList[i2].Attributes["val"].Value = f.ToString();
                         }
-                        omocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodesList = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
 
                         ht = 0;
-                        foreach (XmlNode item in omocNodesList)
+                        foreach (XmlNode item in pomocNodesList)
                         {
                             ht += Decimal.Parse(item.Attributes["val"].Value.Replace(".", ","));
                         }
@@ -815,23 +814,23 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                         foreach (XmlNode node in nodesZal)
                             node.Attributes["val"].Value = "T";
                         XmlNode razemNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Razem");
-                        XmlNodeList omocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        XmlNodeList pomocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
                         XmlNodeList kpNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='KOSZTY POŚREDNIE (4.1.2)']/Rok/Suma");
                         XmlNodeList tKpNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='w tym objęte pomocą publiczną']/Rok/Suma");
                         for (int i2 = 0; i2 < kpNodes.Count; i2++)
                         {
                             decimal tkp = Decimal.Parse(tKpNodes[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal omoc = Decimal.Parse(omocNodes[i2].Attributes["val"].Value.Replace(".", ","));
+                            decimal pomoc = Decimal.Parse(pomocNodes[i2].Attributes["val"].Value.Replace(".", ","));
                             decimal kp = Decimal.Parse(kpNodes[i2].Attributes["val"].Value.Replace(".", ","));
-                            decimal zg = omoc - tkp + kp;
-                            tKpNodes[i2].Attributes["val"].Value = kpNodes[i2].Attributes["val"].Value.ToString();
-                            omocNodes[i2].Attributes["val"].Value = zg.ToString();
+                            decimal zg = pomoc - tkp + kp;
+                            tKpNodes[i2].Attributes["val"].Value = kpNodes[i2].Attributes["val"].Value;
+                            pomocNodes[i2].Attributes["val"].Value = zg.ToString();
                         }
 
-                        omocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
+                        pomocNodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/SzczegolowyBudzetProjektu/Kategoria[Kategoria/@val='Wydatki objęte pomocą publiczną i pomoc <i>de minimis</i>']/Rok/Suma");
 
                         decimal suma = 0;
-                        foreach (XmlNode item in omocNodes)
+                        foreach (XmlNode item in pomocNodes)
                         {
                             suma += Decimal.Parse(item.Attributes["val"].Value.Replace(".", ","));
                         }
@@ -1019,8 +1018,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             numPodzadania(xmlDoc);
 
             // update xml document do nowszej wersji
-            GWA.Engine.EngineDefinition enfDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
-            int code = enfDef.Methods.SynchroWithDetailedBudget(xmlDoc);
+            GWA.Engine.EngineDefinition engineDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
+            int code = engineDef.Methods.SynchroWithDetailedBudget(xmlDoc);
             if (code == -1)
             {
                 throw new Exception();
@@ -1031,19 +1030,19 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
 
             if (hfActiveDiv.Value == ZAKLADKA_UPLOAD_PANEL)
             {
-                Form.Enctype = APP_UEL_ENCODED;
+                Form.Enctype = APP_URL_ENCODED;
                 uploadPanel.Visible = true;
                 uploadPanel.Attributes.CssStyle.Add(HtmlTextWriterStyle.Display, "static");
             }
             else if (hfActiveDiv.Value == ZAKLADKA_CSV_IMPORT_PANEL)
             {
-                Form.Enctype = APP_UEL_ENCODED;
+                Form.Enctype = APP_URL_ENCODED;
                 csvImportPanel.Visible = true;
                 csvImportPanel.Attributes.CssStyle.Add(HtmlTextWriterStyle.Display, "static");
             }
             else
             {
-                Form.Enctype = APP_UEL_ENCODED;
+                Form.Enctype = APP_URL_ENCODED;
                 uploadPanel.Visible = false;
                 csvImportPanel.Visible = false;
             }
@@ -1131,14 +1130,14 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             }
         }
         GWA.GWADebug.LogFile.Append("1 xslt done");
-        string odSql = sb.ToString().TrimEnd(' ');
+        string renderedBody = sb.ToString().TrimEnd(' ');
         string endPattern = "\"\r\n";
-        if (odSql.EndsWith(endPattern) && GWASession.ShowKSI)
+        if (renderedBody.EndsWith(endPattern) && GWASession.ShowKSI)
         {
-            odSql = odSql.Substring(0, odSql.Length - 3) + "\n";
+            renderedBody = renderedBody.Substring(0, renderedBody.Length - 3) + "\n";
         }
 
-        XmlDocClass xmlDocRes = new XmlDocClass(odSql, true);
+        XmlDocClass xmlDocRes = new XmlDocClass(renderedBody, true);
         // Korekta selektorów dla ajaxa
         XmlNodeList selektory = xmlDocRes.SelectNodes("//input|//select|//textarea");
         foreach (XmlElement item in selektory)
@@ -1649,7 +1648,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         )
         {
 
-            string nvw = newval.ToString().Replace(" ", ""); // eliminacja spacji
+            string nvw = newval.Replace(" ", ""); // eliminacja spacji
 
             nvw = nvw.Replace(",", "."); // analiza bez separatorów dziesiętnych
 
@@ -1667,9 +1666,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         }
 
 
-
-        newval.Trim();
-        string o = ((XmlElement)node).GetAttribute("val");
 
         ((XmlElement)node).SetAttribute("val", newval.Trim());
     }
@@ -1989,7 +1985,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             }
                             else if (tempTestXmlRozdzielony.SelectNodes(rule).Count == 0)
                             {
-                                if (rule == "CelProjektu_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujaDuplikatyWswkaznikowCeluGlownego(xmlDoc, xmlNodesLists[0])
+                                if (rule == "CelProjektu_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujaDuplikatyWskaznikowCeluGlownego(xmlDoc, xmlNodesLists[0])
                                     ||
                                      rule == "Zadania_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujeDuplikatyCeleWZadaniu(xmlDoc)
                                     || rule == "Ryzyko_wlasnaFunkcjaSprawdzajaca" && !CzyWystepujaDuplikatyCeluWRyzyku(xmlDoc, xmlNodesLists[0])
@@ -2072,7 +2068,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         XmlElement errors = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("ListaBledow");
         XmlDocument myClone = xmlDoc.Clone();
 
-        XmlNodeList miejsca = (XmlNodeList)myClone.DocumentElement.SelectNodes("Wniosek/DaneProjektu/Miejsce");
+        XmlNodeList miejsca = myClone.DocumentElement.SelectNodes("Wniosek/DaneProjektu/Miejsce");
 
         List<XmlNode> miejscaError1 = new List<XmlNode>();
 
@@ -2140,7 +2136,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     /// <param name="xmlDoc"></param>
     /// <param name="nodesLists"></param>
     /// <returns></returns>
-    bool CzyWystepujaDuplikatyWswkaznikowCeluGlownego(XmlDocClass xmlDoc, XmlNodeList nodesLists)
+    bool CzyWystepujaDuplikatyWskaznikowCeluGlownego(XmlDocClass xmlDoc, XmlNodeList nodesLists)
     {
         XmlDocument myClone = xmlDoc.Clone();
         XmlNodeList nodesLists2 = myClone.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny='T']/SzczegolyCelu/Wskaznik");
@@ -2288,14 +2284,12 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     /// w przeciwynm przypadku ustawia atrybut val="F"
     /// </summary>
     /// <param name="xmlDoc">xmlDoc</param>
-    public void CheckValidationRules(XmlDocClass _xmlDocWniosek)
+    public void CheckValidationRules(XmlDocClass xmlDoc)
     {
 
         int blad = 0;
 
-        rozwinZadania(_xmlDocWniosek); // rozwinięcie zadań przed przeliczeniami!
-
-        XmlDocClass xmlDoc = _xmlDocWniosek;
+        rozwinZadania(xmlDoc); // rozwinięcie zadań przed przeliczeniami!
 
         // wyczyszczenie ListaBlędów jeżeli ona zawiera jakieś dane
         XmlElement errors = null;
@@ -2323,15 +2317,15 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         XmlNodeList mNewWal = mNewWals.DocumentElement.SelectNodes("wal");
         foreach (XmlNode item in mNewWal)
         {
-            string part1 = item.Attributes["part1"].Value.ToString();
-            string part2 = item.Attributes["part2"].Value.ToString();
-            string parents = item.Attributes["parent"].Value.ToString();
-            string val = item.Attributes["val"].Value.ToString();
+            string part1 = item.Attributes["part1"].Value;
+            string part2 = item.Attributes["part2"].Value;
+            string parents = item.Attributes["parent"].Value;
+            string val = item.Attributes["val"].Value;
             item.Attributes["id"].Value.ToString();
-            string alertBledu = item.Attributes["alertBledu"].Value.ToString();
+            string alertBledu = item.Attributes["alertBledu"].Value;
             item.Attributes["alertPoprawnosci"].Value.ToString();
-            string inDiv = item.Attributes["inDiv"].Value.ToString();
-            string opisPola = item.Attributes["opisPola"].Value.ToString();
+            string inDiv = item.Attributes["inDiv"].Value;
+            string opisPola = item.Attributes["opisPola"].Value;
             item.Attributes["field"].Value.ToString();
             string[] Xpart1 = part1.Split(';');
             string[] Xpart2 = part2.Split(';');
@@ -2405,10 +2399,10 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
 
                         if (!string.IsNullOrEmpty(itemRuleValue))
                         {
-                            double tempTuleValue = 0;
-                            if (Double.TryParse(itemRuleValue.Replace(".", ","), out tempTuleValue))
+                            double tempRuleValue = 0;
+                            if (Double.TryParse(itemRuleValue.Replace(".", ","), out tempRuleValue))
                             {
-                                wartPowiel += tempTuleValue;
+                                wartPowiel += tempRuleValue;
                             }
 
                             if (index == 0)
@@ -2653,8 +2647,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         {
             cmdRenderXML = true;
 
-            string dlgt = GWAApp.GetFileName() + (xmlDoc.onlyKSI ? GWAUrlHandler.KSIExt : GWAUrlHandler.ZippedXmlExt);
-            RegisterDownloadUrl(dlgt);
+            string downloadName = GWAApp.GetFileName() + (xmlDoc.onlyKSI ? GWAUrlHandler.KSIExt : GWAUrlHandler.ZippedXmlExt);
+            RegisterDownloadUrl(downloadName);
 
         }
 
@@ -2938,12 +2932,12 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                 }
                 if (GWAApp.Instance.Generators.ContainsKey(xmlDocOut.WersjaWnioskuVal))
                 {
-                    var enfDef = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
+                    var engineDef = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
 
-                    enfDef.Methods.EnableFixing(xmlDocOut);
+                    engineDef.Methods.EnableFixing(xmlDocOut);
 
 
-                    string val = enfDef.Methods.ComputeCheckSum(xmlDocOut);
+                    string val = engineDef.Methods.ComputeCheckSum(xmlDocOut);
                   
 
                     double version = 0;
@@ -2955,7 +2949,7 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             isOldFormat = true;
                     }
                     else
-                      if (enfDef.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
+                      if (engineDef.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
                     {
                         // update aktualnego wniosku
                         GWASession.CurrentEngine = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
@@ -2979,8 +2973,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
                             break;
                         }
 
-                        var enfDef2 = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
-                        if (enfDef2.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
+                        var engineDef2 = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
+                        if (engineDef2.PotrzebnyUpgrade != String.Empty || xmlDocOut.WersjaWnioskuVal != GWAApp.Instance.DefaultVersion)
                         {
 
                             GWASession.CurrentEngine = GWAApp.Instance.Generators[xmlDocOut.WersjaWnioskuVal];
@@ -3199,8 +3193,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
         // upgrade wersji do poprawnej
         try
         {
-            var enfDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
-            var updateFile = GWAApp.Instance.GetUpdateFileName(xmlDoc.WersjaWnioskuVal, enfDef.PotrzebnyUpgrade);
+            var engineDef = GWAApp.Instance.Generators[xmlDoc.WersjaWnioskuVal];
+            var updateFile = GWAApp.Instance.GetUpdateFileName(xmlDoc.WersjaWnioskuVal, engineDef.PotrzebnyUpgrade);
             String lastVersion = xmlDoc.WersjaWnioskuVal;
 
             if (updateFile != String.Empty)
@@ -3236,10 +3230,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
             }
             else
             {
-                if (!String.IsNullOrEmpty(enfDef.PotrzebnyUpgrade))
-                {
-                    String updateto = enfDef.PotrzebnyUpgrade;
-                }
                 Log.AddErrorMessage(String.Format("Nie można uaktualnić wniosku z wersji {0} do obecnie obowiązującej wersji. Wniosek będzie edytowany w wersji {0}.", lastVersion));
             }
         }
@@ -3759,8 +3749,6 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     {
         try
         {
-            var nm = string.Empty;
-            var url = string.Empty;
             var doc = GWASession.CurrentEngine.PomocKontekstowa;
 
             var node = doc.DocumentElement.SelectSingleNode("Element[@id='" + strContext + "']");
@@ -3803,9 +3791,8 @@ public partial class Generator : System.Web.UI.Page, ICallbackEventHandler
     #endregion
 
 
-    public void numPodzadania(GWA.XmlDocClass _xmlDoc)
+    public void numPodzadania(GWA.XmlDocClass xmlDoc)
     {
-        GWA.XmlDocClass xmlDoc = _xmlDoc;
         int lp = 1;
 
         XmlNodeList cols = xmlDoc.DocumentElement.SelectNodes("//Wniosek/SzczegolowyBudzetProjektu/Kategoria[@csvType='2' and position()>2]");
