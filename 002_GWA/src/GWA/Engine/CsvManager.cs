@@ -1022,8 +1022,8 @@ namespace GWA.Engine
                     fields = csvRecord.Split(';');
 
                     string nazwaKategorii = fields[1];
-                    // Scanning stops at the flat-rate indirect section, so cross-financing marks
-                    // on rows below it do not count.
+                    // Scanning stops at the flat-rate indirect section, so public-aid marks on
+                    // rows below it do not count.
                     if (nazwaKategorii == CsvSection.KOSZTY_POSREDNIE_RYCZALT) break;
 
                     // Column 3 holds the public-aid flag (Pomoc publiczna), column 2 the
