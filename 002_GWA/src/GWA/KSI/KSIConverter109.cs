@@ -100,8 +100,8 @@ namespace GWA.KSI
         {
             XmlElement addr = (XmlElement) ksiDoc.SelectSingleNode("Wniosek/Beneficjent/Adres");
 
-            XmlElement home = (XmlElement)addr.SelectSingleNode("NrLokalu");
-            checkIfEmpty(home, addr);
+            XmlElement nrLokalu = (XmlElement)addr.SelectSingleNode("NrLokalu");
+            checkIfEmpty(nrLokalu, addr);
             XmlElement tel = (XmlElement)addr.SelectSingleNode("Telefon");
             checkIfEmpty(tel, addr);
             XmlElement fax = (XmlElement)addr.SelectSingleNode("Fax");
@@ -110,14 +110,14 @@ namespace GWA.KSI
             XmlNodeList rrNodes = ksiDoc.SelectNodes("Wniosek/MiejscaRealProjektu/Miejsce");
             if (rrNodes != null)
             {
-                XmlElement state;
-                XmlElement city;
+                XmlElement powiat;
+                XmlElement gmina;
                 foreach (XmlNode node in rrNodes)
                 {
-                    state = (XmlElement)node.SelectSingleNode("Powiat");
-                    city = (XmlElement)node.SelectSingleNode("Gmina");
-                    checkIfEmpty(state, (XmlElement)node);
-                    checkIfEmpty(city, (XmlElement)node);
+                    powiat = (XmlElement)node.SelectSingleNode("Powiat");
+                    gmina = (XmlElement)node.SelectSingleNode("Gmina");
+                    checkIfEmpty(powiat, (XmlElement)node);
+                    checkIfEmpty(gmina, (XmlElement)node);
                 }
 
             }
@@ -156,11 +156,11 @@ namespace GWA.KSI
             string dataPrzy = wniosek.SelectSingleNode("Naglowek/DataPrzyjecia/@val").Value;
             wniosek.SelectSingleNode("Naglowek/DataPrzyjecia/@val").Value = changeDateFormat(dataPrzy);
 
-            string oddataDRo = wniosek.SelectSingleNode("DaneProjektu/DataRozpRealizacji/@val").Value;
-            wniosek.SelectSingleNode("DaneProjektu/DataRozpRealizacji/@val").Value = changeDateFormat(oddataDRo);
+            string dataRozp = wniosek.SelectSingleNode("DaneProjektu/DataRozpRealizacji/@val").Value;
+            wniosek.SelectSingleNode("DaneProjektu/DataRozpRealizacji/@val").Value = changeDateFormat(dataRozp);
 
-            string dodataDRo = wniosek.SelectSingleNode("DaneProjektu/DataZakonRealizacji/@val").Value;
-            wniosek.SelectSingleNode("DaneProjektu/DataZakonRealizacji/@val").Value = changeDateFormat(dodataDRo);
+            string dataZakon = wniosek.SelectSingleNode("DaneProjektu/DataZakonRealizacji/@val").Value;
+            wniosek.SelectSingleNode("DaneProjektu/DataZakonRealizacji/@val").Value = changeDateFormat(dataZakon);
 
 
         }
@@ -208,8 +208,7 @@ namespace GWA.KSI
             }
             parts = sb.ToString().Split(new char[] { '>' }, 2);
             // parts[1] is the whole Wniosek element, so the new root wraps it.
-            string str = (openTag + parts[1] + closeTag);
-            ksiDoc.LoadXml(str);
+            ksiDoc.LoadXml(openTag + parts[1] + closeTag);
 
 
         }
@@ -628,9 +627,9 @@ namespace GWA.KSI
             // The application version is parsed with the current culture's decimal separator.
             // Versions from 6.4 on use row 4.3 for requested funding, while older versions use row
             // 4.4.
-            double waersjaWniosku = double.Parse(GWASession.CurrentXmlDoc.WersjaWnioskuVal.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
+            double wersjaWniosku = double.Parse(GWASession.CurrentXmlDoc.WersjaWnioskuVal.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
 
-            if (waersjaWniosku >= 6.4)
+            if (wersjaWniosku >= 6.4)
             {
                 XmlElement wnioskDofinansowanie = (XmlElement)source.SelectSingleNode("BudzetProjektu/KategoriaWydatku/Kategoria[Kategoria/@val='4.3 Wnioskowane dofinansowanie (4.1 – 4.2)']/Ogolem");
                 ((XmlElement)DaneProjektu.SelectSingleNode("WnioskDofinansowanie")).SetAttribute("val", string.Format("{0:0.00}", double.Parse(wnioskDofinansowanie != null ? wnioskDofinansowanie.GetAttribute("val").Replace(".", ",") : "0")).Replace(",", "."));
