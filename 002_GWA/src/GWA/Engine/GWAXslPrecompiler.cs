@@ -45,8 +45,7 @@ namespace GWA.Engine
         /// <returns>System.String containing C# code</returns>
         public string Precompile(XmlDocument xsldoc)
         {
-            string xcode = GWAApp.DoTransform(prep, xsldoc);
-            return xcode;
+            return GWAApp.DoTransform(prep, xsldoc);
         }
         /// <summary>
         /// Precompiles the specified sourcefile and stores the result in destfile.

@@ -39,15 +39,13 @@ namespace ContextSensitiveHelp.Pages.Xml
 
 		public static XmlNodeList GetContextHelp(string strContext)
 		{
-			XmlNodeList objNodes = GetNodes("/help/item[@context='" + strContext + "']");
-			return objNodes;
+			return GetNodes("/help/item[@context='" + strContext + "']");
 		}
 
 		public static XmlNodeList GetNodes(string strXPath)
 		{
 			XmlElement objRoot = objDocument.DocumentElement;
-			XmlNodeList objNodes = objRoot.SelectNodes(strXPath);
-			return objNodes;
+			return objRoot.SelectNodes(strXPath);
 		}
 
 		public static XmlAttribute GetAttribute(string strXPath, string lang)
@@ -58,8 +56,7 @@ namespace ContextSensitiveHelp.Pages.Xml
 				return null;
 			}
 
-			XmlAttribute objAttribute = objNode.Attributes[lang];
-			return objAttribute;
+			return objNode.Attributes[lang];
 		}
 
 		public static string XmlFile {
