@@ -168,20 +168,20 @@ namespace GWA.Defs
             // guidPersonel, tying the copied row's parts together.
             System.Guid guid = System.Guid.NewGuid();
             string guid1 = guid.ToString("N");
-            int iTog = Convert.ToInt32(txtNumRows);
+            int iIleWierszy = Convert.ToInt32(txtNumRows);
 
             System.Xml.XmlNodeList xmlNodeLists = xmlDoc.DocumentElement.SelectNodes(txtAdd);
 
-            for (int iToz = 0; iToz < iTog; iToz++)
+            for (int iWiersz = 0; iWiersz < iIleWierszy; iWiersz++)
             {
-                // Clones the first iTog matches in document order, so txtNumRows must not exceed
+                // Clones the first iIleWierszy matches in document order, so txtNumRows must not exceed
                 // the number of nodes matching txtAdd.
-                System.Xml.XmlNode nodeClone = (System.Xml.XmlNode)xmlNodeLists[iToz].Clone();
-                bool aBdlSet = false;
+                System.Xml.XmlNode nodeClone = xmlNodeLists[iWiersz].Clone();
+                bool aRowGuidSet = false;
                 foreach (System.Xml.XmlAttribute oAttr in nodeClone.Attributes)
-                    if (oAttr.Name == "guid") aBdlSet = true;
+                    if (oAttr.Name == "guid") aRowGuidSet = true;
 
-                if (aBdlSet) ((System.Xml.XmlElement)nodeClone).SetAttribute("guid", guid1);
+                if (aRowGuidSet) ((System.Xml.XmlElement)nodeClone).SetAttribute("guid", guid1);
                 // break "3" is preserved on clones; every other value is reset to "0" down to
                 // three levels below the row.
                 if (((System.Xml.XmlElement)nodeClone).GetAttribute("break") != "3") ((System.Xml.XmlElement)nodeClone).SetAttribute("break", "0");
@@ -219,20 +219,20 @@ namespace GWA.Defs
             }
             // Runs after all clones are inserted so the marking cannot leak into later clones;
             // sources get break "1" unless they already hold "3" or "1".
-            for (int ty = 0; ty < iTog; ty++)
+            for (int iWiersz = 0; iWiersz < iIleWierszy; iWiersz++)
             {
-                System.Xml.XmlNode nodeSource = (System.Xml.XmlNode)xmlNodeLists[ty];
+                System.Xml.XmlNode nodeSource = xmlNodeLists[iWiersz];
                 if (((System.Xml.XmlElement)nodeSource).GetAttribute("break") != "3" && ((System.Xml.XmlElement)nodeSource).GetAttribute("break") != "1") ((System.Xml.XmlElement)nodeSource).SetAttribute("break", "1");
 
-                foreach (System.Xml.XmlNode nodeΨ in nodeSource.ChildNodes)
+                foreach (System.Xml.XmlNode nodeSub in nodeSource.ChildNodes)
                 {
-                    if (((System.Xml.XmlElement)nodeΨ).GetAttribute("break") != "3" && ((System.Xml.XmlElement)nodeΨ).GetAttribute("break") != "1") ((System.Xml.XmlElement)nodeΨ).SetAttribute("break", "1");
-                    foreach (System.Xml.XmlNode nodeΨ2 in nodeΨ.ChildNodes)
+                    if (((System.Xml.XmlElement)nodeSub).GetAttribute("break") != "3" && ((System.Xml.XmlElement)nodeSub).GetAttribute("break") != "1") ((System.Xml.XmlElement)nodeSub).SetAttribute("break", "1");
+                    foreach (System.Xml.XmlNode nodeSub2 in nodeSub.ChildNodes)
                     {
-                        if (((System.Xml.XmlElement)nodeΨ2).GetAttribute("break") != "3" && ((System.Xml.XmlElement)nodeΨ2).GetAttribute("break") != "1") ((System.Xml.XmlElement)nodeΨ2).SetAttribute("break", "1");
+                        if (((System.Xml.XmlElement)nodeSub2).GetAttribute("break") != "3" && ((System.Xml.XmlElement)nodeSub2).GetAttribute("break") != "1") ((System.Xml.XmlElement)nodeSub2).SetAttribute("break", "1");
 
-                        foreach (System.Xml.XmlNode nodeΨ3 in nodeΨ2.ChildNodes)
-                            if (((System.Xml.XmlElement)nodeΨ3).GetAttribute("break") != "3" && ((System.Xml.XmlElement)nodeΨ3).GetAttribute("break") != "1") ((System.Xml.XmlElement)nodeΨ3).SetAttribute("break", "1");
+                        foreach (System.Xml.XmlNode nodeSub3 in nodeSub2.ChildNodes)
+                            if (((System.Xml.XmlElement)nodeSub3).GetAttribute("break") != "3" && ((System.Xml.XmlElement)nodeSub3).GetAttribute("break") != "1") ((System.Xml.XmlElement)nodeSub3).SetAttribute("break", "1");
 
                     }
                 }
