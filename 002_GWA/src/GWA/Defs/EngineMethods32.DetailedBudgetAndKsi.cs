@@ -225,9 +225,6 @@ namespace GWA.Defs
                 if (double.TryParse(kosztyPosredniaSuma.GetAttribute("val").Replace(".", ","), out kp_all2)) kosztyCalosc += kp_all2;
                 kosztyOgolemSuma.SetAttribute("val", addZero(kosztyCalosc.ToString()).Replace(",", "."));
 
-                double kosztyCalosc2 = 0;
-                kosztyCalosc2 += kosztyCalosc;
-
                 XmlNodeList kosztyPosrednieProcentLista = kosztyPosrednieProcent.SelectNodes("Rok");
                 XmlElement kosztyPosrednieProcentSuma = (XmlElement)kosztyPosrednieProcent.SelectSingleNode("Razem");
 
@@ -319,7 +316,7 @@ namespace GWA.Defs
                             double.TryParse(cutDecimalText(((XmlElement)kosztyOgolemList[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",")), out kp_rok_kkp);
                             kkp_razem_proc = kp_rok_kkp > 0 ? kp_rok / kp_rok_kkp : 0;
                             kkp_razem_proc = kkp_razem_proc * 100.0; // 100%
-                            kkp_razem_proc = (double)Math.Round(kkp_razem_proc, 2, MidpointRounding.AwayFromZero);
+                            kkp_razem_proc = Math.Round(kkp_razem_proc, 2, MidpointRounding.AwayFromZero);
                             ((XmlElement)zadaniaRazemLata[i].SelectSingleNode("Suma")).SetAttribute("val", addZero(kkp_razem_proc.ToString()).Replace(",", "."));
                         }
                         else
@@ -334,9 +331,9 @@ namespace GWA.Defs
                 {
                     // Overall cross-financing share of total costs, e.g. 6000 / 120000 × 100 =
                     // 5.00.
-                    kkp_razem_proc = kkp_razem / kosztyCalosc2;
+                    kkp_razem_proc = kkp_razem / kosztyCalosc;
                     kkp_razem_proc = kkp_razem_proc * 100.0; // 100%
-                    kkp_razem_proc = (double)Math.Round(kkp_razem_proc, 2, MidpointRounding.AwayFromZero);
+                    kkp_razem_proc = Math.Round(kkp_razem_proc, 2, MidpointRounding.AwayFromZero);
                     zadaniaRazemSuma.SetAttribute("val", addZero(kkp_razem_proc.ToString()).Replace(",", "."));
                 }
                 else
@@ -369,7 +366,7 @@ namespace GWA.Defs
                                 // gives 1500 / 10000 × 100 = 15.00.
                                 cprocent = zadRokSumKp2 / (zadRokSum - zadRokSumKp2_cf);
                                 cprocent = cprocent * 100.0; // 100%
-                                cprocent = (double)Math.Round(cprocent, 2, MidpointRounding.AwayFromZero);
+                                cprocent = Math.Round(cprocent, 2, MidpointRounding.AwayFromZero);
                                 ((XmlElement)kosztyPosrednieProcentLista[i].SelectSingleNode("Suma")).SetAttribute("val", addZero(cprocent.ToString()).Replace(",", "."));
                                 cprocent_suma += zadRokSumKp2;
                                 // Only years that produced a percentage feed the overall ratio, so
@@ -396,7 +393,7 @@ namespace GWA.Defs
                 {
                     cprocent = cprocent_suma / cprocent_zadania;
                     cprocent = cprocent * 100.0; // 100%
-                    cprocent = (double)Math.Round(cprocent, 2, MidpointRounding.AwayFromZero);
+                    cprocent = Math.Round(cprocent, 2, MidpointRounding.AwayFromZero);
                     kosztyPosrednieProcentSuma.SetAttribute("val", addZero(cprocent.ToString()).Replace(",", "."));
                 }
                 else

@@ -471,7 +471,7 @@ namespace GWA.Defs
                                 XmlNode lastp = ntt[ntt.Count - 1];
                                 // The clone is inserted after the current last Rok, so years stay
                                 // in calendar order.
-                                iln.InsertAfter((XmlNode)cloneactivitym, lastp);
+                                iln.InsertAfter(cloneactivitym, lastp);
 
                                 kstotRealizacja++;
                             }
@@ -1336,7 +1336,7 @@ namespace GWA.Defs
                                     XmlNodeList ntt = iln.SelectNodes("Rok");
 
                                     XmlNode lastp = ntt[ntt.Count - 1];
-                                    iln.InsertAfter((XmlNode)cloneactivitym, lastp);
+                                    iln.InsertAfter(cloneactivitym, lastp);
 
 
                                 }
@@ -1590,7 +1590,7 @@ namespace GWA.Defs
 
                                     XmlNodeList ntt = iln.SelectNodes("Rok");
                                     XmlNode lastp = ntt[ntt.Count - 1];
-                                    iln.InsertAfter((XmlNode)cloneactivitym, lastp);
+                                    iln.InsertAfter(cloneactivitym, lastp);
 
                                     if (cloneactivitym.GetAttribute("break") != "3")
                                     {

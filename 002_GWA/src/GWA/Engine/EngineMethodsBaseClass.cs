@@ -361,9 +361,9 @@ Wniosek utworzony przy użyciu wersji {0}.</p><br/>
         /// </summary>
         public void initFix(string[] classNames)
         {
-            this.fixClasses.Add("NaNFix",(FixClass)new NaNFix());
-            this.fixClasses.Add("RemoveCommentsFix",(FixClass)new RemoveCommentsFix());
-            this.fixClasses.Add("CommaFix",(FixClass)new CommaFix());
+            this.fixClasses.Add("NaNFix",new NaNFix());
+            this.fixClasses.Add("RemoveCommentsFix",new RemoveCommentsFix());
+            this.fixClasses.Add("CommaFix",new CommaFix());
 
             foreach (string className in classNames)
             {
