@@ -1340,17 +1340,16 @@ namespace GWA.Defs
 
         public override int SynchroWithDetailedBudget(XmlDocClass _xmlDoc)
         {
-            object xmlDoc;
-            if ((xmlDoc = _xmlDoc) == null)
+            if (_xmlDoc == null)
             {
                 return -1;
             }
 
-            XmlDocClass xmld = (XmlDocClass)_xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
             try
             {
-                XmlElement kategorieBudzetu = (XmlElement)xmld.DocumentElement.SelectSingleNode("Wniosek/BudzetProjektu/KategoriaWydatku");
+                XmlElement kategorieBudzetu = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("Wniosek/BudzetProjektu/KategoriaWydatku");
                 XmlElement KosztyOgolem41 = (XmlElement)kategorieBudzetu.SelectSingleNode("Kategoria[Kategoria/@val='4.1 Koszty ogółem (4.1.1 + 4.1.2)']");
                 XmlElement KosztyBezposrednie411 = (XmlElement)kategorieBudzetu.SelectSingleNode("Kategoria[Kategoria/@val='4.1.1 Koszty bezpośrednie']");
                 XmlElement KosztyPosrednie412 = (XmlElement)kategorieBudzetu.SelectSingleNode("Kategoria[Kategoria/@val='4.1.2 Koszty pośrednie']");
@@ -1358,7 +1357,7 @@ namespace GWA.Defs
                 XmlElement KosztyCrossfinancing413 = (XmlElement)kategorieBudzetu.SelectSingleNode("Kategoria[Kategoria/@val='4.1.3 Cross-financing w kosztach ogółem']");
                 XmlElement KosztyAttributeCrossfinancing = (XmlElement)kategorieBudzetu.SelectSingleNode("Kategoria[Kategoria/@val='jako % wartości projektu ogółem (4.1.3/4.1)']");
 
-                XmlElement szczegolowyBudzet = (XmlElement)xmld.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu");
+                XmlElement szczegolowyBudzet = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu");
                 XmlElement kategoriaKosztyOgolem = (XmlElement)szczegolowyBudzet.SelectSingleNode("Kategoria[Kategoria/@val='KOSZTY OGÓŁEM (4.1)']");
                 XmlElement kategoriaKosztyBezposrednie = (XmlElement)szczegolowyBudzet.SelectSingleNode("Kategoria[Kategoria/@val='KOSZTY BEZPOŚREDNIE (4.1.1)']");
                 XmlElement kategoriaKosztyPosrednie = (XmlElement)szczegolowyBudzet.SelectSingleNode("Kategoria[Kategoria/@val='KOSZTY POŚREDNIE (4.1.2)']");
@@ -1368,7 +1367,7 @@ namespace GWA.Defs
 
                 XmlNodeList zadaniaBudzet = kategorieBudzetu.SelectNodes("Kategoria[Kategoria/@desc='Zadanie']");
                 XmlNodeList zadania = szczegolowyBudzet.SelectNodes("Kategoria[Kategoria/@desc='Zadanie']");
-                XmlNodeList zadaniaHarmonogram = xmld.DocumentElement.SelectNodes("//Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[position()>2]/Etap[1]/Opis");
+                XmlNodeList zadaniaHarmonogram = xmlDoc.DocumentElement.SelectNodes("//Wniosek/HarmonogramRealizacjiProjektu/Harmonogram/EtapHarmonogramu[position()>2]/Etap[1]/Opis");
 
                 int lata = kategoriaKosztyOgolem.SelectNodes("Rok").Count;
 

@@ -415,8 +415,7 @@ namespace GWA.Defs
             // The method returns -1 when no document is given, -2 when any step throws, and 0 on
             // success. A failure part-way leaves the changes made before it in the document,
             // because everything is edited in place.
-            var xDoc = _xmlDoc;
-            if (xDoc == null)
+            if (_xmlDoc == null)
                 return -1;
 
             XmlDocClass xmlDoc = _xmlDoc;
@@ -462,7 +461,7 @@ namespace GWA.Defs
                 // The number of year columns comes from the detailed grand-total row. Every yearly
                 // list below is indexed up to this count, so each summary row must have at least
                 // that many Rok nodes.
-                int iloscWierszy = elBPKosztyOgolem.SelectNodes("Rok").Count;
+                int iloscLat = elBPKosztyOgolem.SelectNodes("Rok").Count;
 
                 XmlNodeList xBPSumyWiersz1 = elKWOgolem.SelectNodes("Rok");
                 XmlNodeList xBPSumyWiersz1Cala = elBPKosztyOgolem.SelectNodes("Rok");
@@ -518,14 +517,14 @@ namespace GWA.Defs
                 {
                     XmlNodeList xBPSumyWiersz9 = zaLista[j].SelectNodes("Rok");
                     XmlNodeList xBPSumyWiersz9Cala = elBPKosztyZalista[j].SelectNodes("Rok");
-                    for (int i = 0; i < iloscWierszy; i++)
+                    for (int i = 0; i < iloscLat; i++)
                     {
                         ((XmlElement)xBPSumyWiersz9[i]).SetAttribute("val", ((XmlElement)xBPSumyWiersz9Cala[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(",", "."));
                     }
                     ((XmlElement)zaLista[j].SelectSingleNode("Ogolem")).SetAttribute("val", ((XmlElement)elBPKosztyZalista[j].SelectSingleNode("Razem")).GetAttribute("val").Replace(",", "."));
                 }
 
-                for (int i = 0; i < iloscWierszy; i++)
+                for (int i = 0; i < iloscLat; i++)
                 {
                     ((XmlElement)xBPSumyWiersz1[i]).SetAttribute("val", ((XmlElement)xBPSumyWiersz1Cala[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(",", "."));
                     ((XmlElement)xBPSumyWiersz2[i]).SetAttribute("val", ((XmlElement)xBPSumyWiersz2Cala[i].SelectSingleNode("Suma")).GetAttribute("val").Replace(",", "."));
