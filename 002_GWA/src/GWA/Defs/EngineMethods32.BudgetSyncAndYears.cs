@@ -75,8 +75,8 @@ namespace GWA.Defs
                 {
                     XmlNodeList lata_SZ = SZ_budzet_treszc_zad_lista[j].SelectNodes("Rok");
                     XmlNodeList lata_RP = RealProj_treszc_zad_lista[j].SelectNodes("Rok");
-                    XmlElement Lok_l_01 = (XmlElement)SZ_budzet_treszc_zad_lista[j].SelectSingleNode("Razem");
-                    XmlElement Lok_l_02 = (XmlElement)RealProj_treszc_zad_lista[j].SelectSingleNode("Ogolem");
+                    XmlElement razem_skad = (XmlElement)SZ_budzet_treszc_zad_lista[j].SelectSingleNode("Razem");
+                    XmlElement ogolem_xdo = (XmlElement)RealProj_treszc_zad_lista[j].SelectSingleNode("Ogolem");
                     XmlElement kategoria_skad = (XmlElement)SZ_budzet_treszc_zad_lista[j].SelectSingleNode("Kategoria");
                     XmlElement kategoria_xdo = (XmlElement)RealProj_treszc_zad_lista[j].SelectSingleNode("Kategoria");
 
@@ -84,7 +84,7 @@ namespace GWA.Defs
 
                     // Totals are copied with commas turned into dots, so the summary always holds
                     // a dot as the decimal separator whatever the detailed budget used.
-                    Lok_l_02.SetAttribute("val", Lok_l_01.GetAttribute("val").Replace(",", "."));
+                    ogolem_xdo.SetAttribute("val", razem_skad.GetAttribute("val").Replace(",", "."));
 
                     if (j > 0)
                     {
@@ -203,8 +203,8 @@ namespace GWA.Defs
 
             // With no stored previous dates the current ones are used, so the start matches and
             // neither the trim nor the append branch fires; the table is rebuilt in full.
-            DateTime lastDataOd = (DateTime)(_xmlDoc.LastDataOd ?? DataOd);
-            DateTime lastDataDo = (DateTime)(_xmlDoc.LastDataDo ?? DataDo);
+            DateTime lastDataOd = _xmlDoc.LastDataOd ?? DataOd;
+            DateTime lastDataDo = _xmlDoc.LastDataDo ?? DataDo;
 
             if (DataOd > DataDo) { return; }
 
@@ -374,8 +374,8 @@ namespace GWA.Defs
             if (!DateTime.TryParseExact(((XmlElement)OkresRealizacjiProjektu.SelectSingleNode("DataDo")).GetAttribute("val"), new string[] { "yyyy-MM-dd", "dd.MM.yyyy" }, null,
                 System.Globalization.DateTimeStyles.None, out DataDo)) { return; }
 
-            DateTime lastDataOd = (DateTime)(_xmlDoc.LastDataOd ?? DataOd);
-            DateTime lastDataDo = (DateTime)(_xmlDoc.LastDataDo ?? DataDo);
+            DateTime lastDataOd = _xmlDoc.LastDataOd ?? DataOd;
+            DateTime lastDataDo = _xmlDoc.LastDataDo ?? DataDo;
 
             if (DataOd > DataDo) { return; }
 

@@ -169,7 +169,7 @@ namespace GWA.Defs
             string guidVal = GWAGuid.CreateGuid();
 
 
-            int yearNumber = _rows;
+            int rowCount = _rows;
 
             #region przepisanie atrybutow
             XmlNodeList pola = xmlDoc.DocumentElement.SelectNodes(_txtAdd);
@@ -177,12 +177,12 @@ namespace GWA.Defs
             // Each clone is appended after the current last row of _txtAdd + add1const. Because
             // the previous clone has become the last row, the clones end up in the same order as
             // their sources.
-            for (int yearCount = 0; yearCount < yearNumber; yearCount++)
+            for (int rowIndex = 0; rowIndex < rowCount; rowIndex++)
             {
                 // Only attributes that already exist on the source get the new guid; no guid
                 // attribute is ever created. A break of "3" is kept as it is, and any other value
                 // is reset to "0" on the copy.
-                XmlNode el = pola[yearCount].Clone();
+                XmlNode el = pola[rowIndex].Clone();
                 bool guidNodeExists = false;
                 foreach (XmlAttribute attr in el.Attributes)
                 {
@@ -231,11 +231,11 @@ namespace GWA.Defs
             #endregion
             // The template rows are marked with break="1" only after every clone is inserted, so
             // the reset to "0" above never reaches them. "3" and "1" are left untouched.
-            for (int yearCount = 0; yearCount < yearNumber; yearCount++)
+            for (int rowIndex = 0; rowIndex < rowCount; rowIndex++)
             {
                 #region zapis break = 1
                 {
-                    XmlNode n = pola[yearCount];
+                    XmlNode n = pola[rowIndex];
                     if (((XmlElement)n).GetAttribute("break") != "3" && ((XmlElement)n).GetAttribute("break") != "1")
                         ((XmlElement)n).SetAttribute("break", "1");
 
@@ -285,7 +285,7 @@ namespace GWA.Defs
             Guid guid = Guid.NewGuid();
             string guidVal = guid.ToString("N");
 
-            int yearNumber = _rows;
+            int rowCount = _rows;
 
             #region przepisanie atrybutow
             // Both the duplicate check and the clone sources come from this one selection of
@@ -294,23 +294,23 @@ namespace GWA.Defs
             // ok, odrazu sprawdzmy czy tej kategori nie ma - jesli jest to nie stworzymy dla niego nic
             if (values.Length > 0)
             {
-                foreach (XmlNode ooo in pola)
+                foreach (XmlNode pole in pola)
                 {
-                    if (ooo.SelectSingleNode(descNodeName).Attributes["val"].Value.CompareTo(values[0]) == 0)
+                    if (pole.SelectSingleNode(descNodeName).Attributes["val"].Value.CompareTo(values[0]) == 0)
                         return;
                 }
 
             }
             // The first _rows rows of pola are the template. pola must hold at least _rows nodes,
             // or the indexer returns null and Clone throws.
-            for (int yearCount = 0; yearCount < yearNumber; yearCount++)
+            for (int rowIndex = 0; rowIndex < rowCount; rowIndex++)
             {
-                XmlNode el = pola[yearCount].Clone();
+                XmlNode el = pola[rowIndex].Clone();
                 #region ten fragment lipy
 
                 // Clones beyond the length of values get an empty description. Only the first
                 // level of the clone is searched for descNodeName.
-                string val = (yearCount < values.Length ? values[yearCount] : "");
+                string val = (rowIndex < values.Length ? values[rowIndex] : "");
                 // Comment nodes carry no attributes or break marks, so they are skipped at every
                 // level here and in the marking pass below.
                 if (el is XmlComment) continue;
@@ -360,7 +360,7 @@ namespace GWA.Defs
                 XmlNode parentNode = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd).ParentNode;
                 XmlNodeList cells = xmlDoc.DocumentElement.SelectNodes(_txtAdd + add1const);
                 //wyszukanie poprawnego elementu do wstawienia
-                int pos = position + yearCount;
+                int pos = position + rowIndex;
                 foreach (XmlNode nd in cells)
                 {
                     if (((XmlElement)nd).GetAttribute("guid").CompareTo("") != 0) break;
@@ -397,11 +397,11 @@ namespace GWA.Defs
             #endregion
             // The template rows get break="1" only after all clones are placed. A "3" is never
             // overwritten and a "1" is left as it is. The clones keep "0" from the copy step.
-            for (int yearCount = 0; yearCount < yearNumber; yearCount++)
+            for (int rowIndex = 0; rowIndex < rowCount; rowIndex++)
             {
                 #region zapis break = 1
                 {
-                    XmlNode n = pola[yearCount];
+                    XmlNode n = pola[rowIndex];
                     if (((XmlElement)n).GetAttribute("break") != "3" && ((XmlElement)n).GetAttribute("break") != "1")
                         ((XmlElement)n).SetAttribute("break", "1");
                     // This check comes after the attribute write, so the top node must be an
