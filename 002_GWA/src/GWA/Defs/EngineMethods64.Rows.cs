@@ -20,13 +20,13 @@ namespace GWA.Defs
         /// </summary>
         public override void DodajPodzadanie(string _txtAdd, int position, int csvType, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
             XmlNode nodeCategory;
             // The second Kategoria of the detailed budget is the template for a new expense. Its v
             // is set to "1" and csvType to the requested type. If it is missing, the Clone call
             // throws.
-            XmlNode nodeFororCloning = z.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[position()=2]");
+            XmlNode nodeFororCloning = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[position()=2]");
             nodeFororCloning = nodeFororCloning.Clone();
             nodeFororCloning.Attributes["v"].Value = "1";
             nodeFororCloning.Attributes["csvType"].Value = csvType.ToString();
@@ -37,16 +37,16 @@ namespace GWA.Defs
             // throws.
             if (csvType == 6)
             {
-                XmlNodeList nodes = z.DocumentElement.SelectNodes(_txtAdd);
+                XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(_txtAdd);
                 if (nodes.Count > 0)
                 {
                     // The query is run again here instead of reusing nodes. A position outside the
                     // range of matches gives null and fails on insert.
-                    nodeCategory = z.DocumentElement.SelectNodes(_txtAdd)[position];
+                    nodeCategory = xmlDoc.DocumentElement.SelectNodes(_txtAdd)[position];
                 }
                 else
                 {
-                    nodeCategory = z.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[./Kategoria/@val='Koszty pośrednie rozliczane ryczałtem']");
+                    nodeCategory = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[./Kategoria/@val='Koszty pośrednie rozliczane ryczałtem']");
                 }
                 nodeFororCloning.RemoveChild(nodeFororCloning.SelectSingleNode("CrossFinancing"));
                 nodeFororCloning.RemoveChild(nodeFororCloning.SelectSingleNode("PomocPubliczna"));
@@ -56,7 +56,7 @@ namespace GWA.Defs
             }
             else
             {
-                nodeCategory = z.DocumentElement.SelectNodes(_txtAdd)[position];
+                nodeCategory = xmlDoc.DocumentElement.SelectNodes(_txtAdd)[position];
                 // A non-6 expense takes the guid of the category it follows, which links it to
                 // that category.
                 nodeFororCloning.Attributes["guid"].Value = nodeCategory.Attributes["guid"].Value;
@@ -66,43 +66,43 @@ namespace GWA.Defs
 
         public override void UsunPodzadanie(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode nodeCategory = z.DocumentElement.SelectNodes(_txtAdd)[position];
+            XmlNode nodeCategory = xmlDoc.DocumentElement.SelectNodes(_txtAdd)[position];
             nodeCategory.ParentNode.RemoveChild(nodeCategory);
         }
 
         public override void DodajWskaznik(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode pulaNode = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode pulaNode = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             // position indexes ChildNodes, which include comments and whitespace, not just
             // indicator elements.
             XmlNode actuallWsk = pulaNode.ChildNodes[position];
             // A new indicator is copied from the SzczegolyCelu of the Template goal, so editing
             // that template changes every indicator added afterwards.
-            XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny='Template']/SzczegolyCelu");
+            XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny='Template']/SzczegolyCelu");
             templateNode = templateNode.Clone();
             pulaNode.InsertAfter(templateNode, actuallWsk);
         }
 
         public override void UsunWskaznik(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode pulaNode = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode pulaNode = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode actuallWsk = pulaNode.ChildNodes[position];
             pulaNode.RemoveChild(actuallWsk);
         }
 
         public override void DodajCel(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelProjektu = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelProjektu = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCelow = CelProjektu.ParentNode;
-            XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny='Template']");
+            XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny='Template']");
             templateNode = templateNode.Clone();
             // The goal template is marked Template; the copy becomes "N" so that filters using !=
             // 'Template' pick it up.
@@ -112,18 +112,18 @@ namespace GWA.Defs
 
         public override void UsunCel(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelProjektu = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelProjektu = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCelow = CelProjektu.ParentNode;
             pulaCelow.RemoveChild(CelProjektu);
         }
 
         public override void ZminienWyswietlanie(string _txtAdd, string newValue, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNodeList nodes = z.DocumentElement.SelectNodes(_txtAdd);
+            XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(_txtAdd);
             foreach (XmlNode node in nodes)
             {
                 node.Attributes["viewMode"].Value = newValue;
@@ -132,31 +132,31 @@ namespace GWA.Defs
 
         public override void DodajCeleZadania(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelSzczegolowy = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelSzczegolowy = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCeleow = CelSzczegolowy.ParentNode;
-            XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Zadania/Zadanie[@rodzaj='Template']/CeleSzczegolowe/CelSzczegolowy");
+            XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Zadania/Zadanie[@rodzaj='Template']/CeleSzczegolowe/CelSzczegolowy");
             templateNode = templateNode.Clone();
             pulaCeleow.InsertAfter(templateNode, CelSzczegolowy);
         }
 
         public override void UsunCeleZadania(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelSzczegolowy = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelSzczegolowy = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCeleow = CelSzczegolowy.ParentNode;
             pulaCeleow.RemoveChild(CelSzczegolowy);
         }
 
         public override void DodajZadanieCharakterystyka(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelSzczegolowy = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelSzczegolowy = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCeleow = CelSzczegolowy.ParentNode;
-            XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Zadania/Zadanie[@rodzaj='Template']");
+            XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Zadania/Zadanie[@rodzaj='Template']");
             templateNode = templateNode.Clone();
             templateNode.Attributes["rodzaj"].Value = "Normal";
             // Each new task gets its own System.Guid instead of the template's guid.
@@ -166,26 +166,26 @@ namespace GWA.Defs
 
         public override void UsunZadanieCharakterystyka(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelSzczegolowy = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelSzczegolowy = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCeleow = CelSzczegolowy.ParentNode;
             pulaCeleow.RemoveChild(CelSzczegolowy);
         }
 
         public override void DodajCelRyzyka(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelRyzyka = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelRyzyka = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             // When the path matches no risk goal, the new one goes right after the Template risk
             // goal.
             if (CelRyzyka == null)
             {
-                CelRyzyka = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy[@rodzaj='Template']");
+                CelRyzyka = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy[@rodzaj='Template']");
             }
             XmlNode pulaCelow = CelRyzyka.ParentNode;
-            XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy[@rodzaj='Template']");
+            XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy[@rodzaj='Template']");
             templateNode = templateNode.Clone();
             templateNode.Attributes["rodzaj"].Value = "Normal";
             pulaCelow.InsertAfter(templateNode, CelRyzyka);
@@ -193,40 +193,40 @@ namespace GWA.Defs
 
         public override void UsunCelRyzyka(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode CelRyzyka = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode CelRyzyka = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCelow = CelRyzyka.ParentNode;
             pulaCelow.RemoveChild(CelRyzyka);
         }
 
         public override void DodajSytuacjeRyzyka(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode nodeSytuacja = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode nodeSytuacja = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaSytuacji = nodeSytuacja.ParentNode;
-            XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy[@rodzaj='Template']/SytuacjeRyzyka/Sytuacja");
+            XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy[@rodzaj='Template']/SytuacjeRyzyka/Sytuacja");
             templateNode = templateNode.Clone();
             pulaSytuacji.InsertAfter(templateNode, nodeSytuacja);
         }
 
         public override void UsunSytuacjeRyzyka(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode sytuacjaRyzyka = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode sytuacjaRyzyka = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaSytacji = sytuacjaRyzyka.ParentNode;
             pulaSytacji.RemoveChild(sytuacjaRyzyka);
         }
 
         public override void DodajCelProjektu(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode nodeCelProjektu = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode nodeCelProjektu = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCelow = nodeCelProjektu.ParentNode;
-            XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/OddzialywaniaProjektu/OddzialywanieProjektu[@rodzaj='Template']");
+            XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/OddzialywaniaProjektu/OddzialywanieProjektu[@rodzaj='Template']");
             templateNode = templateNode.Clone();
             templateNode.Attributes["rodzaj"].Value = "Normal";
             pulaCelow.InsertAfter(templateNode, nodeCelProjektu);
@@ -234,9 +234,9 @@ namespace GWA.Defs
 
         public override void UsunCelProjektu(string _txtAdd, int position, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNode nodeCelProjektu = z.DocumentElement.SelectSingleNode(_txtAdd);
+            XmlNode nodeCelProjektu = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd);
             XmlNode pulaCelow = nodeCelProjektu.ParentNode;
             pulaCelow.RemoveChild(nodeCelProjektu);
         }
@@ -249,9 +249,9 @@ namespace GWA.Defs
         /// </summary>
         public override void ZmianaNumeruINazwyDzialania(XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNodeList nodes = z.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny!='Template']");
+            XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny!='Template']");
             foreach (XmlNode node in nodes)
             {
                 XmlNodeList wcNodes = node.SelectNodes("SzczegolyCelu");
@@ -281,7 +281,7 @@ namespace GWA.Defs
 
             }
 
-            nodes = z.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy");
+            nodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/Ryzyko/CelSzczegolowy");
             if (nodes.Count > 0)
             {
                 // Counting starts at 1 so node 0, assumed to be the risk Template, is kept and
@@ -295,7 +295,7 @@ namespace GWA.Defs
                 nodes[0].ParentNode.InsertAfter(newNode, nodes[0]);
             }
 
-            nodes = z.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/OddzialywaniaProjektu/OddzialywanieProjektu[@rodzaj='Normal']");
+            nodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/OddzialywaniaProjektu/OddzialywanieProjektu[@rodzaj='Normal']");
             if (nodes.Count > 0)
             {
                 // Removing while iterating is safe here because SelectNodes returns a snapshot
@@ -305,7 +305,7 @@ namespace GWA.Defs
                     XmlNode pulaNode = node.ParentNode;
                     pulaNode.RemoveChild(node);
                 }
-                XmlNode templateNode = z.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/OddzialywaniaProjektu/OddzialywanieProjektu[@rodzaj='Template']");
+                XmlNode templateNode = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu/OddzialywaniaProjektu/OddzialywanieProjektu[@rodzaj='Template']");
                 XmlNode pulaTemplate = templateNode.ParentNode;
                 XmlNode newTempl = templateNode.Clone();
                 newTempl.Attributes["rodzaj"].Value = "Normal";
@@ -323,9 +323,9 @@ namespace GWA.Defs
         /// </summary>
         public override void WyliczWartoscWskaznikowOgolem(XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            XmlNodeList nodes = z.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny!='Template']");
+            XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes("Wniosek/KlasyfikacjaProjektu/CeleProjektu/CelProjektu[@czyCelGlowny!='Template']");
             foreach (XmlNode node in nodes)
             {
                 XmlNodeList wsNodes = node.SelectNodes("SzczegolyCelu");
@@ -406,14 +406,14 @@ namespace GWA.Defs
         /// </summary>
         public override void DodajZadanie(string _txtAdd, int _rows, XmlDocClass _xmlDoc, ref string strGuid)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
             if (!GWAGuid.IsGuid(strGuid))
             {
                 strGuid = new GWA.Engine.GWAGuid().ToString();
             }
             int rows = _rows;
-            XmlNodeList nodes = z.DocumentElement.SelectNodes(_txtAdd);
+            XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(_txtAdd);
 
             // Clone and modify new nodes
             for (int i = 0; i < rows; i++)
@@ -460,16 +460,16 @@ namespace GWA.Defs
                                 }
                                 if (((XmlElement)chnode).GetAttribute("break") != "3")
                                     ((XmlElement)chnode).SetAttribute("break", "0");
-                                foreach (XmlNode ab in chnode.ChildNodes)
+                                foreach (XmlNode chnode2 in chnode.ChildNodes)
                                 {
-                                    if (!(ab is XmlComment))
+                                    if (!(chnode2 is XmlComment))
                                     {
-                                        if (((XmlElement)ab).GetAttribute("break") != "3")
-                                            ((XmlElement)ab).SetAttribute("break", "0");
-                                        foreach (XmlNode cb in ab.ChildNodes)
+                                        if (((XmlElement)chnode2).GetAttribute("break") != "3")
+                                            ((XmlElement)chnode2).SetAttribute("break", "0");
+                                        foreach (XmlNode chnode3 in chnode2.ChildNodes)
                                         {
-                                            if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
-                                                ((XmlElement)cb).SetAttribute("break", "0");
+                                            if (!(chnode3 is XmlComment) && ((XmlElement)chnode3).GetAttribute("break") != "3")
+                                                ((XmlElement)chnode3).SetAttribute("break", "0");
                                         }
                                     }
                                 }
@@ -487,10 +487,10 @@ namespace GWA.Defs
                     // The parent and the insertion point are looked up again on each pass, so
                     // every further clone goes after the one inserted before it and the original
                     // order of the rows is kept.
-                    XmlNode pula = z.DocumentElement.SelectSingleNode(_txtAdd).ParentNode;
+                    XmlNode pula = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd).ParentNode;
                     // lastNode must be a child of pula for InsertAfter to accept it; the method
                     // assumes add1const selects siblings of the first _txtAdd match.
-                    XmlNodeList nodeList = z.DocumentElement.SelectNodes(_txtAdd + add1const);
+                    XmlNodeList nodeList = xmlDoc.DocumentElement.SelectNodes(_txtAdd + add1const);
                     XmlNode lastNode = null;
                     if (node.Name == "EtapHarmonogramu")
                     {
@@ -510,26 +510,26 @@ namespace GWA.Defs
             // Set break to '1' on old nodes
             for (int i = 0; i < rows; i++)
             {
-                XmlNode oldNodes = nodes[i];
-                if (((XmlElement)oldNodes).GetAttribute("break") != "3")
-                    ((XmlElement)oldNodes).SetAttribute("break", "1");
+                XmlNode oldNode = nodes[i];
+                if (((XmlElement)oldNode).GetAttribute("break") != "3")
+                    ((XmlElement)oldNode).SetAttribute("break", "1");
 
-                foreach (XmlNode chnode in oldNodes.ChildNodes)
+                foreach (XmlNode chnode in oldNode.ChildNodes)
                 {
                     if (!(chnode is XmlComment))
                     {
                         if (((XmlElement)chnode).GetAttribute("break") != "3")
                             ((XmlElement)chnode).SetAttribute("break", "1");
-                        foreach (XmlNode ab in chnode.ChildNodes)
+                        foreach (XmlNode chnode2 in chnode.ChildNodes)
                         {
-                            if (ab is XmlComment)
+                            if (chnode2 is XmlComment)
                                 continue;
-                            if (((XmlElement)ab).GetAttribute("break") != "3")
-                                ((XmlElement)ab).SetAttribute("break", "1");
-                            foreach (XmlNode cb in ab.ChildNodes)
+                            if (((XmlElement)chnode2).GetAttribute("break") != "3")
+                                ((XmlElement)chnode2).SetAttribute("break", "1");
+                            foreach (XmlNode chnode3 in chnode2.ChildNodes)
                             {
-                                if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
-                                    ((XmlElement)cb).SetAttribute("break", "1");
+                                if (!(chnode3 is XmlComment) && ((XmlElement)chnode3).GetAttribute("break") != "3")
+                                    ((XmlElement)chnode3).SetAttribute("break", "1");
                             }
                         }
                     }
@@ -544,16 +544,16 @@ namespace GWA.Defs
         /// </summary>
         public override void DodajZadanie(string _txtAdd, int _rows, XmlDocClass _xmlDoc)
         {
-            XmlDocClass z = _xmlDoc;
+            XmlDocClass xmlDoc = _xmlDoc;
 
-            if (z == null)
+            if (xmlDoc == null)
             {
                 GWAApp.SessionEndRedirect();
                 return;
             }
             string strGuid = GWAGuid.CreateGuid();
             int rows = _rows;
-            XmlNodeList nodes = z.DocumentElement.SelectNodes(_txtAdd);
+            XmlNodeList nodes = xmlDoc.DocumentElement.SelectNodes(_txtAdd);
 
             // Clone and modify new nodes
             for (int i = 0; i < rows; i++)
@@ -603,23 +603,23 @@ namespace GWA.Defs
                         }
                         if (((XmlElement)chnode).GetAttribute("break") != "3")
                             ((XmlElement)chnode).SetAttribute("break", "0");
-                        foreach (XmlNode ab in chnode.ChildNodes)
+                        foreach (XmlNode chnode2 in chnode.ChildNodes)
                         {
-                            if (ab is XmlComment)
+                            if (chnode2 is XmlComment)
                                 continue;
-                            if (((XmlElement)ab).GetAttribute("break") != "3")
-                                ((XmlElement)ab).SetAttribute("break", "0");
-                            foreach (XmlNode cb in ab.ChildNodes)
+                            if (((XmlElement)chnode2).GetAttribute("break") != "3")
+                                ((XmlElement)chnode2).SetAttribute("break", "0");
+                            foreach (XmlNode chnode3 in chnode2.ChildNodes)
                             {
-                                if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
-                                    ((XmlElement)cb).SetAttribute("break", "0");
+                                if (!(chnode3 is XmlComment) && ((XmlElement)chnode3).GetAttribute("break") != "3")
+                                    ((XmlElement)chnode3).SetAttribute("break", "0");
                             }
                         }
                     }
                 }
 
-                XmlNode pula = z.DocumentElement.SelectSingleNode(_txtAdd).ParentNode;
-                XmlNodeList nodeList = z.DocumentElement.SelectNodes(_txtAdd + add1const);
+                XmlNode pula = xmlDoc.DocumentElement.SelectSingleNode(_txtAdd).ParentNode;
+                XmlNodeList nodeList = xmlDoc.DocumentElement.SelectNodes(_txtAdd + add1const);
                 XmlNode lastNode = null;
                 if (node.Name == "EtapHarmonogramu")
                 {
@@ -635,26 +635,26 @@ namespace GWA.Defs
             // Set break to '1' on old nodes
             for (int i = 0; i < rows; i++)
             {
-                XmlNode oldNodes = nodes[i];
-                if (((XmlElement)oldNodes).GetAttribute("break") != "3")
-                    ((XmlElement)oldNodes).SetAttribute("break", "1");
+                XmlNode oldNode = nodes[i];
+                if (((XmlElement)oldNode).GetAttribute("break") != "3")
+                    ((XmlElement)oldNode).SetAttribute("break", "1");
 
-                foreach (XmlNode chnode in oldNodes.ChildNodes)
+                foreach (XmlNode chnode in oldNode.ChildNodes)
                 {
                     if (chnode is XmlComment)
                         continue;
                     if (((XmlElement)chnode).GetAttribute("break") != "3")
                         ((XmlElement)chnode).SetAttribute("break", "1");
-                    foreach (XmlNode ab in chnode.ChildNodes)
+                    foreach (XmlNode chnode2 in chnode.ChildNodes)
                     {
-                        if (ab is XmlComment)
+                        if (chnode2 is XmlComment)
                             continue;
-                        if (((XmlElement)ab).GetAttribute("break") != "3")
-                            ((XmlElement)ab).SetAttribute("break", "1");
-                        foreach (XmlNode cb in ab.ChildNodes)
+                        if (((XmlElement)chnode2).GetAttribute("break") != "3")
+                            ((XmlElement)chnode2).SetAttribute("break", "1");
+                        foreach (XmlNode chnode3 in chnode2.ChildNodes)
                         {
-                            if (!(cb is XmlComment) && ((XmlElement)cb).GetAttribute("break") != "3")
-                                ((XmlElement)cb).SetAttribute("break", "1");
+                            if (!(chnode3 is XmlComment) && ((XmlElement)chnode3).GetAttribute("break") != "3")
+                                ((XmlElement)chnode3).SetAttribute("break", "1");
                         }
                     }
                 }
