@@ -294,15 +294,15 @@ namespace GWA.Defs
                 node.SetAttribute("desc", "Uzasadnienie dla cross-financing’u i wyjaśnienie przyjętych form rozliczenia:");
 
             // EDAB-986
-            XmlNode rodzajKonkursu = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu");
-            XmlNode edol = rodzajKonkursu.SelectSingleNode("EdycjaKolumnyO");
-            if (edol == null)
+            XmlNode klasyfikacjaProjektu = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/KlasyfikacjaProjektu");
+            XmlNode edycjaKolumnyO = klasyfikacjaProjektu.SelectSingleNode("EdycjaKolumnyO");
+            if (edycjaKolumnyO == null)
             {
                 XmlAttribute fillOAtr = xmlDoc.CreateAttribute("val");
                 fillOAtr.Value = "N";
                 XmlNode fillO = xmlDoc.CreateElement("EdycjaKolumnyO");
                 fillO.Attributes.Append(fillOAtr);
-                rodzajKonkursu.AppendChild(fillO);
+                klasyfikacjaProjektu.AppendChild(fillO);
             }
             // EDAB-28: Usunięcie parametrów "CrossFinancing", "PomocPubliczna" i "StawkaJednostkowa" dla kategorii "Koszty pośrednie rozliczane ryczałtem"
             XmlNode kategoriaRyczalt = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/Kategoria[./Kategoria/@val='Koszty pośrednie rozliczane ryczałtem']");
