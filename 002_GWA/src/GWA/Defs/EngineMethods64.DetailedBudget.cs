@@ -16,8 +16,8 @@ namespace GWA.Defs
         {
             // The same document is used under a second name; changes through either one affect the
             // caller's document.
-            XmlDocClass _xmlCfDoc = _xmlDoc;
-            XmlElement sbpNode = (XmlElement)_xmlCfDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu");
+            XmlDocClass xmlDoc = _xmlDoc;
+            XmlElement sbpNode = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu");
 
             //Suma kategorii kosztu ogóły (KOŃCOWA)
             XmlElement kategoriaKosztuOgolWydatk = (XmlElement)sbpNode.SelectSingleNode("Kategoria[Kategoria/@val='KOSZTY OGÓŁEM (4.1)']");
@@ -178,10 +178,10 @@ namespace GWA.Defs
             // added so later writes have a target.
             if (kategoriaObetePomocaPublicznRazem == null)
             {
-                XmlElement kategoriaRazem = _xmlCfDoc.CreateElement("Razem");
-                XmlAttribute kategoriaRazemVal = _xmlCfDoc.CreateAttribute("val"); kategoriaRazemVal.Value = "0.00"; kategoriaRazem.Attributes.Append(kategoriaRazemVal);
-                XmlAttribute kategoriaRazemEdit = _xmlCfDoc.CreateAttribute("edit"); kategoriaRazemEdit.Value = "1"; kategoriaRazem.Attributes.Append(kategoriaRazemEdit);
-                XmlAttribute kategoriaRazemPozycja = _xmlCfDoc.CreateAttribute("Pozycja"); kategoriaRazemPozycja.Value = ""; kategoriaRazem.Attributes.Append(kategoriaRazemPozycja);
+                XmlElement kategoriaRazem = xmlDoc.CreateElement("Razem");
+                XmlAttribute kategoriaRazemVal = xmlDoc.CreateAttribute("val"); kategoriaRazemVal.Value = "0.00"; kategoriaRazem.Attributes.Append(kategoriaRazemVal);
+                XmlAttribute kategoriaRazemEdit = xmlDoc.CreateAttribute("edit"); kategoriaRazemEdit.Value = "1"; kategoriaRazem.Attributes.Append(kategoriaRazemEdit);
+                XmlAttribute kategoriaRazemPozycja = xmlDoc.CreateAttribute("Pozycja"); kategoriaRazemPozycja.Value = ""; kategoriaRazem.Attributes.Append(kategoriaRazemPozycja);
                 kategoriaObjetePomocaPub.AppendChild(kategoriaRazem);
                 kategoriaObetePomocaPublicznRazem = (XmlElement)kategoriaObjetePomocaPub.SelectSingleNode("Razem");
             }
@@ -208,7 +208,7 @@ namespace GWA.Defs
                 // throws when the attribute is empty or not numeric, so the whole recalculation
                 // stops on a bad rate.
                 decimal KosztPosrScieta = decimal.Parse(kategoriaKosztuPosRyczaltem.SelectSingleNode("KosztyPosrednie").Attributes["val"].Value.Replace(".", ",").Replace("%", ""));
-                if (((XmlElement)_xmlCfDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/LiczycProcentyKP")).GetAttribute("val") == "T")
+                if (((XmlElement)xmlDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/LiczycProcentyKP")).GetAttribute("val") == "T")
                 {
                     foreach (XmlNode category in subcategories)
                     {
@@ -266,7 +266,7 @@ namespace GWA.Defs
             {
                 // The setting is read again on every year; any value other than "N", including a
                 // missing attribute, copies the year's indirect cost into the public-aid row.
-                if (!(((XmlElement)_xmlCfDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/ObjetePomocaPubliczna")).GetAttribute("val") == "N"))
+                if (!(((XmlElement)xmlDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/ObjetePomocaPubliczna")).GetAttribute("val") == "N"))
                 {
                     string kosztPosrStr = ((XmlElement)kategoriaKosztPosYears[rokIndex].SelectSingleNode("Suma")).GetAttribute("val").Replace(".", ",");
                     sumaVal.Value = kosztPosrStr.Replace(",", ".");
@@ -284,7 +284,7 @@ namespace GWA.Defs
             double kosztyBezposrednieRazem = 0;
             // Decides whether indirect costs are split between public aid and other aid, or
             // counted wholly as other aid.
-            bool zaliczycDoPomocyPublicznej = _xmlCfDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/ZaliczycDoPomocyPublicznej").Attributes["val"].Value.Equals("T");
+            bool zaliczycDoPomocyPublicznej = xmlDoc.DocumentElement.SelectSingleNode("Wniosek/SzczegolowyBudzetProjektu/ZaliczycDoPomocyPublicznej").Attributes["val"].Value.Equals("T");
 
             for (int i = 0; i < lataCount; i++)
             {
@@ -471,7 +471,7 @@ namespace GWA.Defs
                         // A year counts toward the flat-rate percentage only if it has positive
                         // direct cost and percentage mode is on; otherwise its rate cell is set to
                         // 0.00.
-                        if (rokBezp > 0 && ((XmlElement)_xmlCfDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/LiczycProcentyKP")).GetAttribute("val") == "T")
+                        if (rokBezp > 0 && ((XmlElement)xmlDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/LiczycProcentyKP")).GetAttribute("val") == "T")
                         {
                             // Every qualifying year shows the same configured rate; double.Parse
                             // throws on a non-numeric value.
@@ -517,7 +517,7 @@ namespace GWA.Defs
                 }
             }
 
-            if (kosztyBezposrednieRazem > 0 && ((XmlElement)_xmlCfDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/LiczycProcentyKP")).GetAttribute("val") == "T")
+            if (kosztyBezposrednieRazem > 0 && ((XmlElement)xmlDoc.DocumentElement.SelectSingleNode("//SzczegolowyBudzetProjektu/LiczycProcentyKP")).GetAttribute("val") == "T")
             {
                 // The effective flat-rate percentage is indirect cost over direct cost minus
                 // contracted tasks. Example: indirect 2000.00, direct 10000.00 and tasks 2000.00
