@@ -47,7 +47,7 @@ namespace GWA.Defs
 				string szczegHarmOd = ((XmlElement)harmonogramNodeList[1]).GetAttribute(XmlNames.ValAttr);
 				string szczegHarmDo = ((XmlElement)harmonogramNodeList[harmonogramNodeList.Count - 1]).GetAttribute(XmlNames.ValAttr);
 
-				int DataDo = System.Convert.ToInt32(szczegHarmDo);
+				int rokDo = System.Convert.ToInt32(szczegHarmDo);
 				int licznik;
 
 				if (szczegHarmOd.Substring(0, 4) == dataOd.Split('.')[2] && szczegHarmDo == dataDo.Split('.')[2])
@@ -57,7 +57,7 @@ namespace GWA.Defs
 					{
 						for (int i = harmonogramNodeList.Count - 1; i > 2; i--)
 						{
-							if (((XmlElement)harmonogramNodeList[i]).GetAttribute(XmlNames.ValAttr) != System.Convert.ToString(DataDo - licznik))
+							if (((XmlElement)harmonogramNodeList[i]).GetAttribute(XmlNames.ValAttr) != System.Convert.ToString(rokDo - licznik))
 							{
 								czyMoznaWyliczycStatystki = false;
 							}
@@ -76,7 +76,7 @@ namespace GWA.Defs
 					{
 						for (int i = budzetNodeList.Count - 1; i > -1; i--)
 						{
-							if (((XmlElement)budzetNodeList[i]).GetAttribute(XmlNames.ValAttr) != System.Convert.ToString(DataDo - licznik))
+							if (((XmlElement)budzetNodeList[i]).GetAttribute(XmlNames.ValAttr) != System.Convert.ToString(rokDo - licznik))
 							{
 								czyMoznaWyliczycStatystki = false;
 							}
@@ -95,7 +95,7 @@ namespace GWA.Defs
 					{
 						for (int i = szczegolowyBudzetNodeList.Count - 1; i > -1; i--)
 						{
-							if (((XmlElement)szczegolowyBudzetNodeList[i]).GetAttribute(XmlNames.ValAttr) != System.Convert.ToString(DataDo - licznik))
+							if (((XmlElement)szczegolowyBudzetNodeList[i]).GetAttribute(XmlNames.ValAttr) != System.Convert.ToString(rokDo - licznik))
 							{
 								czyMoznaWyliczycStatystki = false;
 							}
@@ -368,25 +368,25 @@ namespace GWA.Defs
 
 				// wyliczanie budżetów harmonogramów i otwarcie pliku w przypadku błędu sumy kontrolnej
 				currentPage.ClearValidationErrorList();
-				XmlDocClass waterMarckedDocument = new XmlDocClass(GWAApp.Instance.Generators["3.2"].EmptyXml);
+				XmlDocClass emptyDocument = new XmlDocClass(GWAApp.Instance.Generators["3.2"].EmptyXml);
 
 				XmlNode harmOld = xmlDoc.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("HarmonogramRealizacjiProjektu");
 				xmlDoc.DocumentElement.SelectSingleNode("Wniosek").RemoveChild(harmOld);
 				XmlElement harmNew = xmlDoc.CreateElement("HarmonogramRealizacjiProjektu");
 				xmlDoc.DocumentElement.SelectSingleNode("Wniosek").AppendChild(harmNew);
-				harmNew.InnerXml = waterMarckedDocument.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("HarmonogramRealizacjiProjektu").InnerXml;
+				harmNew.InnerXml = emptyDocument.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("HarmonogramRealizacjiProjektu").InnerXml;
 
 				XmlNode budzOld = xmlDoc.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("BudzetProjektu");
 				xmlDoc.DocumentElement.SelectSingleNode("Wniosek").RemoveChild(budzOld);
 				XmlElement budzNew = xmlDoc.CreateElement("BudzetProjektu");
 				xmlDoc.DocumentElement.SelectSingleNode("Wniosek").AppendChild(budzNew);
-				budzNew.InnerXml = waterMarckedDocument.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("BudzetProjektu").InnerXml;
+				budzNew.InnerXml = emptyDocument.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("BudzetProjektu").InnerXml;
 
 				XmlNode szczegBudzetOld = xmlDoc.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("SzczegolowyBudzetProjektu");
 				xmlDoc.DocumentElement.SelectSingleNode("Wniosek").RemoveChild(szczegBudzetOld);
 				XmlElement szczegBudzetNew = xmlDoc.CreateElement("SzczegolowyBudzetProjektu");
 				xmlDoc.DocumentElement.SelectSingleNode("Wniosek").AppendChild(szczegBudzetNew);
-				szczegBudzetNew.InnerXml = waterMarckedDocument.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("SzczegolowyBudzetProjektu").InnerXml;
+				szczegBudzetNew.InnerXml = emptyDocument.DocumentElement.SelectSingleNode("Wniosek").SelectSingleNode("SzczegolowyBudzetProjektu").InnerXml;
 
 				xmlDoc.LastDataDo = xmlDoc.LastDataOd = null;
 				xmlDoc.SelectProperEngine();
