@@ -55,8 +55,7 @@ public class PobierzCSV : System.Web.UI.Page
 		XmlDocClass ExportDocument = XmlDocClass.LoadFromSession(false);
 		ExportDocument.Clean(false);
 
-		string CSVContents = GWASession.CurrentEngine.Methods.RenderCSV();
-		byte[] bytes = System.Text.Encoding.GetEncoding("Windows-1250").GetBytes(CSVContents);
+		byte[] bytes = GetCsvBytes();
 		GWASession.SaveRenderedFile(FileName, bytes);
 
 		Response.Clear();
